@@ -1,0 +1,2 @@
+using Xunit;
+public class Humo { [Fact] public void Corre() { Assert.True(true); } }
