@@ -140,7 +140,7 @@ namespace RALVAVEX.GraphService
 
         }
 
-        public async Task<ReservasDTO> ListarReservasParaInformeExcel(DateTime fechaInicio, DateTime fechaFin, List<string> nombresSalas)
+        public async Task<List<ReservasDTO>> ListarReservasParaInformeExcel(DateTime fechaInicio, DateTime fechaFin, List<string> nombresSalas)
         {
 
             List<ReservasDTO> reservasTotales = new List<ReservasDTO>();
@@ -156,7 +156,7 @@ namespace RALVAVEX.GraphService
             }
 
 
-            return null;
+            return reservasTotales;
 
 
         }
