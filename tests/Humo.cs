@@ -1,2 +1,0 @@
-using Xunit;
-public class Humo { [Fact] public void Corre() { Assert.True(true); } }
