@@ -3,6 +3,7 @@ using System;
 using System.Configuration;
 using System.Data.Linq;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -15,9 +16,12 @@ namespace Avalora.LOG
     {
         public LogEntry(LogType tipo, string aplicacion, string modulo, string funcion, string usuario, string descripcion)
         {
+            // LINQ to SQL cannot type a null parameter, so a null value goes in as the NULL literal.
+            var v = new object[] { Guid.NewGuid(), aplicacion, usuario, DateTime.Now, tipo.ToString(), modulo, funcion, descripcion };
+            int n = 0;
             using (var db = new DataContext(ConfigurationManager.ConnectionStrings["conex"].ConnectionString))
-                db.ExecuteCommand("INSERT INTO dbo.[LOG] (ID, APLICACION, USUARIO, FECHA, TIPO, MODULO, FUNCION, DESCRIPCION) VALUES ({0}, {1}, {2}, {3}, {4}, {5}, {6}, {7})",
-                    Guid.NewGuid(), aplicacion, usuario, DateTime.Now, tipo.ToString(), modulo, funcion, descripcion);
+                db.ExecuteCommand("INSERT INTO dbo.[LOG] (ID, APLICACION, USUARIO, FECHA, TIPO, MODULO, FUNCION, DESCRIPCION) VALUES ("
+                    + string.Join(", ", v.Select(x => x == null ? "NULL" : "{" + n++ + "}")) + ")", v.Where(x => x != null).ToArray());
         }
     }
 }

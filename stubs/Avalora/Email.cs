@@ -102,9 +102,10 @@ namespace Avalora.Email
             L("UID:" + ID);
             L("DTSTAMP:" + DateTime.UtcNow.ToString("yyyyMMdd'T'HHmmss'Z'", CultureInfo.InvariantCulture));
             L("DTSTART" + F(DTstart)); L("DTEND" + F(DTend));
-            if (Organizer != null) L("ORGANIZER;CN=\"" + Organizer.DisplayName + "\":mailto:" + Organizer.Address);
+            string P(MailAddress a) => (string.IsNullOrEmpty(a.DisplayName) ? "" : ";CN=\"" + a.DisplayName + "\"");
+            if (Organizer != null) L("ORGANIZER" + P(Organizer) + ":mailto:" + Organizer.Address);
             if (Atendee != null)
-                foreach (var a in Atendee) L("ATTENDEE;CN=\"" + a.DisplayName + "\";ROLE=REQ-PARTICIPANT;RSVP=TRUE:mailto:" + a.Address);
+                foreach (var a in Atendee) L("ATTENDEE" + P(a) + ";ROLE=REQ-PARTICIPANT;RSVP=TRUE:mailto:" + a.Address);
             if (Frequency != FrequencyType.ONLY_ONCE)
             {
                 var r = "RRULE:FREQ=" + Frequency + ";INTERVAL=" + (Interval > 0 ? Interval : 1) + (Count > 0 ? ";COUNT=" + Count : "");
