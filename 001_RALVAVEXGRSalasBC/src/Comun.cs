@@ -1,8 +1,6 @@
 using System;
 using System.Text;
-using Avalora.Log;
 using Avalora.ExceptionManagement;
-using DTO;
 using RALVAVEX.GRSalas.BC.WSRalvavexBuscador;
 using System.Reflection;
 using Avalora.Criptography;

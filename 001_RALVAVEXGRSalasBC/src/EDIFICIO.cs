@@ -6,7 +6,7 @@ namespace RALVAVEX.GRSalas.BC
 	using System.Collections.Generic;
 	using System.Reflection;
 	using System.Linq;
-	using System.Linq.Dynamic;
+	using System.Linq.Dynamic.Core;
 	using System.Linq.Expressions;
 	using System.ComponentModel;
 	using System;

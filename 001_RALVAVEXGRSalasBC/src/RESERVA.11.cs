@@ -28,7 +28,7 @@ namespace RALVAVEX.GRSalas.BC
         /// resource type produce mail, and only types whose room entry has a non-empty
         /// EMAIL_RESPONSABLE.
         /// </summary>
-        public static void EnviaMailResponsableTipoRecursoCancelacionConDatoTodos(DTO.DatoReserva ReservaAntigua, int idRepeticion)
+        public static void EnviaMailResponsableTipoRecursoCancelacionConDatoTodos(DatoReserva ReservaAntigua, int idRepeticion)
         {
             try
             {
@@ -155,7 +155,7 @@ namespace RALVAVEX.GRSalas.BC
         /// Cancelled repetitions (ESTADO "c", compared case-insensitively), past dates and a null
         /// list send nothing.
         /// </summary>
-        public void EnviaMailResponsableTipoRecursoCancelacionConDato(DTO.DatoReserva ReservaAntigua, int idRepeticion, List<DatoReservaTipoRecurso> recursosBorrados)
+        public void EnviaMailResponsableTipoRecursoCancelacionConDato(DatoReserva ReservaAntigua, int idRepeticion, List<DatoReservaTipoRecurso> recursosBorrados)
         {
             try
             {
@@ -265,7 +265,7 @@ namespace RALVAVEX.GRSalas.BC
         /// Same as the list-based overload but takes repetition-level resource rows and has no date
         /// check, so past repetitions that are not cancelled are notified too.
         /// </summary>
-        public void EnviaMailResponsableTipoRecursoCancelacionConDatoRepeticion(DTO.DatoReserva ReservaAntigua, int idRepeticion, List<DatoReservaRepeticionTipoRecurso> recursosBorrados)
+        public void EnviaMailResponsableTipoRecursoCancelacionConDatoRepeticion(DatoReserva ReservaAntigua, int idRepeticion, List<DatoReservaRepeticionTipoRecurso> recursosBorrados)
         {
             try
             {

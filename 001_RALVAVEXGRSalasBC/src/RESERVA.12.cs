@@ -12,7 +12,7 @@ using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Reflection;
 using System.Xml.Serialization;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using Avalora.Email;
 using RALVAVEX.GRSalas.BC.Resources;
 

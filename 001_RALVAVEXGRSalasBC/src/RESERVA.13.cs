@@ -1,6 +1,4 @@
 using RALVAVEX.GraphService;
-using RALVAVEX.DTO.GraphAPI;
-using RALVAVEX.DTO.GraphAPI.Graph;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -74,7 +72,7 @@ namespace RALVAVEX.GRSalas.BC
                         // The subject ends with a trailing space. For a cancellation it gets the
                         // "Cancelada" prefix in front of the usual invitation text.
                         string asunto = BC.Resources.Resource.Email_ConvocatoriaReunion + ": " + reservaAntigua.DESCRIPCION + " ";
-                        if (metodoConvocatoria == smtpReunion.MethodType.cancel)
+                        if (metodoConvocatoria == smtpReunion.MethodType.CANCEL)
                             asunto = BC.Resources.Resource.Cancelada + ": " + BC.Resources.Resource.Email_ConvocatoriaReunion + ": " + reservaAntigua.DESCRIPCION + " ";
 
                         mail.Subject = asunto;
@@ -150,7 +148,7 @@ namespace RALVAVEX.GRSalas.BC
                     }
 
                     string asunto = BC.Resources.Resource.Email_ConvocatoriaReunion + ": " + obj.RESERVA.DESCRIPCION + " ";
-                    if (metodoConvocatoria == smtpReunion.MethodType.cancel)
+                    if (metodoConvocatoria == smtpReunion.MethodType.CANCEL)
                         asunto = BC.Resources.Resource.Cancelada + ": " + BC.Resources.Resource.Email_ConvocatoriaReunion + ": " + obj.RESERVA.DESCRIPCION + " ";
 
                     mail.Subject = asunto;
@@ -314,7 +312,7 @@ namespace RALVAVEX.GRSalas.BC
                     }
 
                     string asunto = BC.Resources.Resource.Email_ConvocatoriaReunion + ": " + obj.RESERVA.DESCRIPCION + " ";
-                    if (metodoConvocatoria == smtpReunion.MethodType.cancel)
+                    if (metodoConvocatoria == smtpReunion.MethodType.CANCEL)
                         asunto = BC.Resources.Resource.Cancelada + ": " + BC.Resources.Resource.Email_ConvocatoriaReunion + ": " + obj.RESERVA.DESCRIPCION + " ";
 
                     mail.Subject = asunto;
@@ -390,7 +388,7 @@ namespace RALVAVEX.GRSalas.BC
                                 }
 
                                 string asunto = BC.Resources.Resource.Email_ConvocatoriaReunion + ": " + reservaAntigua.DESCRIPCION + " ";
-                                if (metodoConvocatoria == smtpReunion.MethodType.cancel)
+                                if (metodoConvocatoria == smtpReunion.MethodType.CANCEL)
                                     asunto = BC.Resources.Resource.Cancelada + ": " + BC.Resources.Resource.Email_ConvocatoriaReunion + ": " + reservaAntigua.DESCRIPCION + " ";
 
                                 mail.Subject = asunto;

@@ -1,7 +1,5 @@
-using Ralsara.ExceptionManagement;
-using Ralsara.LOG;
-using RALVAVEX.DTO.ADM;
-using RALVAVEX.DTO.ADM.CS; 
+using Avalora.ExceptionManagement;
+using Avalora.LOG;
 using System;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
@@ -10,8 +8,7 @@ namespace RALVAVEX.GRSalas.BC
 {
     using System.ComponentModel;
     using System.Data.Linq;
-    using RALVAVEX.DTO.ADM.CS.Extensions;
-    using Ralsara.Email;
+    using Avalora.Email;
     using System.Web;
     using System.Configuration;
 

@@ -746,20 +746,20 @@ namespace RALVAVEX.GRSalas.BC
                 // localized message.
                 if (ex.Number == 547) //Error de foreign key
                 {
-                    throw new Ralsara.ExceptionManagement.BusinessException(Resources.Resource.Err_547_Grabar);
+                    throw new Avalora.ExceptionManagement.BusinessException(Resources.Resource.Err_547_Grabar);
                 }
                 if (ex.Number == 2627) //Error de clave duplicada por PK
                 {
-                    throw new Ralsara.ExceptionManagement.BusinessException(Resources.Resource.Err_2627);
+                    throw new Avalora.ExceptionManagement.BusinessException(Resources.Resource.Err_2627);
                 }
                 else if (ex.Number == 2601)
                 {
-                    throw new Ralsara.ExceptionManagement.BusinessException(Resources.Resource.Err_2601_Mail);
+                    throw new Avalora.ExceptionManagement.BusinessException(Resources.Resource.Err_2601_Mail);
                 }
                 else
                     throw new Exception(Resources.Resource.Err_Fallo_Metodo + "  " + System.Reflection.MethodBase.GetCurrentMethod().Name + ". " + ex.Message, ex);
             }
-            catch (Ralsara.ExceptionManagement.BusinessException exneg)
+            catch (Avalora.ExceptionManagement.BusinessException exneg)
             {
                 throw exneg;
             }

@@ -3,7 +3,6 @@ using Avalora.Email;
 using Avalora.ExceptionManagement;
 using Avalora.LOG;
 using RALVAVEX.GraphService;
-using RALVAVEX.GRSalas.BC.Models;
 using RALVAVEX.GRSalas.BC.Resources;
 using RALVAVEX.GraphService.dto;
 using RALVAVEX.DTO;
@@ -163,12 +162,12 @@ namespace RALVAVEX.GRSalas.BC
                                 this.EnviaMailResponsableSala(ReservasAct[i]);
                                 if (lAprobada)
                                 {
-                                    this.EnviaMailSolicitanteCancelada(OldRva, OldRva.RESERVA_REPETICION[i], false);
+                                    EnviaMailSolicitanteCancelada(OldRva, OldRva.RESERVA_REPETICION[i], false);
                                 }
                             }
                             else
                             {
-                                this.EnviaMailSolicitanteCancelada(OldRva, OldRva.RESERVA_REPETICION[i], false);
+                                EnviaMailSolicitanteCancelada(OldRva, OldRva.RESERVA_REPETICION[i], false);
                                 this.EnviaMailSolicitante(ReservasAct[i]);
                             }
                         }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.ComponentModel;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
@@ -10,9 +10,9 @@ using System.Data;
 using System.Configuration;
 using System.Text;
 using System.Linq.Expressions;
-using Ralsara.ExceptionManagement;
+using Avalora.ExceptionManagement;
 using System.Reflection;
-using Ralsara.Email;
+using Avalora.Email;
 using RALVAVEX.GraphService.dto;
 
 namespace RALVAVEX.GRSalas.BC

@@ -11,7 +11,7 @@ using System.Data.Linq;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Reflection;
 using System.Transactions;
 
@@ -125,7 +125,7 @@ namespace RALVAVEX.GRSalas.BC
                     // The SQL captured in sw by dataContext.Log is written to the log for the
                     // session user. This reads HttpContext.Current.Session, so the method must run
                     // inside a web request that has a USUARIO_SESION.
-                    new LogEntry(LogType.ERROR, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, ((USUARIO)System.Web.HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, sw.ToString());
+                    new LogEntry(LogType.Error, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, ((USUARIO)System.Web.HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, sw.ToString());
                 }
 
             } catch (SqlException ex) {
@@ -376,7 +376,7 @@ namespace RALVAVEX.GRSalas.BC
                 // because it may have been switched to the recipient's language.
                 IdiomaRecursos();
                 CapturaErroresCorreosReservas(Resource.NuevaReservaResponsableSala);
-                new LogEntry(LogType.ERROR, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, ((USUARIO)System.Web.HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, ex.Message);
+                new LogEntry(LogType.Error, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, ((USUARIO)System.Web.HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, ex.Message);
             }
 
            
@@ -450,7 +450,7 @@ namespace RALVAVEX.GRSalas.BC
             {
                 IdiomaRecursos();
                 CapturaErroresCorreosReservas(Resource.NuevaReservaResponsableSala);
-                new LogEntry(LogType.ERROR, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, ((USUARIO)System.Web.HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, ex.Message);
+                new LogEntry(LogType.Error, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, ((USUARIO)System.Web.HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, ex.Message);
             }
         }
 

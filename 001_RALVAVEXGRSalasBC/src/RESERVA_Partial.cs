@@ -4,20 +4,20 @@ using System.Linq;
 using RALVAVEX.GRSalas.BC;
 using System.Configuration;
 using System.Data.Linq;
-using Ralsara.ExceptionManagement;
+using Avalora.ExceptionManagement;
 
-using Ralsara.Criptography;
-using Ralsara.Email;
+using Avalora.Criptography;
+using Avalora.Email;
 
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Web;
-using Ralsara.LOG;
+using Avalora.LOG;
 using System.Transactions;
 using System.Data.Linq.Mapping;
 using System.IO;
 using System.Data.SqlClient;
-using DynamicLinq;
+using System.Linq.Dynamic.Core;
 
 namespace RALVAVEX.GRSalas.BC
 {
@@ -122,7 +122,7 @@ namespace RALVAVEX.GRSalas.BC
 
                     //si hay convocados se envia el email de comunicacion de reunion
                     if (rep.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Count() > 0)
-                        this.EnviaMailConvocatoriaReunion_Repeticion(rep);
+                        EnviaMailConvocatoriaReunion_Repeticion(rep, smtpReunion.MethodType.REQUEST);
 
                     // The resource managers are notified only when the date has resource types
                     // attached.
@@ -241,7 +241,7 @@ namespace RALVAVEX.GRSalas.BC
 
 					//si hay convocados se envia el email de comunicacion de reunion
 					if (rep.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Count() > 0)
-						this.EnviaMailConvocatoriaReunion_Repeticion(rep);
+						EnviaMailConvocatoriaReunion_Repeticion(rep, smtpReunion.MethodType.REQUEST);
 
 
 					if (rep.RESERVA_REPETICION_TIPO_RECURSO.Count > 0)
@@ -370,7 +370,7 @@ namespace RALVAVEX.GRSalas.BC
 
                     this.EnviaMailResponsableSalaCancelacion(rep.RESERVA, rep);
                     // true is passed to EnviaMailSolicitanteCancelada as its third argument.
-                    this.EnviaMailSolicitanteCancelada(this, rep, true);
+                    EnviaMailSolicitanteCancelada(this, rep, true);
 
                     //lanzando la insercion en el log de operaciones
                     USUARIO u = (USUARIO)HttpContext.Current.Session["USUARIO_SESION"];
@@ -475,7 +475,7 @@ namespace RALVAVEX.GRSalas.BC
 
                     // The room manager is notified first, then the requester.
                     this.EnviaMailResponsableSalaCancelacion(rep.RESERVA, rep);
-                    this.EnviaMailSolicitanteCancelada(this, rep, true);
+                    EnviaMailSolicitanteCancelada(this, rep, true);
                 }
 
 

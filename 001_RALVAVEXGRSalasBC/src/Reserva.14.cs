@@ -15,10 +15,9 @@ namespace RALVAVEX.GRSalas.BC
     using System.Transactions;
     using System.Configuration;
     using RALVAVEX.GRSalas.BC.Resources;
-    using RALVAVEX.GRSalas.DL;
     using System.Data.SqlClient;
-    using Ralsara.ExceptionManagement;
-    using Ralsara.Email.smtpReunion;
+    using Avalora.ExceptionManagement;
+    using static Avalora.Email.smtpReunion;
     using System.IO;
 
 	public partial class RESERVA : INotifyPropertyChanging, INotifyPropertyChanged
@@ -344,9 +343,9 @@ namespace RALVAVEX.GRSalas.BC
                             {
                                 if (reservaAntigua.RESERVA_REPETICION[objRepeticion.ID_REPETICION].ESTADO.ToString().ToLower() != "c")
                                 {
-                                    this.EnviaMailSolicitanteCanceladaConDato(reservaAntigua, objRepeticion.ID_REPETICION, false, false);
+                                    EnviaMailSolicitanteCanceladaConDato(reservaAntigua, objRepeticion.ID_REPETICION, false, false);
                                 }
-                                EnviaMailSolicitante(this.ListaReservaRepeticion(this.ID_RESERVA)[objRepeticion.ID_REPETICION]);
+                                EnviaMailSolicitante(ListaReservaRepeticion(this.ID_RESERVA)[objRepeticion.ID_REPETICION]);
                             }
                         }
                         Controla_Cambios_RepeticionConDato(lstAsistentesExistentes, lstAsistentesNew, lstAsistentesDel, lstRecNuevos, lstDatosRecEliminados, RvaRepeticionBBDD, true, reservaAntigua);
@@ -498,12 +497,12 @@ namespace RALVAVEX.GRSalas.BC
                     this.EnviaMailResponsableSala(RvaRep);
                     if (lAprobada)
                     {
-                        this.EnviaMailSolicitanteCanceladaConDato(reservaAntigua, idRepeticion, false, false);
+                        EnviaMailSolicitanteCanceladaConDato(reservaAntigua, idRepeticion, false, false);
                     }
                 }
                 else
                 {
-                    this.EnviaMailSolicitanteCanceladaConDato(reservaAntigua, idRepeticion, false, false);
+                    EnviaMailSolicitanteCanceladaConDato(reservaAntigua, idRepeticion, false, false);
                     this.EnviaMailSolicitante(RvaRep);
                 }
 

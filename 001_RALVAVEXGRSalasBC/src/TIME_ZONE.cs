@@ -8,17 +8,15 @@ namespace RALVAVEX.GRSalas.BC
     using System.Data.Linq.Mapping;
     using System.IO;
     using System.Linq;
-    using System.Linq.Dynamic;
+    using System.Linq.Dynamic.Core;
     using System.Reflection;
     using System.Runtime.Serialization;
     using System.Text;
     using System.Transactions;
     using RALVAVEX.DTO;
-    using RALVAVEX.DTO.Entidades;
-    using RALVAVEX.DTO.Filtros;
     using RALVAVEX.GRSalas.BC.Resources;
-    using Ralsara.ExceptionManagement;
-    using Ralsara.LOG;
+    using Avalora.ExceptionManagement;
+    using Avalora.LOG;
     using System.Data.SqlClient;
 
     /// <summary>
@@ -359,7 +357,7 @@ namespace RALVAVEX.GRSalas.BC
                     transaccion = null;
 
                     //Guarda la entrada en el LOG si procede
-                    new LogEntry(LogType.Edit, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), System.Reflection.MethodInfo.GetCurrentMethod().ReflectedType.FullName, System.Reflection.MethodInfo.GetCurrentMethod().Name, ((DTO.Entidades.USUARIO)(System.Web.HttpContext.Current.Session["USUARIO_SESION"])).EMAIL, dataContext.Log.ToString());
+                    new LogEntry(LogType.Edit, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), System.Reflection.MethodInfo.GetCurrentMethod().ReflectedType.FullName, System.Reflection.MethodInfo.GetCurrentMethod().Name, ((USUARIO)(System.Web.HttpContext.Current.Session["USUARIO_SESION"])).EMAIL, dataContext.Log.ToString());
                 }
 
             }
@@ -438,7 +436,7 @@ namespace RALVAVEX.GRSalas.BC
                     transaccion = null;
 
                     //Guarda la entrada en el LOG si procede
-                    new LogEntry(LogType.Edit, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), System.Reflection.MethodInfo.GetCurrentMethod().ReflectedType.FullName, System.Reflection.MethodInfo.GetCurrentMethod().Name, ((DTO.Entidades.USUARIO)(System.Web.HttpContext.Current.Session["USUARIO_SESION"])).EMAIL, dataContext.Log.ToString());
+                    new LogEntry(LogType.Edit, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), System.Reflection.MethodInfo.GetCurrentMethod().ReflectedType.FullName, System.Reflection.MethodInfo.GetCurrentMethod().Name, ((USUARIO)(System.Web.HttpContext.Current.Session["USUARIO_SESION"])).EMAIL, dataContext.Log.ToString());
                 }
 
             }

@@ -19,7 +19,7 @@ namespace RALVAVEX.GRSalas.BC
     using Avalora.LOG;
     using System.Configuration;
     using System.Web;
-    using System.Linq.Dynamic;
+    using System.Linq.Dynamic.Core;
     using System.Runtime.Serialization;
 
 	[global::System.Data.Linq.Mapping.TableAttribute(Name="dbo.TIPO_RECURSO")]

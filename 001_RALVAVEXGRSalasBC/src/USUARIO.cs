@@ -5,7 +5,7 @@ using System.Data.Linq.Mapping;
 using System.Data;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Linq.Expressions;
 using System.ComponentModel;
 using System.Web;
