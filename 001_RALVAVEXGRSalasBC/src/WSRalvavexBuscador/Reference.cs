@@ -7,6 +7,26 @@ namespace RALVAVEX.GRSalas.BC.WSRalvavexBuscador {
     
     
     /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.8.4084.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Web.Services.WebServiceBindingAttribute(Name="ServiceRalvavexMasterBDSoap", Namespace="http://tempuri.org/")]
+    public partial class ServiceRalvavexMasterBD : System.Web.Services.Protocols.SoapHttpClientProtocol {
+        
+        /// <remarks/>
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://tempuri.org/Login", RequestNamespace="http://tempuri.org/", ResponseNamespace="http://tempuri.org/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public string Login(string email, string password, string codigoApli, string aplicacion, string url) {
+            object[] results = this.Invoke("Login", new object[] {
+                        email,
+                        password,
+                        codigoApli,
+                        aplicacion,
+                        url});
+            return ((string)(results[0]));
+        }
+    }
+    
+    /// <remarks/>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.4084.0")]
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -1544,6 +1564,36 @@ namespace RALVAVEX.GRSalas.BC.WSRalvavexBuscador {
             }
             set {
                 this.eMAILField = value;
+            }
+        }
+    }    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.4084.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://tempuri.org/")]
+    public partial class WsAreaUteSocio {
+    }
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.4084.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://tempuri.org/")]
+    public partial class WsPais {
+        
+        private int iD_PAISField;
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public int ID_PAIS {
+            get {
+                return this.iD_PAISField;
+            }
+            set {
+                this.iD_PAISField = value;
             }
         }
     }
