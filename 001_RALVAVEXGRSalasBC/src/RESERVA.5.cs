@@ -14,6 +14,7 @@ using Avalora.ExceptionManagement;
 using System.Reflection;
 using Avalora.Email;
 using RALVAVEX.GraphService.dto;
+using RALVAVEX.DTO.Enums;
 
 namespace RALVAVEX.GRSalas.BC
 {
