@@ -24,6 +24,7 @@ namespace System.Data.SqlServerCe
         // Creates the database file afresh from a T-SQL schema script (CREATE TABLE batches split by GO).
         public static void CreaBaseDatos(string sdfPath, string schemaSqlPath)
         {
+            sdfPath = SqlCeConnection.Ruta(sdfPath);
             File.Delete(sdfPath);
             using (var c = SqlCeConnection.Abre(sdfPath))
                 foreach (var lote in Regex.Split(File.ReadAllText(schemaSqlPath), @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
@@ -49,7 +50,12 @@ namespace System.Data.SqlServerCe
         public SqlCeConnection(string connectionString) { ConnectionString = connectionString; }
         public override string ConnectionString { get; set; } = "";
         public override string Database => "";
-        public override string DataSource => (string)new DbConnectionStringBuilder { ConnectionString = ConnectionString }["Data Source"];
+        public override string DataSource => Ruta((string)new DbConnectionStringBuilder { ConnectionString = ConnectionString }["Data Source"]);
+
+        // |DataDirectory| is the AppDomain's "DataDirectory" (else its base directory), as with SqlClient.
+        public static string Ruta(string dataSource) => dataSource.StartsWith("|DataDirectory|", StringComparison.OrdinalIgnoreCase)
+            ? Path.Combine(AppDomain.CurrentDomain.GetData("DataDirectory") as string ?? AppDomain.CurrentDomain.BaseDirectory, dataSource.Substring(15).TrimStart('/', '\\'))
+            : dataSource;
         public override string ServerVersion => "3.5.8080.0";
         public override ConnectionState State => estado;
         public override void ChangeDatabase(string databaseName) => throw new NotSupportedException();
