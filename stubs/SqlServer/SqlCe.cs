@@ -3,8 +3,10 @@
 // T-SQL on SQLite (Mono.Data.Sqlite, the .sdf path is the SQLite file), translating what SQLite lacks.
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Data.SqlClient;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Transactions;
 using Mono.Data.Sqlite;
@@ -155,17 +157,39 @@ namespace System.Data.SqlServerCe
 
         SqliteCommand Crea()
         {
-            var sql = Traduce(CommandText);
+            var con = (SqlCeConnection)DbConnection;
+            var sql = Concatena(Traduce(CommandText), con);
             if (Environment.GetEnvironmentVariable("SQLCE_LOG") != null) Console.Error.WriteLine(sql);
-            var k = new SqliteCommand(sql, ((SqlCeConnection)DbConnection).Sq);
+            var k = new SqliteCommand(sql, con.Sq);
             foreach (SqliteParameter p in parametros.Parameters) k.Parameters.Add(new SqliteParameter(p.ParameterName, Valor(p.Value)));
             return k;
         }
 
-        public override int ExecuteNonQuery() { using (var k = Crea()) return k.ExecuteNonQuery(); }
+        public override int ExecuteNonQuery()
+        {
+            using (var k = Crea())
+                try { return k.ExecuteNonQuery(); }
+                catch (SqliteException e) { throw Error(e); }
+        }
         public override object ExecuteScalar() { using (var r = ExecuteReader()) return r.Read() ? r.GetValue(0) : null; }
-        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) =>
-            new SqlCeDataReader(Crea().ExecuteReader(), (behavior & CommandBehavior.CloseConnection) != 0 ? DbConnection : null);
+        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
+        {
+            try { return new SqlCeDataReader(Crea().ExecuteReader(), (behavior & CommandBehavior.CloseConnection) != 0 ? DbConnection : null); }
+            catch (SqliteException e) { throw Error(e); }
+        }
+
+        // A broken key comes out as SQL Server reports it: SqlException 547 (foreign key) or 2627 (primary/unique key).
+        static Exception Error(SqliteException e)
+        {
+            int n = e.Message.Contains("FOREIGN KEY") ? 547 : e.Message.Contains("UNIQUE") || e.Message.Contains("PRIMARY KEY") ? 2627 : 0;
+            if (n == 0) return e;
+            const BindingFlags f = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+            var errores = Activator.CreateInstance(typeof(SqlErrorCollection), true);
+            typeof(SqlErrorCollection).GetMethod("Add", f).Invoke(errores, new[] { Activator.CreateInstance(typeof(SqlError), f, null,
+                new object[] { n, (byte)0, (byte)16, "", e.Message, "", 0, null }, null) });
+            return (Exception)typeof(SqlException).GetMethod("CreateException", f, null, new[] { typeof(SqlErrorCollection), typeof(string) }, null)
+                .Invoke(null, new[] { errores, "3.5" });
+        }
 
         // Values are stored as SQLite text/integers in forms that sort and compare like SQL Server's.
         static object Valor(object v)
@@ -181,6 +205,39 @@ namespace System.Data.SqlServerCe
             }
         }
 
+        static readonly Dictionary<string, HashSet<string>> columnasTexto = new Dictionary<string, HashSet<string>>();
+
+        // '+' next to a text operand (literal, text parameter, text column) is SQL Server's concatenation: SQLite's '||'.
+        string Concatena(string sql, SqlCeConnection con)
+        {
+            if (!sql.Contains("+")) return sql;
+            HashSet<string> cols;
+            lock (columnasTexto)
+                if (!columnasTexto.TryGetValue(con.DataSource, out cols))
+                {
+                    columnasTexto[con.DataSource] = cols = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                    using (var k = new SqliteCommand("SELECT p.name FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND p.type LIKE '%CHAR%'", con.Sq))
+                    using (var r = k.ExecuteReader())
+                        while (r.Read()) cols.Add(r.GetString(0));
+                }
+            bool EsTexto(Match m)
+            {
+                var t = m.Groups[1].Value;
+                return m.Success && (t[0] == '\'' || (t[0] == '@' ? parametros.Parameters.Contains(t) && (parametros.Parameters[t].Value is string || parametros.Parameters[t].Value is char)
+                    : cols.Contains(t.Substring(t.LastIndexOf('[') + 1).TrimEnd(']'))));
+            }
+            var sb = new Text.StringBuilder();
+            bool literal = false;
+            for (int i = 0; i < sql.Length; i++)
+            {
+                if (sql[i] == '\'') literal = !literal;
+                if (sql[i] == '+' && !literal && (EsTexto(Regex.Match(sql.Substring(0, i), @"('[^']*'|@\w+|\[\w+\])\s*$"))
+                    || EsTexto(Regex.Match(sql.Substring(i + 1), @"^\s*('|@\w+|(\[\w+\]\.)?\[\w+\])")))) sb.Append("||");
+                else sb.Append(sql[i]);
+            }
+            return sb.ToString();
+        }
+
         internal static string Traduce(string sql)
         {
             sql = Regex.Replace(sql, @"\[dbo\]\.|\bdbo\.", "", RegexOptions.IgnoreCase);
@@ -191,13 +248,29 @@ namespace System.Data.SqlServerCe
             Match m;
             while ((m = Regex.Match(sql, @"\bTOP\s*\(\s*([^)]+?)\s*\)\s*", RegexOptions.IgnoreCase)).Success)
             {
-                int nivel = 0, i = m.Index + m.Length;
-                for (; i < sql.Length; i++)
-                    if (sql[i] == '(') nivel++;
-                    else if (sql[i] == ')' && nivel-- == 0) break;
+                int i = Cierre(sql, m.Index + m.Length);
                 sql = sql.Substring(0, m.Index) + sql.Substring(m.Index + m.Length, i - m.Index - m.Length) + " LIMIT " + m.Groups[1].Value + sql.Substring(i);
             }
+            // OUTER APPLY (of one row) becomes a scalar subquery wherever its columns are used: SQLite has no lateral join.
+            while ((m = Regex.Match(sql, @"\s*OUTER\s+APPLY\s*\(", RegexOptions.IgnoreCase)).Success)
+            {
+                int i = Cierre(sql, m.Index + m.Length);
+                var cuerpo = sql.Substring(m.Index + m.Length, i - m.Index - m.Length);
+                var alias = Regex.Match(sql.Substring(i + 1), @"^\s*AS\s*(\[\w+\])");
+                sql = sql.Substring(0, m.Index) + sql.Substring(i + 1 + alias.Length);
+                var a = alias.Groups[1].Value;
+                sql = Regex.Replace(sql, Regex.Escape(a) + @"\.\[\w+\]", x => "(SELECT " + x.Value + " FROM (" + cuerpo + ") AS " + a + ")");
+            }
             return sql;
+        }
+
+        // Position of the parenthesis that closes the one open at 'desde' (or the end of the text).
+        static int Cierre(string sql, int desde)
+        {
+            for (int nivel = 0; desde < sql.Length; desde++)
+                if (sql[desde] == '(') nivel++;
+                else if (sql[desde] == ')' && nivel-- == 0) break;
+            return desde;
         }
     }
 
