@@ -8,6 +8,10 @@ using System.Reflection;
 using System.Web;
 using System.Web.SessionState;
 using RALVAVEX.GRSalas.BC;
+using Xunit;
+
+// The host state (DataDirectory, HttpContext.Current) is process-wide: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 static class Host
 {
