@@ -3,6 +3,9 @@ using System.Linq;
 using RALVAVEX.GRSalas.BC;
 using Xunit;
 
+// The host state (DataDirectory, HttpContext.Current, the mail server) is process-wide: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 public class EdificioTests
 {
     [Fact]
