@@ -8,6 +8,7 @@ using System.Data.SqlServerCe;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
@@ -47,13 +48,19 @@ static class Host
         return usuario;
     }
 
-    // One aiosmtpd per process on the `port` setting; each Inicia gives it an empty Maildir to read.
+    // One aiosmtpd per process; each Inicia gives it an empty Maildir to read.
     static void IniciaCorreo(string dir)
     {
         if (servidorCorreo == null || servidorCorreo.HasExited)
         {
             buzon = Path.Combine(Path.GetTempPath(), "grsalas-correo-" + Guid.NewGuid().ToString("N"));
-            int puerto = int.Parse(ConfigurationManager.AppSettings["port"]);
+            // A free port of this machine, so that runs side by side don't share a mail server; the BC reads it from `port`.
+            var libre = new TcpListener(IPAddress.Loopback, 0);
+            libre.Start();
+            int puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
+            libre.Stop();
+            var sistema = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            ((Configuration)sistema.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sistema)).AppSettings.Settings["port"].Value = puerto.ToString();
             servidorCorreo = Process.Start(new ProcessStartInfo(File.Exists("/usr/bin/python3") ? "/usr/bin/python3" : "python3",
                 $"-m aiosmtpd -n -l {ConfigurationManager.AppSettings["smtpServer"]}:{puerto} -c aiosmtpd.handlers.Mailbox {buzon}") { UseShellExecute = false });
             AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { servidorCorreo.Kill(); } catch { } };
