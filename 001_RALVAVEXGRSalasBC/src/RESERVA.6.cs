@@ -95,30 +95,30 @@ namespace RALVAVEX.GRSalas.BC
                         // cancellation twice.
                         responsablesalacorreo = datosMail.EMAIL_SOLICITANTE != datosMail.SALA.EMAIL_RESPONSABLE && !String.IsNullOrEmpty(datosMail.SALA.EMAIL_RESPONSABLE);                       
                         // Enviar aviso por mail si la repeicion está aceptada o pendiente
-                        if (datosMail.RESERVA_REPETICION[objRepeticion.ID_REPETICION - 1].ESTADO.ToString().ToLower() == "a" || datosMail.RESERVA_REPETICION[objRepeticion.ID_REPETICION - 1].ESTADO.ToString().ToLower() == "p")
+                        if (datosMail.RESERVA_REPETICION.Find(r => r.ID_REPETICION == objRepeticion.ID_REPETICION).ESTADO.ToString().ToLower() == "a" || datosMail.RESERVA_REPETICION.Find(r => r.ID_REPETICION == objRepeticion.ID_REPETICION).ESTADO.ToString().ToLower() == "p")
                         {
-                            EnviaMailSolicitanteCanceladaConDato(datosMail,objRepeticion.ID_REPETICION - 1,false,false);
+                            EnviaMailSolicitanteCanceladaConDato(datosMail,objRepeticion.ID_REPETICION,false,false);
                             if (responsablesalacorreo)
                             {
-                                EnviaMailResponsableSalaCancelacionConDato(datosMail, objRepeticion.ID_REPETICION - 1);
+                                EnviaMailResponsableSalaCancelacionConDato(datosMail, objRepeticion.ID_REPETICION);
                             }
                         }
                         // Invitees receive a meeting CANCEL only for an accepted occurrence dated
                         // today or later; pending or past occurrences are skipped.
                         if (datosMail.RESERVA_CONVOCATORIA != null && datosMail.RESERVA_CONVOCATORIA.ID_CONVOCATORIA != string.Empty) {
-                            if (datosMail.RESERVA_REPETICION[objRepeticion.ID_REPETICION - 1].ESTADO.ToString().ToLower() == "a" && 
-                                 datosMail.RESERVA_REPETICION[objRepeticion.ID_REPETICION - 1].FECHA >= DateTime.Today )
+                            if (datosMail.RESERVA_REPETICION.Find(r => r.ID_REPETICION == objRepeticion.ID_REPETICION).ESTADO.ToString().ToLower() == "a" && 
+                                 datosMail.RESERVA_REPETICION.Find(r => r.ID_REPETICION == objRepeticion.ID_REPETICION).FECHA >= DateTime.Today )
                             {
-                                EnviaMailConvocatoriaReunion_RepeticionConDato(datosMail, objRepeticion.ID_REPETICION - 1, smtpReunion.MethodType.CANCEL);
+                                EnviaMailConvocatoriaReunion_RepeticionConDato(datosMail, objRepeticion.ID_REPETICION, smtpReunion.MethodType.CANCEL);
                             }
                         }                        
                         if (datosMail.RESERVA_REPETICION!=null && datosMail.RESERVA_REPETICION.Count>0) {
-                            if (datosMail.RESERVA_REPETICION[objRepeticion.ID_REPETICION - 1].ESTADO.ToString().ToLower() == "a" &&
-                                 datosMail.RESERVA_REPETICION[objRepeticion.ID_REPETICION - 1].FECHA >= DateTime.Today)
+                            if (datosMail.RESERVA_REPETICION.Find(r => r.ID_REPETICION == objRepeticion.ID_REPETICION).ESTADO.ToString().ToLower() == "a" &&
+                                 datosMail.RESERVA_REPETICION.Find(r => r.ID_REPETICION == objRepeticion.ID_REPETICION).FECHA >= DateTime.Today)
                             {
                                 // Resource managers are notified under the same rule: accepted and
                                 // not in the past.
-                                EnviaMailResponsableTipoRecursoCancelacionConDatoTodos(datosMail, objRepeticion.ID_REPETICION - 1);
+                                EnviaMailResponsableTipoRecursoCancelacionConDatoTodos(datosMail, objRepeticion.ID_REPETICION);
                             }
                         }
                     }
