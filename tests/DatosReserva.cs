@@ -7,7 +7,7 @@ using RALVAVEX.GRSalas.BC;
 // at weekends, at most 3 repetitions), room 2 "Sala Jefa" (manager jefe@grsalas.test), resource type 1
 // "Proyector" managed in both rooms by tecnico@grsalas.test. The booking is built as the front end does:
 // the room as loaded by SALA.Lista(), the convocation with its attendees, the requested resources, then
-// CalculaDatos and Guardar.
+// CalculaDatos, each occurrence given the attendees (Guardar copies them from the request's occurrences), Guardar.
 public static class DatosReserva
 {
     public const string Jefe = "jefe@grsalas.test", Tecnico = "tecnico@grsalas.test", Asistente = "luis@grsalas.test";
@@ -53,6 +53,9 @@ public static class DatosReserva
     {
         var r = Nueva(idSala, dia, u);
         r.CalculaDatos();
+        foreach (var rep in r.RESERVA_REPETICION)
+            foreach (var a in r.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE)
+                rep.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Add(new RESERVA_REPETICION_CONVOCATORIA_ASISTENTE { EMAIL_ASISTENTE = a.EMAIL_ASISTENTE, NOMBRE_ASISTENTE = a.NOMBRE_ASISTENTE });
         r.Guardar();
         return r;
     }
