@@ -169,19 +169,28 @@ namespace System.Data.SqlServerCe
         {
             using (var k = Crea())
                 try { return k.ExecuteNonQuery(); }
-                catch (SqliteException e) { throw Error(e); }
+                catch (SqliteException e) { throw Error(e, k.Connection); }
         }
         public override object ExecuteScalar() { using (var r = ExecuteReader()) return r.Read() ? r.GetValue(0) : null; }
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
         {
             try { return new SqlCeDataReader(Crea().ExecuteReader(), (behavior & CommandBehavior.CloseConnection) != 0 ? DbConnection : null); }
-            catch (SqliteException e) { throw Error(e); }
+            catch (SqliteException e) { throw Error(e, ((SqlCeConnection)DbConnection).Sq); }
         }
 
-        // A broken key comes out as SQL Server reports it: SqlException 547 (foreign key) or 2627 (primary/unique key).
-        static Exception Error(SqliteException e)
+        // A broken key comes out as SQL Server reports it: SqlException 547 (foreign key), 2627 (primary/unique key)
+        // or 2601 (a unique index made with CREATE UNIQUE INDEX).
+        static Exception Error(SqliteException e, SqliteConnection c)
         {
             int n = e.Message.Contains("FOREIGN KEY") ? 547 : e.Message.Contains("UNIQUE") || e.Message.Contains("PRIMARY KEY") ? 2627 : 0;
+            var u = Regex.Match(e.Message, @"UNIQUE constraint failed: (\w+)\.(\w+)");
+            if (u.Success)
+                using (var k = new SqliteCommand("SELECT count(*) FROM pragma_index_list(@t) l JOIN pragma_index_info(l.name) i WHERE l.origin = 'c' AND i.name = @c", c))
+                {
+                    k.Parameters.AddWithValue("@t", u.Groups[1].Value);
+                    k.Parameters.AddWithValue("@c", u.Groups[2].Value);
+                    if (Convert.ToInt64(k.ExecuteScalar()) > 0) n = 2601;
+                }
             if (n == 0) return e;
             const BindingFlags f = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
             var errores = Activator.CreateInstance(typeof(SqlErrorCollection), true);
