@@ -64,7 +64,7 @@ namespace RALVAVEX.GRSalas.BC
                     // An approver is involved only when the room has a responsible email that
                     // differs from the requester's, compared trimmed and case-insensitively. If
                     // the room's own booker is the requester, no approval step is needed.
-                    lConAprobador = objRepeticion.SALA.EMAIL_RESPONSABLE != string.Empty && objRepeticion.SALA.EMAIL_RESPONSABLE.Trim().ToLower() != objRepeticion.RESERVA.EMAIL_SOLICITANTE.Trim().ToLower();
+                    lConAprobador = !string.IsNullOrEmpty(objRepeticion.SALA.EMAIL_RESPONSABLE) && objRepeticion.SALA.EMAIL_RESPONSABLE.Trim().ToLower() != objRepeticion.RESERVA.EMAIL_SOLICITANTE.Trim().ToLower();
                     lstRecNuevos = new List<RESERVA_REPETICION_TIPO_RECURSO>();
                     lstRecMantenidos = new List<RESERVA_REPETICION_TIPO_RECURSO>();
                     recursosEliminados = new List<RESERVA_REPETICION_TIPO_RECURSO>();
