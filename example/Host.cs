@@ -61,9 +61,10 @@ static class Host
             libre.Stop();
             var sistema = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             ((Configuration)sistema.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sistema)).AppSettings.Settings["port"].Value = puerto.ToString();
+            // The server lives as long as this process: it stops when its standard input, held by this process, closes.
             servidorCorreo = Process.Start(new ProcessStartInfo(File.Exists("/usr/bin/python3") ? "/usr/bin/python3" : "python3",
-                $"-m aiosmtpd -n -l {ConfigurationManager.AppSettings["smtpServer"]}:{puerto} -c aiosmtpd.handlers.Mailbox {buzon}") { UseShellExecute = false });
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { servidorCorreo.Kill(); } catch { } };
+                "-c \"import subprocess, sys; p = subprocess.Popen([sys.executable, '-m', 'aiosmtpd', '-n', '-l', sys.argv[1], '-c', 'aiosmtpd.handlers.Mailbox', sys.argv[2]]); sys.stdin.read(); p.kill()\" "
+                + $"{ConfigurationManager.AppSettings["smtpServer"]}:{puerto} {buzon}") { UseShellExecute = false, RedirectStandardInput = true });
             for (int i = 0; i < 100; i++, Thread.Sleep(100))
                 try { new TcpClient(ConfigurationManager.AppSettings["smtpServer"], puerto).Close(); break; } catch (SocketException) { }
         }
