@@ -1559,7 +1559,7 @@ namespace RALVAVEX.GRSalas.BC
                 DataLinqDataContext db = new DataLinqDataContext(ConfigurationManager.ConnectionStrings["conex"].ToString());
 
                 var q = (from registros in db.SALA
-                         where registros.LOGIN_CUENTA != null || registros.LOGIN_CUENTA != "" && registros.BAJA == false
+                         where registros.LOGIN_CUENTA != null && registros.LOGIN_CUENTA != "" && registros.BAJA == false
                          select registros.DESC_SALA).ToList();
 
                 List<string> retorno = new List<string>();
