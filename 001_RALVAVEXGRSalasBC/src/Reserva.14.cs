@@ -172,9 +172,8 @@ namespace RALVAVEX.GRSalas.BC
                     {
                         for (int i = 0; i < lstRecMantenidos.Count; i++)
                         {
-                            // The old snapshot is indexed by ID_REPETICION - 1. This relies on its
-                            // repetition list being ordered by 1-based, contiguous ids.
-                            foreach (DatoReservaRepeticionTipoRecurso objRecurso in reservaAntigua.RESERVA_REPETICION[objRepeticion.ID_REPETICION - 1].RESERVA_REPETICION_TIPO_RECURSO)
+                            // The occurrence is looked up in the old snapshot by its ID_REPETICION.
+                            foreach (DatoReservaRepeticionTipoRecurso objRecurso in reservaAntigua.RESERVA_REPETICION.Find(r => r.ID_REPETICION == objRepeticion.ID_REPETICION).RESERVA_REPETICION_TIPO_RECURSO)
                             {
                                 if (objRecurso.ID_TIPO_RECURSO == lstRecMantenidos[i].ID_TIPO_RECURSO)
                                 {
@@ -341,11 +340,11 @@ namespace RALVAVEX.GRSalas.BC
                         {
                             if (this.EMAIL_SOLICITANTE != reservaAntigua.EMAIL_SOLICITANTE)
                             {
-                                if (reservaAntigua.RESERVA_REPETICION[objRepeticion.ID_REPETICION].ESTADO.ToString().ToLower() != "c")
+                                if (reservaAntigua.RESERVA_REPETICION.Find(r => r.ID_REPETICION == objRepeticion.ID_REPETICION).ESTADO.ToString().ToLower() != "c")
                                 {
                                     EnviaMailSolicitanteCanceladaConDato(reservaAntigua, objRepeticion.ID_REPETICION, false, false);
                                 }
-                                EnviaMailSolicitante(ListaReservaRepeticion(this.ID_RESERVA)[objRepeticion.ID_REPETICION]);
+                                EnviaMailSolicitante(ListaReservaRepeticion(this.ID_RESERVA).Find(r => r.ID_REPETICION == objRepeticion.ID_REPETICION));
                             }
                         }
                         Controla_Cambios_RepeticionConDato(lstAsistentesExistentes, lstAsistentesNew, lstAsistentesDel, lstRecNuevos, lstDatosRecEliminados, RvaRepeticionBBDD, true, reservaAntigua);
