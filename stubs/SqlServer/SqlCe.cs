@@ -342,7 +342,15 @@ namespace System.Data.SqlServerCe
         public override int RecordsAffected => r.RecordsAffected;
         public override bool NextResult() => r.NextResult();
         public override bool Read() => r.Read();
-        public override DataTable GetSchemaTable() => r.GetSchemaTable();
+        // LINQ to SQL buffers a reader into a DataTable when another query runs while it is read: the column types
+        // follow GetFieldType, char as string (LINQ to SQL reads a char column with GetString).
+        public override DataTable GetSchemaTable()
+        {
+            var s = r.GetSchemaTable();
+            s.Columns["DataType"].ReadOnly = false;
+            foreach (DataRow f in s.Rows) { var t = GetFieldType(Convert.ToInt32(f["ColumnOrdinal"])); f["DataType"] = t == typeof(char) ? typeof(string) : t; }
+            return s;
+        }
         public override Collections.IEnumerator GetEnumerator() => new DbEnumerator(this);
         public override void Close()
         {
