@@ -29,7 +29,7 @@ static class Host
         Directory.CreateDirectory(dir);
         AppDomain.CurrentDomain.SetData("DataDirectory", dir);
         SqlCeEngine.CreaBaseDatos("|DataDirectory|GRSalas.sdf", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RALVAVEX_GRSalas.sql"));
-        var claves = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Claves");
+        var claves = AppDomain.CurrentDomain.BaseDirectory + "Claves"; // as the BC builds it (the test host's BaseDirectory has no final slash)
         Directory.CreateDirectory(claves);
         var fichero = Path.Combine(claves, ConfigurationManager.AppSettings["ficheroClaves"]);
         if (!File.Exists(fichero)) File.WriteAllText(fichero, Guid.NewGuid().ToString("N"));

@@ -87,7 +87,7 @@ namespace RALVAVEX.GRSalas.BC
                     scope = null;
 
                     //GUARDO EN EL LOG
-                    LogEntry logEntry = new LogEntry(LogType.Access, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, "Aceptar Reserva Externa", ((USUARIO)HttpContext.Current.Session["USUARIO_SESION"]).ToString(), db.Log.ToString());
+                    LogEntry logEntry = new LogEntry(LogType.Access, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, "Aceptar Reserva Externa", ((USUARIO)HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, db.Log.ToString());
 
                     // The session user is saved before it is swapped for the requester, so the
                     // finally block can put it back.
