@@ -49,9 +49,10 @@ public static class DatosReserva
         return r;
     }
 
-    public static RESERVA Reserva(int idSala, DateTime dia, USUARIO u)
+    public static RESERVA Reserva(int idSala, DateTime dia, USUARIO u, int repeticiones = 1)
     {
         var r = Nueva(idSala, dia, u);
+        r.REPETICIONES = repeticiones;
         r.CalculaDatos();
         foreach (var rep in r.RESERVA_REPETICION)
             foreach (var a in r.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE)

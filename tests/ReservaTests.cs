@@ -87,11 +87,7 @@ public class ReservaTests
     static RESERVA Pendiente(out RESERVA_REPETICION rep, int repeticiones = 1)
     {
         var u = DatosReserva.Inicia();
-        var r = DatosReserva.Nueva(2, DatosReserva.Dia(), u);
-        r.REPETICIONES = repeticiones;
-        r.CalculaDatos();
-        foreach (var x in r.RESERVA_REPETICION) x.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Add(new RESERVA_REPETICION_CONVOCATORIA_ASISTENTE { EMAIL_ASISTENTE = DatosReserva.Asistente, NOMBRE_ASISTENTE = "Luis" });
-        r.Guardar();
+        var r = DatosReserva.Reserva(2, DatosReserva.Dia(), u, repeticiones);
         HttpContext.Current.Session["USUARIO_SESION"] = new USUARIO { NOMBRE = "Jefe", APELLIDO1 = "Sala", EMAIL = DatosReserva.Jefe, ACTIVO = true };
         r = new RESERVA(r.ID_RESERVA);
         rep = r.ObtenerRepeticion(1);
