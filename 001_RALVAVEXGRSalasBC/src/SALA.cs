@@ -1493,7 +1493,7 @@ namespace RALVAVEX.GRSalas.BC
                 DataLinqDataContext db = new DataLinqDataContext(ConfigurationManager.ConnectionStrings["conex"].ToString());
 
                 var q = (from registros in db.SALA
-                         where registros.CUENTA_OFFICE != null || registros.CUENTA_OFFICE != "" && registros.BAJA == false
+                         where (registros.CUENTA_OFFICE != null || registros.CUENTA_OFFICE != "") && registros.BAJA == false
                          select registros.CUENTA_OFFICE).ToList();
 
                 List<string> retorno = new List<string>();
@@ -1522,7 +1522,7 @@ namespace RALVAVEX.GRSalas.BC
                 DataLinqDataContext db = new DataLinqDataContext(ConfigurationManager.ConnectionStrings["conex"].ToString());
 
                 var q = (from registros in db.SALA
-                         where registros.LOGIN_CUENTA != null || registros.LOGIN_CUENTA != "" && registros.BAJA == false
+                         where (registros.LOGIN_CUENTA != null || registros.LOGIN_CUENTA != "") && registros.BAJA == false
                          select registros.CUENTA_OFFICE).ToList();
 
                 List<string> retorno = new List<string>();
@@ -1559,7 +1559,7 @@ namespace RALVAVEX.GRSalas.BC
                 DataLinqDataContext db = new DataLinqDataContext(ConfigurationManager.ConnectionStrings["conex"].ToString());
 
                 var q = (from registros in db.SALA
-                         where registros.LOGIN_CUENTA != null || registros.LOGIN_CUENTA != "" && registros.BAJA == false
+                         where (registros.LOGIN_CUENTA != null || registros.LOGIN_CUENTA != "") && registros.BAJA == false
                          select registros.DESC_SALA).ToList();
 
                 List<string> retorno = new List<string>();
