@@ -8,6 +8,7 @@ using System.Data.SqlServerCe;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
@@ -47,16 +48,23 @@ static class Host
         return usuario;
     }
 
-    // One aiosmtpd per process on the `port` setting; each Inicia gives it an empty Maildir to read.
+    // One aiosmtpd per process; each Inicia gives it an empty Maildir to read.
     static void IniciaCorreo(string dir)
     {
         if (servidorCorreo == null || servidorCorreo.HasExited)
         {
             buzon = Path.Combine(Path.GetTempPath(), "grsalas-correo-" + Guid.NewGuid().ToString("N"));
-            int puerto = int.Parse(ConfigurationManager.AppSettings["port"]);
+            // A free port of this machine, so that runs side by side don't share a mail server; the BC reads it from `port`.
+            var libre = new TcpListener(IPAddress.Loopback, 0);
+            libre.Start();
+            int puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
+            libre.Stop();
+            var sistema = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            ((Configuration)sistema.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sistema)).AppSettings.Settings["port"].Value = puerto.ToString();
+            // The server lives as long as this process: it stops when its standard input, held by this process, closes.
             servidorCorreo = Process.Start(new ProcessStartInfo(File.Exists("/usr/bin/python3") ? "/usr/bin/python3" : "python3",
-                $"-m aiosmtpd -n -l {ConfigurationManager.AppSettings["smtpServer"]}:{puerto} -c aiosmtpd.handlers.Mailbox {buzon}") { UseShellExecute = false });
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { servidorCorreo.Kill(); } catch { } };
+                "-c \"import subprocess, sys; p = subprocess.Popen([sys.executable, '-m', 'aiosmtpd', '-n', '-l', sys.argv[1], '-c', 'aiosmtpd.handlers.Mailbox', sys.argv[2]]); sys.stdin.read(); p.kill()\" "
+                + $"{ConfigurationManager.AppSettings["smtpServer"]}:{puerto} {buzon}") { UseShellExecute = false, RedirectStandardInput = true });
             for (int i = 0; i < 100; i++, Thread.Sleep(100))
                 try { new TcpClient(ConfigurationManager.AppSettings["smtpServer"], puerto).Close(); break; } catch (SocketException) { }
         }
