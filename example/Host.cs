@@ -44,21 +44,18 @@ static class Host
         sistema.SetValue(null, appConfig);
         ctx.Session["USUARIO_SESION"] = usuario;
         HttpContext.Current = ctx;
-        IniciaCorreo(dir);
+        IniciaCorreo();
         return usuario;
     }
 
     // One aiosmtpd per process; each Inicia gives it an empty Maildir to read.
-    static void IniciaCorreo(string dir)
+    static void IniciaCorreo()
     {
         if (servidorCorreo == null || servidorCorreo.HasExited)
         {
             buzon = Path.Combine(Path.GetTempPath(), "grsalas-correo-" + Guid.NewGuid().ToString("N"));
             // A free port of this machine, so that runs side by side don't share a mail server; the BC reads it from `port`.
-            var libre = new TcpListener(IPAddress.Loopback, 0);
-            libre.Start();
-            int puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
-            libre.Stop();
+            int puerto = PuertoLibre();
             var sistema = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             ((Configuration)sistema.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sistema)).AppSettings.Settings["port"].Value = puerto.ToString();
             // The server lives as long as this process: it stops when its standard input, held by this process, closes.
@@ -69,6 +66,16 @@ static class Host
                 try { new TcpClient(ConfigurationManager.AppSettings["smtpServer"], puerto).Close(); break; } catch (SocketException) { }
         }
         foreach (var f in Directory.GetFiles(Path.Combine(buzon, "new"))) File.Delete(f);
+    }
+
+    // A port of this machine that nothing listens on now.
+    public static int PuertoLibre()
+    {
+        var libre = new TcpListener(IPAddress.Loopback, 0);
+        libre.Start();
+        int puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
+        libre.Stop();
+        return puerto;
     }
 
     // The mails that arrived since Inicia, oldest first, as text: headers, then every part decoded.

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using RALVAVEX.GRSalas.BC.WSRalvavexBuscador;
 using RalvavexMasterBD;
 using Xunit;
@@ -10,7 +8,7 @@ public class ValidarMasterBDTests
     [Fact]
     public void LoginContraElServicioMaestro()
     {
-        var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int puerto = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
+        int puerto = Host.PuertoLibre();
         using (new ServidorMasterBD(puerto, new Dictionary<string, string> { { "ana@grsalas.es", "Clave1" } }))
         {
             var ws = new ServiceRalvavexMasterBD { Url = "http://127.0.0.1:" + puerto + "/ServiceRalvavexMasterBD.asmx" };
