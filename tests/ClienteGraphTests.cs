@@ -96,6 +96,11 @@ public class ClienteGraphTests
         Assert.Equal("bea@grsalas.test|REQUIRED", string.Join(";", r.asistentes.Select(a => a.EMAIL_ASISTENTE + "|" + a.TIPO)));
         Assert.True(r.Recurrencia);
         Assert.Equal(("W", 1, 4, "Monday,Wednesday"), (r.patronRecurrencia.tipo, r.patronRecurrencia.interval, r.patronRecurrencia.numeroRepeticiones, string.Join(",", r.patronRecurrencia.daysOfWeek)));
+
+        // a daily series every 2 days, 3 occurrences from 2027-02-09, ends on its last occurrence
+        await Reservar(usuario, sala, new DateTime(2027, 2, 9), "", "Diaria", new PatronRecurrenciaDTO { tipo = "D", interval = 2, numeroRepeticiones = 3 });
+        var diaria = await Cliente().RecuperarReserva365(Inquilino.Eventos(usuario).Single(e => e.Subject == "Diaria").Id, usuario);
+        Assert.Equal(("D", new DateTime(2027, 2, 13)), (diaria.patronRecurrencia.tipo, DateTime.Parse(diaria.FechaFin)));
     }
 
     [Fact]

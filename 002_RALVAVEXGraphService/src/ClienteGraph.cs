@@ -798,7 +798,7 @@ namespace RALVAVEX.GraphService
                             }
                             if (reservaConRepeticion.Pattern.Type == RecurrencePatternType.Daily)
                             {
-                                FechaEnd = FechaEnd.AddDays(_patron.numeroRepeticiones);
+                                FechaEnd = FechaEnd.AddDays((_patron.numeroRepeticiones - 1) * _patron.interval);
                                 newReserva.FechaFin = FechaEnd.ToShortDateString();
                             }
                             if (reservaConRepeticion.Pattern.Type == RecurrencePatternType.Weekly)
