@@ -42,4 +42,23 @@ public class SalaTests
         b.Borrar();
         Assert.Equal(new[] { "Sala Roja" }, SALA.Lista().Select(x => x.DESC_SALA));
     }
+
+    // The edit form deactivates with Guardar and BAJA true: Baja completes the scope before Guardar does.
+    [Fact]
+    public void Guardar_con_BAJA_da_de_baja_la_sala_y_el_edificio()
+    {
+        var usuario = Host.Inicia();
+        var e = new EDIFICIO(EdificioTests.Edificio("Sede Central", 34));
+        var s = new SALA { DESC_SALA = "Sala Azul", ID_EDIFICIO = e.ID_EDIFICIO, TIPO_SALA = 'R', CAPACIDAD = 8, RESERVABLE = true };
+        s.Guardar();
+        s = new SALA(s.ID_SALA);
+        s.BAJA = true;
+        s.Guardar();
+        Assert.True(new SALA(s.ID_SALA).BAJA);
+        e.BAJA = true;
+        e.Guardar();
+        Assert.True(new EDIFICIO(e.ID_EDIFICIO).BAJA);
+        var log = DatosReserva.Db().LOG.Where(l => l.FUNCION == "Guardar").ToList();
+        Assert.Equal(new[] { 2, 2 }, new[] { typeof(SALA), typeof(EDIFICIO) }.Select(t => log.Count(l => l.MODULO == t.FullName && l.USUARIO == usuario.EMAIL)));
+    }
 }

@@ -576,9 +576,9 @@ namespace RALVAVEX.GRSalas.BC
 					}
 					catch(Exception ex)
 					{
-						// An ObjectDisposedException here means Baja already completed and
+						// An ObjectDisposedException (.NET) or InvalidOperationException (Mono) here means Baja already completed and
 						// disposed the scope, so it is ignored. Any other error is rethrown.
-						if (ex.GetType().FullName != "System.ObjectDisposedException")
+						if (ex.GetType().FullName != "System.ObjectDisposedException" && ex.GetType().FullName != "System.InvalidOperationException")
 						{
 							throw ex;
 						}

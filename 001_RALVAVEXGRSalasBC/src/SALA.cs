@@ -1066,7 +1066,7 @@ namespace RALVAVEX.GRSalas.BC
                     }
                     catch (Exception ex)
                     {
-                        if (!(ex.GetType().FullName == "System.ObjectDisposedException"))
+                        if (!(ex.GetType().FullName == "System.ObjectDisposedException" || ex.GetType().FullName == "System.InvalidOperationException"))
                         {
                             throw ex;
                         }
