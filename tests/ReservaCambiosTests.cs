@@ -69,7 +69,7 @@ public class ReservaCambiosTests
             $"Solicitud de recurso en la sala: {Hueco(L, d, 12)} | {DatosReserva.Tecnico} |  " }, Correos());
     }
 
-    // The old occurrence is found by its ID_REPETICION, also once an earlier one was deleted.
+    // The old occurrence is found by its ID_REPETICION, also once an earlier one was deleted; the kept attendees get the moved meeting.
     [Fact]
     public void GuardarRepeticion_tras_borrar_una_anterior()
     {
@@ -80,8 +80,10 @@ public class ReservaCambiosTests
         Correos();
         Mueve(r.ID_RESERVA, 3, 15);
         Assert.Equal(new[] { $"Cancelación de reserva de sala: {Hueco(L, d, 10)} | {Ana} |  ", $"Reserva de sala: {Hueco(L, d, 15)} | {Ana} |  ",
+            $"Convocatoria de reunión: Comité | {Ana}, {DatosReserva.Asistente} | REQUEST {Ics(d, 15)}",
             $"Cancelación de recurso en la sala: {Hueco(L, d, 10)} | {DatosReserva.Tecnico} |  ",
             $"Solicitud de recurso en la sala: {Hueco(L, d, 15)} | {DatosReserva.Tecnico} |  " }, Correos());
+        Assert.Contains($"UID:{r.ID_RESERVA}--3", Host.Correos().Last(c => c.Contains("METHOD:REQUEST")));
         Mueve(r.ID_RESERVA, 3, 15, solicitante: "otro@grsalas.test");
         Assert.Contains($"Reserva de sala: {Hueco(L, d, 15)} | otro@grsalas.test |  ", Correos());
     }
