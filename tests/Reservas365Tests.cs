@@ -1,7 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
 using Microsoft.Graph;
 using RALVAVEX.DTO;
 using RALVAVEX.GraphService.dto;
@@ -27,16 +32,16 @@ public class Reservas365Tests
         return email;
     }
 
-    static SALA Sala(string nombre, bool baja = false)
+    static SALA Sala(string nombre, bool baja = false, string responsable = null)
     {
-        var s = new SALA { DESC_SALA = nombre, ID_EDIFICIO = 1, TIPO_SALA = 'S', CAPACIDAD = 8, RESERVABLE = true, BAJA = baja, CUENTA_OFFICE = Correo("sala"), LOGIN_CUENTA = "pc-sala" };
+        var s = new SALA { DESC_SALA = nombre, ID_EDIFICIO = 1, TIPO_SALA = 'S', CAPACIDAD = 8, RESERVABLE = true, BAJA = baja, CUENTA_OFFICE = Correo("sala"), LOGIN_CUENTA = "pc-sala", EMAIL_RESPONSABLE = responsable };
         Inquilino.AltaSala(s.CUENTA_OFFICE, nombre, 8, "Pantalla", "", "standard");
         s.Guardar();
         return s;
     }
 
     // Weekly on Monday and Wednesday, 4 times, 09:00-10:30, the room taken from a context as the BC does.
-    static RESERVA Reserva(SALA sala, string email, bool guardarFila = false)
+    static RESERVA Reserva(SALA sala, string email)
     {
         var db = new DataLinqDataContext(Conex);
         var r = new RESERVA { FECHA_INI = Lunes, HORA_INI = new TimeSpan(9, 0, 0), HORA_FIN = new TimeSpan(10, 30, 0), DESCRIPCION = "Comité", OBSERVACIONES = "Presupuesto",
@@ -44,11 +49,12 @@ public class Reservas365Tests
             DIAS_SEMANA_MO = true, DIAS_SEMANA_TU = false, DIAS_SEMANA_WE = true, DIAS_SEMANA_TH = false, DIAS_SEMANA_FR = false, DIAS_SEMANA_SA = false, DIAS_SEMANA_SU = false };
         r.SALA = db.SALA.Single(s => s.ID_SALA == sala.ID_SALA);
         r.CalculaDatos();
-        if (!guardarFila) return r;
-        db.RESERVA.InsertOnSubmit(r);
-        db.SubmitChanges();
-        return new RESERVA(r.ID_RESERVA);
+        return r;
     }
+
+    // The stored occurrences as "id state start-end".
+    static string Ocurrencias(int id) => string.Join(" ", new DataLinqDataContext(Conex).RESERVA_REPETICION.Where(x => x.ID_RESERVA == id).OrderBy(x => x.ID_REPETICION)
+        .ToList().Select(x => $"{x.ID_REPETICION} {x.ESTADO} {x.HORA_INI:hh\\:mm}-{x.HORA_FIN:hh\\:mm}"));
 
     static void Guardar365(RESERVA r, string idEvent = "", bool teams = false) =>
         r.Guardar365(new List<AsistenteDTO> { new AsistenteDTO { EMAIL_ASISTENTE = "bea@grsalas.test", NOMBRE_ASISTENTE = "Bea", TIPO = "REQUIRED" } },
@@ -67,8 +73,13 @@ public class Reservas365Tests
     {
         var email = Inicia();
         var sala = Sala("Sala Sur");
-        var r = Reserva(sala, email, guardarFila: true);
+        var r = Reserva(sala, email);
+        r.RESERVA_CONVOCATORIA = new RESERVA_CONVOCATORIA();
+        r.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Add(new RESERVA_CONVOCATORIA_ASISTENTE { EMAIL_ASISTENTE = "bea@grsalas.test", NOMBRE_ASISTENTE = "Bea" });
+        foreach (var rep in r.RESERVA_REPETICION) rep.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Add(new RESERVA_REPETICION_CONVOCATORIA_ASISTENTE { EMAIL_ASISTENTE = "bea@grsalas.test", NOMBRE_ASISTENTE = "Bea" });
         Guardar365(r, teams: true);
+        Assert.Equal(r.ID_RESERVA, new DataLinqDataContext(Conex).RESERVA.Single().ID_RESERVA);
+        Assert.Equal("1 A 09:00-10:30 2 A 09:00-10:30 3 A 09:00-10:30 4 A 09:00-10:30", Ocurrencias(r.ID_RESERVA));
         var ev = Inquilino.Eventos(email).Single();
         Assert.Equal(("Comité", "2030-05-06T07:00:00.0000000", "2030-05-06T08:30:00.0000000", "Reunión de Microsoft Teams; Sala Sur", true),
             (ev.Subject, ev.Start.DateTime, ev.End.DateTime, ev.Location.DisplayName, ev.IsOnlineMeeting));
@@ -80,6 +91,7 @@ public class Reservas365Tests
         Assert.Contains("09:00 - 10:30", correo);
         Assert.Contains("Password Pc Sala: clave2", correo);
 
+        r = new RESERVA(r.ID_RESERVA);
         r.DESCRIPCION = "Comité aplazado";
         r.HORA_INI = new TimeSpan(11, 0, 0);
         r.HORA_FIN = new TimeSpan(12, 0, 0);
@@ -88,6 +100,41 @@ public class Reservas365Tests
         Assert.Equal((ev.Id, "Comité aplazado", "2030-05-06T09:00:00.0000000"), (cambiado.Id, cambiado.Subject, cambiado.Start.DateTime));
         var fila = new DataLinqDataContext(Conex).RESERVA.Single(x => x.ID_RESERVA == r.ID_RESERVA);
         Assert.Equal(("Comité aplazado", new TimeSpan(11, 0, 0)), (fila.DESCRIPCION, fila.HORA_INI));
+        Assert.Equal("1 A 11:00-12:00 2 A 11:00-12:00 3 A 11:00-12:00 4 A 11:00-12:00", Ocurrencias(r.ID_RESERVA));
+        Assert.Equal("1 2 3 4", string.Join(" ", new DataLinqDataContext(Conex).RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Where(a => a.EMAIL_ASISTENTE == "bea@grsalas.test").Select(a => a.ID_REPETICION).OrderBy(i => i)));
+    }
+
+    // With a room manager the occurrences are stored pending with their resource; each approval link names the stored booking.
+    [Fact]
+    public void Guardar365_EnSalaConResponsableQuedaPendienteHastaQueLaAprueba()
+    {
+        var email = Inicia();
+        int proyector = TipoRecursoTests.Tipo("Proyector");
+        var r = Reserva(Sala("Sala Jefa", responsable: "jefe@grsalas.test"), email);
+        r.RESERVA_TIPO_RECURSO.Add(new RESERVA_TIPO_RECURSO { ID_TIPO_RECURSO = proyector });
+        Guardar365(r);
+        Assert.Equal("1 P 09:00-10:30 2 P 09:00-10:30 3 P 09:00-10:30 4 P 09:00-10:30", Ocurrencias(r.ID_RESERVA));
+        Assert.Equal(4, new DataLinqDataContext(Conex).RESERVA_REPETICION_TIPO_RECURSO.Count(x => x.ID_RESERVA == r.ID_RESERVA && x.ID_TIPO_RECURSO == proyector));
+        Assert.Equal(Enumerable.Range(1, 4).Select(n => $"jefe@grsalas.test;GestionReserva;{r.ID_RESERVA};{n}"),
+            Host.Correos().Where(c => c.Contains("X-RcptTo: jefe@grsalas.test")).Select(Enlace));
+
+        HttpContext.Current.Session["USUARIO_SESION"] = new USUARIO { NOMBRE = "Jefe", APELLIDO1 = "Sala", EMAIL = "jefe@grsalas.test", ACTIVO = true };
+        var guardada = new RESERVA(r.ID_RESERVA);
+        guardada.AceptaReserva(guardada.ObtenerRepeticion(1));
+        Assert.StartsWith("1 A ", Ocurrencias(r.ID_RESERVA));
+    }
+
+    // The approval link's data, decrypted with the key file as the front end's ReservaExt.aspx reads it.
+    static string Enlace(string correo)
+    {
+        var cifrado = Regex.Match(correo, "ReservaExt.aspx\\?Rep=\\d+&ID=([A-Za-z0-9_-]+)>").Groups[1].Value.Replace('-', '+').Replace('_', '/');
+        var datos = Convert.FromBase64String(cifrado.PadRight((cifrado.Length + 3) / 4 * 4, '='));
+        using (var aes = Aes.Create())
+        {
+            aes.Key = SHA256.Create().ComputeHash(File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory + "Claves", ConfigurationManager.AppSettings["ficheroClaves"])));
+            aes.IV = datos.Take(16).ToArray();
+            return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(datos, 16, datos.Length - 16));
+        }
     }
 
     [Fact]

@@ -17,7 +17,7 @@ namespace RALVAVEX.GRSalas.BC
 
         /// <summary>
         /// Saves this booking. It first books the room through Graph and then either updates the
-        /// stored booking with the same ID_RESERVA or builds a new one. The differences against the
+        /// stored booking with the same ID_RESERVA or stores a new one. The differences against the
         /// stored copy decide who is notified afterwards. Nothing happens when Validar rejects the
         /// booking.
         /// </summary>
@@ -400,6 +400,7 @@ namespace RALVAVEX.GRSalas.BC
                         Registro.USUARIO_MODIFICACION = this.USUARIO_MODIFICACION;
 
                         var resUpdInsTB = _ctx.RESERVA_TIPO_RECURSO.Where(registros => registros.ID_RESERVA == this.ID_RESERVA);
+                        _ctx.RESERVA_TIPO_RECURSO.DeleteAllOnSubmit(resUpdInsTB);
 
                         if (this.RESERVA_TIPO_RECURSO != null)
                         {
@@ -408,6 +409,7 @@ namespace RALVAVEX.GRSalas.BC
                                 RESERVA_TIPO_RECURSO _reserva_tipo_recurso = new RESERVA_TIPO_RECURSO();
                                 _reserva_tipo_recurso.ID_RESERVA = this.ID_RESERVA;
                                 _reserva_tipo_recurso.ID_TIPO_RECURSO = this.RESERVA_TIPO_RECURSO[i].ID_TIPO_RECURSO;
+                                _ctx.RESERVA_TIPO_RECURSO.InsertOnSubmit(_reserva_tipo_recurso);
                             }
                         }
 
@@ -440,6 +442,7 @@ namespace RALVAVEX.GRSalas.BC
                         }
 
                         var resInsConvAsi = _ctx.RESERVA_CONVOCATORIA_ASISTENTE.Where(registros => registros.ID_RESERVA == this.ID_RESERVA);
+                        _ctx.RESERVA_CONVOCATORIA_ASISTENTE.DeleteAllOnSubmit(resInsConvAsi);
 
                         if (this.RESERVA_CONVOCATORIA != null && this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE != null)
                         {
@@ -449,12 +452,14 @@ namespace RALVAVEX.GRSalas.BC
                                 _reserva_convocatoria_asistente.ID_RESERVA = this.ID_RESERVA;
                                 _reserva_convocatoria_asistente.EMAIL_ASISTENTE = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE[i].EMAIL_ASISTENTE.ToLower();
                                 _reserva_convocatoria_asistente.NOMBRE_ASISTENTE = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE[i].NOMBRE_ASISTENTE;
+                                _ctx.RESERVA_CONVOCATORIA_ASISTENTE.InsertOnSubmit(_reserva_convocatoria_asistente);
                             }
                         }
 
                         // Each stored repetition takes the booking's own start and end time, not
                         // any time held on the incoming repetition.
                         var resInsRepeticion = _ctx.RESERVA_REPETICION.Where(registros => registros.ID_RESERVA == this.ID_RESERVA);
+                        _ctx.RESERVA_REPETICION.DeleteAllOnSubmit(resInsRepeticion);
                         if (this.RESERVA_REPETICION != null)
                         {
                             for (int i = 0; i <= this.RESERVA_REPETICION.Count - 1; i++)
@@ -506,7 +511,10 @@ namespace RALVAVEX.GRSalas.BC
                                         }
                                     }
 
+                                    _ctx.RESERVA_REPETICION.InsertOnSubmit(_reserva_repeticion);
+
                                     var resInsRepTipoRecu = _ctx.RESERVA_REPETICION_TIPO_RECURSO.Where(registros => registros.ID_RESERVA == this.ID_RESERVA);
+                                    _ctx.RESERVA_REPETICION_TIPO_RECURSO.DeleteAllOnSubmit(resInsRepTipoRecu);
 
                                     if (this.RESERVA_TIPO_RECURSO != null)
                                     {
@@ -516,10 +524,12 @@ namespace RALVAVEX.GRSalas.BC
                                             _reserva_repeticion_tipo_recurso.ID_RESERVA = this.ID_RESERVA;
                                             _reserva_repeticion_tipo_recurso.ID_REPETICION = _reserva_repeticion.ID_REPETICION;
                                             _reserva_repeticion_tipo_recurso.ID_TIPO_RECURSO = this.RESERVA_TIPO_RECURSO[ii].ID_TIPO_RECURSO;
+                                            _ctx.RESERVA_REPETICION_TIPO_RECURSO.InsertOnSubmit(_reserva_repeticion_tipo_recurso);
                                         }
                                     }
 
                                     var resInsConvRepeAsi = _ctx.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Where(registros => registros.ID_RESERVA == this.ID_RESERVA);
+                                    _ctx.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.DeleteAllOnSubmit(resInsConvRepeAsi);
 
                                     if (this.RESERVA_CONVOCATORIA != null && this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE != null)
                                     {
@@ -531,6 +541,7 @@ namespace RALVAVEX.GRSalas.BC
                                             _dto.EMAIL_ASISTENTE = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE[ii].EMAIL_ASISTENTE.ToLower();
                                             _dto.NOMBRE_ASISTENTE = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE[ii].NOMBRE_ASISTENTE;
                                             _lstAsistentes.Add(_dto);
+                                            _ctx.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.InsertOnSubmit(new RESERVA_REPETICION_CONVOCATORIA_ASISTENTE { ID_RESERVA = _dto.ID_RESERVA, ID_REPETICION = _dto.ID_REPETICION, EMAIL_ASISTENTE = _dto.EMAIL_ASISTENTE, NOMBRE_ASISTENTE = _dto.NOMBRE_ASISTENTE });
                                         }
                                     }
                                 }
@@ -655,8 +666,11 @@ namespace RALVAVEX.GRSalas.BC
                         correoWarning = !blnReglas;
                         correoPeticionarioWarning = blnReglas;
 
-                        // This instance is repointed to the built collections, so the caller sees
-                        // the generated convocatoria ID and the future-only repetitions.
+                        _ctx.RESERVA.InsertOnSubmit(_entitie);
+                        _ctx.SubmitChanges();
+
+                        // This instance is repointed to the stored collections, so the caller sees
+                        // the new ID_RESERVA, the generated convocatoria ID and the future-only repetitions.
                         if (_entitie.RESERVA_CONVOCATORIA != null)
                             this.RESERVA_CONVOCATORIA = _entitie.RESERVA_CONVOCATORIA;
                         else
