@@ -110,15 +110,15 @@ public class Reservas365Tests
     {
         var email = Inicia();
         int proyector = TipoRecursoTests.Tipo("Proyector");
-        var r = Reserva(Sala("Sala Jefa", responsable: "jefe@grsalas.test"), email);
+        var r = Reserva(Sala("Sala Jefa", responsable: DatosReserva.Jefe), email);
         r.RESERVA_TIPO_RECURSO.Add(new RESERVA_TIPO_RECURSO { ID_TIPO_RECURSO = proyector });
         Guardar365(r);
         Assert.Equal("1 P 09:00-10:30 2 P 09:00-10:30 3 P 09:00-10:30 4 P 09:00-10:30", Ocurrencias(r.ID_RESERVA));
         Assert.Equal(4, new DataLinqDataContext(Conex).RESERVA_REPETICION_TIPO_RECURSO.Count(x => x.ID_RESERVA == r.ID_RESERVA && x.ID_TIPO_RECURSO == proyector));
-        Assert.Equal(Enumerable.Range(1, 4).Select(n => $"jefe@grsalas.test;GestionReserva;{r.ID_RESERVA};{n}"),
-            Host.Correos().Where(c => c.Contains("X-RcptTo: jefe@grsalas.test")).Select(Enlace));
+        Assert.Equal(Enumerable.Range(1, 4).Select(n => $"{DatosReserva.Jefe};GestionReserva;{r.ID_RESERVA};{n}"),
+            Host.Correos().Where(c => c.Contains("X-RcptTo: " + DatosReserva.Jefe)).Select(Enlace));
 
-        HttpContext.Current.Session["USUARIO_SESION"] = new USUARIO { NOMBRE = "Jefe", APELLIDO1 = "Sala", EMAIL = "jefe@grsalas.test", ACTIVO = true };
+        HttpContext.Current.Session["USUARIO_SESION"] = new USUARIO { NOMBRE = "Jefe", APELLIDO1 = "Sala", EMAIL = DatosReserva.Jefe, ACTIVO = true };
         var guardada = new RESERVA(r.ID_RESERVA);
         guardada.AceptaReserva(guardada.ObtenerRepeticion(1));
         Assert.StartsWith("1 A ", Ocurrencias(r.ID_RESERVA));
