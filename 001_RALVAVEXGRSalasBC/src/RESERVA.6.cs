@@ -94,8 +94,9 @@ namespace RALVAVEX.GRSalas.BC
                         // differs from the requester, so one person does not get the same
                         // cancellation twice.
                         responsablesalacorreo = datosMail.EMAIL_SOLICITANTE != datosMail.SALA.EMAIL_RESPONSABLE && !String.IsNullOrEmpty(datosMail.SALA.EMAIL_RESPONSABLE);                       
+                        DatoReservaRepeticion repeticionBorrada = datosMail.RESERVA_REPETICION.Find(r => r.ID_REPETICION == objRepeticion.ID_REPETICION);
                         // Enviar aviso por mail si la repeicion está aceptada o pendiente
-                        if (datosMail.RESERVA_REPETICION.Find(r => r.ID_REPETICION == objRepeticion.ID_REPETICION).ESTADO.ToString().ToLower() == "a" || datosMail.RESERVA_REPETICION.Find(r => r.ID_REPETICION == objRepeticion.ID_REPETICION).ESTADO.ToString().ToLower() == "p")
+                        if (repeticionBorrada.ESTADO.ToString().ToLower() == "a" || repeticionBorrada.ESTADO.ToString().ToLower() == "p")
                         {
                             EnviaMailSolicitanteCanceladaConDato(datosMail,objRepeticion.ID_REPETICION,false,false);
                             if (responsablesalacorreo)
@@ -106,15 +107,15 @@ namespace RALVAVEX.GRSalas.BC
                         // Invitees receive a meeting CANCEL only for an accepted occurrence dated
                         // today or later; pending or past occurrences are skipped.
                         if (datosMail.RESERVA_CONVOCATORIA != null && datosMail.RESERVA_CONVOCATORIA.ID_CONVOCATORIA != string.Empty) {
-                            if (datosMail.RESERVA_REPETICION.Find(r => r.ID_REPETICION == objRepeticion.ID_REPETICION).ESTADO.ToString().ToLower() == "a" && 
-                                 datosMail.RESERVA_REPETICION.Find(r => r.ID_REPETICION == objRepeticion.ID_REPETICION).FECHA >= DateTime.Today )
+                            if (repeticionBorrada.ESTADO.ToString().ToLower() == "a" && 
+                                 repeticionBorrada.FECHA >= DateTime.Today )
                             {
                                 EnviaMailConvocatoriaReunion_RepeticionConDato(datosMail, objRepeticion.ID_REPETICION, smtpReunion.MethodType.CANCEL);
                             }
                         }                        
                         if (datosMail.RESERVA_REPETICION!=null && datosMail.RESERVA_REPETICION.Count>0) {
-                            if (datosMail.RESERVA_REPETICION.Find(r => r.ID_REPETICION == objRepeticion.ID_REPETICION).ESTADO.ToString().ToLower() == "a" &&
-                                 datosMail.RESERVA_REPETICION.Find(r => r.ID_REPETICION == objRepeticion.ID_REPETICION).FECHA >= DateTime.Today)
+                            if (repeticionBorrada.ESTADO.ToString().ToLower() == "a" &&
+                                 repeticionBorrada.FECHA >= DateTime.Today)
                             {
                                 // Resource managers are notified under the same rule: accepted and
                                 // not in the past.

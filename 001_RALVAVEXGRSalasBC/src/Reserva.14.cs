@@ -119,10 +119,7 @@ namespace RALVAVEX.GRSalas.BC
                             asistentesBBDD => !(RvaRepeticionBBDD.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Select(
                             nuevosAsistentes => nuevosAsistentes.EMAIL_ASISTENTE).Contains(asistentesBBDD.EMAIL_ASISTENTE))
                             ).ToList();
-                            lstAsistentesExistentes = objRepeticion.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Where(
-                            asistentesBBDD => (RvaRepeticionBBDD.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Select(
-                            nuevosAsistentes => nuevosAsistentes.EMAIL_ASISTENTE).Contains(asistentesBBDD.EMAIL_ASISTENTE))
-                            ).ToList();
+                            lstAsistentesExistentes = objRepeticion.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Except(lstAsistentesNew).ToList();
 
                         }
                         else
