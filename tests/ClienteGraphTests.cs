@@ -13,7 +13,7 @@ public class ClienteGraphTests
 {
     static readonly TimeZoneInfo Madrid = TimeZoneInfo.FindSystemTimeZoneById("Europe/Madrid");
     static ClienteGraph Cliente() => new ClienteGraph(new ConfiguracionGraphDTO { tenantId = Guid.NewGuid().ToString(), clientId = Guid.NewGuid().ToString(), clientSecret = "secreto", ZonaHoraria = "Europe/Madrid" });
-    static string Correo(string nombre) => nombre + Guid.NewGuid().ToString("N").Substring(0, 8) + "@grsalas.test";
+    internal static string Correo(string nombre) => nombre + Guid.NewGuid().ToString("N").Substring(0, 8) + "@grsalas.test";
     static string Local(DateTime madrid) => TimeZoneInfo.ConvertTimeToUtc(madrid, Madrid).ToLocalTime().ToString();
 
     static (string usuario, string sala) Alta(string nombreSala = "Sala Sur")

@@ -18,14 +18,13 @@ public class Reservas365Tests
 {
     static readonly DateTime Lunes = new DateTime(2030, 5, 6);
     static string Conex => ConfigurationManager.ConnectionStrings["conex"].ToString();
-    static string Correo(string nombre) => nombre + Guid.NewGuid().ToString("N").Substring(0, 8) + "@grsalas.test";
     static ConfiguracionGraphDTO Config() => new ConfiguracionGraphDTO { tenantId = ConfigurationManager.AppSettings["GraphTenantId"], clientId = ConfigurationManager.AppSettings["GraphClientId"],
         clientSecret = ConfigurationManager.AppSettings["GraphClientSecret"], ZonaHoraria = ConfigurationManager.AppSettings["GraphZonaHoraria"] };
 
     // Signed-in user registered in the tenant, one building in a +01:00 zone.
     static string Inicia()
     {
-        var email = Host.Inicia(Correo("ana")).EMAIL;
+        var email = Host.Inicia(ClienteGraphTests.Correo("ana")).EMAIL;
         Inquilino.AltaUsuario(email, "Ana");
         new TIME_ZONE { ID_TIME_ZONE = 1, DESC_TIME_ZONE = "Madrid", VTIMEZONE = "BEGIN:VTIMEZONE\r\nTZID:Madrid\r\nBEGIN:STANDARD\r\nDTSTART:16010101T000000\r\nTZOFFSETFROM:+0100\r\nTZOFFSETTO:+0100\r\nEND:STANDARD\r\nEND:VTIMEZONE" }.Guardar();
         new EDIFICIO { DESC_EDIFICIO = "Sede Central", ID_PAIS = 34, ID_TIME_ZONE = 1 }.Guardar();
@@ -34,7 +33,7 @@ public class Reservas365Tests
 
     static SALA Sala(string nombre, bool baja = false, string responsable = null)
     {
-        var s = new SALA { DESC_SALA = nombre, ID_EDIFICIO = 1, TIPO_SALA = 'S', CAPACIDAD = 8, RESERVABLE = true, BAJA = baja, CUENTA_OFFICE = Correo("sala"), LOGIN_CUENTA = "pc-sala", EMAIL_RESPONSABLE = responsable };
+        var s = new SALA { DESC_SALA = nombre, ID_EDIFICIO = 1, TIPO_SALA = 'S', CAPACIDAD = 8, RESERVABLE = true, BAJA = baja, CUENTA_OFFICE = ClienteGraphTests.Correo("sala"), LOGIN_CUENTA = "pc-sala", EMAIL_RESPONSABLE = responsable };
         Inquilino.AltaSala(s.CUENTA_OFFICE, nombre, 8, "Pantalla", "", "standard");
         s.Guardar();
         return s;
