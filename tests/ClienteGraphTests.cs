@@ -95,7 +95,10 @@ public class ClienteGraphTests
         Assert.Equal(("Comité", "Sala Sur", new TimeSpan(9, 0, 0)), (r.Descripcion, r.NombreSala, TimeZoneInfo.ConvertTime(DateTime.Parse(r.Fecha) + r.HoraInicio, Madrid).TimeOfDay));
         Assert.Equal("bea@grsalas.test|REQUIRED", string.Join(";", r.asistentes.Select(a => a.EMAIL_ASISTENTE + "|" + a.TIPO)));
         Assert.True(r.Recurrencia);
-        Assert.Equal(("W", 1, 4, "Monday,Wednesday"), (r.patronRecurrencia.tipo, r.patronRecurrencia.interval, r.patronRecurrencia.numeroRepeticiones, string.Join(",", r.patronRecurrencia.daysOfWeek)));
+        Assert.Equal(("S", 1, 4, "Monday,Wednesday"), (r.patronRecurrencia.tipo, r.patronRecurrencia.interval, r.patronRecurrencia.numeroRepeticiones, string.Join(",", r.patronRecurrencia.daysOfWeek)));
+        // saved back with the pattern it was read with, the series stays weekly
+        await Reservar(usuario, sala, new DateTime(2030, 5, 6), id, patron: r.patronRecurrencia);
+        Assert.Equal(RecurrencePatternType.Weekly, Inquilino.Eventos(usuario).Single().Recurrence.Pattern.Type);
 
         // a daily series every 2 days, 3 occurrences from 2027-02-09, ends on its last occurrence
         await Reservar(usuario, sala, new DateTime(2027, 2, 9), "", "Diaria", new PatronRecurrenciaDTO { tipo = "D", interval = 2, numeroRepeticiones = 3 });

@@ -154,7 +154,7 @@ public class Reservas365Tests
         var id = Inquilino.Eventos(email).Single().Id;
         var r = new RESERVA().RecuperarReserva365(id, Config(), email);
         Assert.Equal(("Comité", "Sala Sur", "bea@grsalas.test|REQUIRED"), (r.Descripcion, r.NombreSala, string.Join(";", r.asistentes.Select(a => a.EMAIL_ASISTENTE + "|" + a.TIPO))));
-        Assert.Equal(("W", 1, 4, "Monday,Wednesday"), (r.patronRecurrencia.tipo, r.patronRecurrencia.interval, r.patronRecurrencia.numeroRepeticiones, string.Join(",", r.patronRecurrencia.daysOfWeek)));
+        Assert.Equal(("S", 1, 4, "Monday,Wednesday"), (r.patronRecurrencia.tipo, r.patronRecurrencia.interval, r.patronRecurrencia.numeroRepeticiones, string.Join(",", r.patronRecurrencia.daysOfWeek)));
         new RESERVA().Borrar365(id, email, Config());
         Assert.Empty(Inquilino.Eventos(email));
     }

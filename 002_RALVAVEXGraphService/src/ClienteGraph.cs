@@ -782,7 +782,7 @@ namespace RALVAVEX.GraphService
                                         _patron.tipo = "D";
                                         break;
                                     case RecurrencePatternType.Weekly:
-                                        _patron.tipo = "W";
+                                        _patron.tipo = "S";
                                         break;
                                     case RecurrencePatternType.AbsoluteMonthly:
                                         _patron.tipo = "M";
