@@ -72,6 +72,11 @@ public class ClienteGraphTests
         Assert.Single(await Cliente().ReservasCalendarioEntreDosFechas(new DateTime(2030, 6, 1), new DateTime(2030, 6, 30), salaB));
         var informe = await Cliente().ListarReservasParaInformeExcel(new DateTime(2030, 6, 3), new DateTime(2030, 6, 4), new List<string> { salaA, salaB });
         Assert.Equal(2, informe.Count);
+
+        // a day with more bookings than one result page holds
+        for (int i = 0; i < 11; i++) await Reservar(usuario, salaA, new DateTime(2030, 6, 10));
+        Assert.Equal(11, (await Cliente().ReservasCalendario(new DateTime(2030, 6, 10), salaA)).Count);
+        Assert.Equal(11, (await Cliente().ReservasCalendarioEntreDosFechas(new DateTime(2030, 6, 10), new DateTime(2030, 6, 10), salaA)).Count);
     }
 
     [Fact]

@@ -180,6 +180,12 @@ namespace RALVAVEX.GraphService
                 string parametros = _cuenta + endDate + "&" + startDate;
                 var user = await new GraphServiceUsersCollectionRequestBuilder(graphClient.Users.AppendSegmentToRequestUrl(parametros), graphClient)
                  .Request().GetAsync();
+                var pagina = user;
+                while (pagina.NextPageRequest != null)
+                {
+                    pagina = await pagina.NextPageRequest.GetAsync();
+                    foreach (var evento in pagina.CurrentPage) user.CurrentPage.Add(evento);
+                }
 
                 for (var conta = 0; conta < user.CurrentPage.Count; conta++)
                 {
@@ -247,6 +253,12 @@ namespace RALVAVEX.GraphService
                 string parametros = _cuenta + endDate + "&" + startDate;
                 var user = await new GraphServiceUsersCollectionRequestBuilder(graphClient.Users.AppendSegmentToRequestUrl(parametros), graphClient)
                  .Request().GetAsync();
+                var pagina = user;
+                while (pagina.NextPageRequest != null)
+                {
+                    pagina = await pagina.NextPageRequest.GetAsync();
+                    foreach (var evento in pagina.CurrentPage) user.CurrentPage.Add(evento);
+                }
 
                 for (var conta = 0; conta < user.CurrentPage.Count; conta++)
                 {

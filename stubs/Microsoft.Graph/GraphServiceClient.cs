@@ -29,7 +29,7 @@ namespace Microsoft.Graph
     {
         public GraphServiceUsersCollectionRequestBuilder(string requestUrl, GraphServiceClient client) : base(requestUrl, client) { }
         public UserRequestBuilder this[string id] => new UserRequestBuilder(AppendSegmentToRequestUrl(id), cliente);
-        public CollectionRequest<User, CollectionPage<User>> Request() => new CollectionRequest<User, CollectionPage<User>>(url);
+        public GraphServiceUsersCollectionRequest Request() => new GraphServiceUsersCollectionRequest(url);
     }
     public class GraphServicePlacesCollectionRequestBuilder : BaseRequestBuilder
     {
@@ -95,6 +95,10 @@ namespace Microsoft.Graph
             [JsonPropertyName("@odata.nextLink")] public string NextLink { get; set; }
         }
     }
+    public class GraphServiceUsersCollectionRequest : CollectionRequest<User, GraphServiceUsersCollectionPage>
+    {
+        internal GraphServiceUsersCollectionRequest(string url) : base(url) { }
+    }
     public class CalendarEventsCollectionRequest : CollectionRequest<Event, CalendarEventsCollectionPage>
     {
         internal CalendarEventsCollectionRequest(string url) : base(url) { }
@@ -116,6 +120,10 @@ namespace Microsoft.Graph
     public interface ICalendarEventsCollectionPage : IList<Event>
     {
         CalendarEventsCollectionRequest NextPageRequest { get; }
+    }
+    public class GraphServiceUsersCollectionPage : CollectionPage<User>
+    {
+        public GraphServiceUsersCollectionRequest NextPageRequest => nextLink == null ? null : new GraphServiceUsersCollectionRequest(nextLink);
     }
     public class CalendarEventsCollectionPage : CollectionPage<Event>, ICalendarEventsCollectionPage
     {
