@@ -53,6 +53,10 @@ public class ClienteGraphTests
         await Reservar(usuario, sala, new DateTime(2030, 5, 7), ev.Id, "Comité aplazado");
         var cambiado = Inquilino.Eventos(usuario).Single();
         Assert.Equal((ev.Id, "Comité aplazado", "2030-05-07T07:00:00.0000000", ev.Body.Content), (cambiado.Id, cambiado.Subject, cambiado.Start.DateTime, cambiado.Body.Content));
+
+        // an unknown requester, or an event that is not there to update, is an error, not a booking
+        await Assert.ThrowsAnyAsync<Exception>(() => Reservar(Correo("nadie"), sala, new DateTime(2030, 5, 8)));
+        await Assert.ThrowsAnyAsync<Exception>(() => Reservar(usuario, sala, new DateTime(2030, 5, 8), "inexistente"));
     }
 
     [Fact]

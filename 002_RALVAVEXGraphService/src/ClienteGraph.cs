@@ -535,7 +535,7 @@ namespace RALVAVEX.GraphService
                 {
                     AppendLog("Nombre Sala:" + NOMBRE_SALA + "EMAIL_SALA:" + EMAIL_SALA + e.InnerException.StackTrace);
                 }
-                return 0;
+                throw;
             }
         }
 
@@ -675,7 +675,7 @@ namespace RALVAVEX.GraphService
                 {
                     AppendLog("Mail Usuario:" + filtroEmailUsuario + e.InnerException.StackTrace);
                 }
-
+                throw;
             }
 
             return _body;
