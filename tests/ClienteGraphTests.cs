@@ -120,8 +120,11 @@ public class ClienteGraphTests
     {
         var (usuario, sala) = Alta();
         await Reservar(usuario, sala, new DateTime(2030, 5, 6));
-        await Cliente().DeleteEvent365(Inquilino.Eventos(usuario).Single().Id, usuario);
+        var id = Inquilino.Eventos(usuario).Single().Id;
+        await Cliente().DeleteEvent365(id, usuario);
         Assert.Empty(Inquilino.Eventos(usuario));
         Assert.Empty(Inquilino.Eventos(sala));
+        // deleting it again fails: the event is gone
+        await Assert.ThrowsAnyAsync<Exception>(() => Cliente().DeleteEvent365(id, usuario));
     }
 }

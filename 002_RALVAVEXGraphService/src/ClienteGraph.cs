@@ -628,7 +628,7 @@ namespace RALVAVEX.GraphService
                 {
                     AppendLog("Mail Usuario:" + filtroEmailUsuario + e.InnerException.StackTrace);
                 }
-
+                throw;
             }
         }
         private async Task<string> RecuperarBody365(string ID, string filtroEmailUsuario)
