@@ -53,7 +53,7 @@ namespace RALVAVEX.GraphService
 
             if (pathLog != null && pathLog != "")
             {
-                System.IO.File.AppendAllText(pathLog + DateTime.Now.Year.ToString() + DateTime.Now.Month.ToString() + DateTime.Now.Day.ToString() + "ClienteGraph.txt", DateTime.Now.ToString("g") + text + Environment.NewLine);
+                System.IO.File.AppendAllText(pathLog + DateTime.Now.ToString("yyyyMMdd") + "ClienteGraph.txt", DateTime.Now.ToString("g") + text + Environment.NewLine);
             }
         }
 
@@ -550,7 +550,7 @@ namespace RALVAVEX.GraphService
                 for (int conta = 0; conta < totalEventos; conta++)
                 {
                     var even = eventos[conta];
-                    if (even.Organizer.EmailAddress.Address.ToString().Equals(filtroEmailUsuario))
+                    if (even.Organizer.EmailAddress.Address.ToString().Equals(filtroEmailUsuario, StringComparison.OrdinalIgnoreCase))
                     {
                         ReservasDTO reserv = new ReservasDTO();
                         DateTime fechaIni = DateTime.Parse(even.Start.DateTime.ToString()).ToLocalTime();
