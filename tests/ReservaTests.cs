@@ -34,6 +34,8 @@ public class ReservaTests
         Assert.Equal(Lista(Texto("Val_Fecha_Inicio_Incorrecta")), Error(1, r => r.FECHA_INI = DateTime.Today.AddDays(-1)));
         Assert.Equal(Lista(Texto("Val_ReservaExcedidaEnTiempo", 365)), Error(2, r => { r.INTERVALO = 400; r.REPETICIONES = 2; }, true));
         Assert.Equal(Lista(Texto("Val_NumeroRepeticionesSalaMayor", 3)), Error(1, r => r.REPETICIONES = 4, true));
+        // No room chosen: the building and room messages.
+        Assert.Equal(Lista(Texto("Val_Edificio") + "</LI><LI>" + Texto("Val_Sala")), Error(1, r => r.SALA = null));
 
         DatosReserva.Reserva(1, dia, u);
         Assert.Equal(Lista(Texto("Val_Fecha_Coincidencia", "Sala Libre", dia.ToShortDateString(), "10:30/11:30")),

@@ -71,9 +71,9 @@ namespace RALVAVEX.GRSalas.BC
 			}
 
 			// The current time is taken in the room's own zone, so "today" and "already past" are
-			// judged where the room is. Example: with UtcNow at 08:30 and an offset of 2, the
+			// judged where the room is (in UTC when no room is chosen). Example: with UtcNow at 08:30 and an offset of 2, the
 			// start must be at 10:30 or later when FECHA_INI is that day.
-			double hora = SacarHoraTimeZone(this.SALA);
+			double hora = this.SALA != null ? SacarHoraTimeZone(this.SALA) : 0;
 			DateTime oDateTimeActual = DateTime.UtcNow.AddHours(hora);
 			if (this.HORA_INI < oDateTimeActual.TimeOfDay && FECHA_INI == oDateTimeActual.Date)
 			{
@@ -284,7 +284,7 @@ namespace RALVAVEX.GRSalas.BC
 			}
 
 			//edificio
-			if (this.SALA.ID_EDIFICIO <= 0)
+			if (this.SALA == null || this.SALA.ID_EDIFICIO <= 0)
 			{
 				if (!hayErrores)
 				{
