@@ -1,6 +1,8 @@
 using System;
 using System.Configuration;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using Avalora.ExceptionManagement;
 using RALVAVEX.GRSalas.BC;
 using Xunit;
@@ -43,6 +45,8 @@ public class EdificioTests
         Assert.Equal("2 1", Filas(EDIFICIO.Listar("", false, null, null, "Codigo DESC"), "Codigo"));
         Assert.Equal("Calle Mayor 1", EDIFICIO.ListarEdificios("", null, null, 1).Single().DIRECCION);
         Assert.False(e.ExisteRelaciones());
+        // The id constructor with an id that has no row gives an empty building, as the default one does: it serializes.
+        new DataContractSerializer(typeof(EDIFICIO)).WriteObject(Stream.Null, new EDIFICIO(9));
 
         e.Baja();
         Assert.True(new EDIFICIO(id).BAJA);

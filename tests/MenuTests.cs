@@ -1,6 +1,8 @@
 using System;
 using System.Configuration;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using RALVAVEX.GRSalas.BC;
 using Xunit;
 
@@ -22,6 +24,8 @@ public class MenuTests
 
         Assert.Equal("English", new IDIOMA(2).DESC_IDIOMA);
         Assert.Equal(1, new IDIOMA("es-ES").ID_IDIOMA);
+        // The id constructor with an id or culture that has no row gives an empty language, as the default one does: it serializes.
+        foreach (var i in new[] { new IDIOMA(9), new IDIOMA("fr-FR") }) new DataContractSerializer(typeof(IDIOMA)).WriteObject(Stream.Null, i);
         Assert.Equal(new[] { 2, 1 }, IDIOMA.Lista().Select(i => i.ID_IDIOMA));
         Assert.Equal(new[] { 1, 2 }, IDIOMA.ListaByID().Select(i => i.ID_IDIOMA));
         Assert.Equal(new[] { "English", "Español" }, IDIOMA.Listar().Cast<object>().AsEnumerable().Select(f => f.GetType().GetProperty("Descripcion").GetValue(f)));

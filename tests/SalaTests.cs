@@ -41,6 +41,12 @@ public class SalaTests
 
         b.Borrar();
         Assert.Equal(new[] { "Sala Roja" }, SALA.Lista().Select(x => x.DESC_SALA));
+
+        // The id constructor with an id that has no row (0: not saved yet) gives a new room, as the default one does.
+        var c = new SALA(0) { DESC_SALA = "Sala Verde", ID_EDIFICIO = edificio, TIPO_SALA = 'R', CAPACIDAD = 6, RESERVABLE = true };
+        c.SALA_TIPO_RECURSO.Add(new SALA_TIPO_RECURSO { ID_TIPO_RECURSO = pizarra });
+        c.Guardar();
+        Assert.Equal(new[] { pizarra }, new SALA(c.ID_SALA).SALA_TIPO_RECURSO.Select(t => t.ID_TIPO_RECURSO));
     }
 
     // The edit form deactivates with Guardar and BAJA true: Baja completes the scope before Guardar does.

@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using RALVAVEX.GRSalas.BC;
 using Xunit;
 
@@ -19,5 +21,7 @@ public class TimeZoneTests
 
         new TIME_ZONE { ID_TIME_ZONE = 2 }.Borrar();
         Assert.Equal(new[] { "Madrid (CET)" }, TIME_ZONE.Lista().Select(t => t.DESC_TIME_ZONE));
+        // The id constructor with an id that has no row gives an empty zone, as the default one does: it serializes.
+        new DataContractSerializer(typeof(TIME_ZONE)).WriteObject(Stream.Null, new TIME_ZONE(2));
     }
 }

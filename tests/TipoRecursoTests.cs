@@ -46,5 +46,9 @@ public class TipoRecursoTests
         t.Borrar();
         Assert.Equal(new[] { "Catering" }, TIPO_RECURSO.Lista().Select(x => x.DESC_TIPO_RECURSO));
         Assert.Empty(new DataLinqDataContext(ConfigurationManager.ConnectionStrings["conex"].ToString()).TIPO_RECURSO_IDIOMA);
+
+        // The id constructor with an id that has no row (0: not saved yet) gives a new type, as the default one does.
+        new TIPO_RECURSO(0) { DESC_TIPO_RECURSO = "Pizarra" }.Guardar();
+        Assert.Equal(new[] { "Catering", "Pizarra" }, TIPO_RECURSO.Lista().Select(x => x.DESC_TIPO_RECURSO));
     }
 }

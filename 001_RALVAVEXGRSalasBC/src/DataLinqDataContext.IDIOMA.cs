@@ -296,15 +296,15 @@ namespace RALVAVEX.GRSalas.BC
 
 
         /// <summary>
-        /// These constructors skip Initialize, so the association properties of an object built
-        /// this way throw on access.
+        /// These constructors run Initialize through the default constructor, then copy the
+        /// matching row, if any.
         /// </summary>
-        public IDIOMA(int id)
+        public IDIOMA(int id) : this()
         {
             Obtener(id);
         }
 
-        public IDIOMA(string cultura)
+        public IDIOMA(string cultura) : this()
         {
             Obtener(cultura);
         }

@@ -381,7 +381,7 @@ namespace RALVAVEX.GRSalas.BC
 		/// inicializa el objeto EDIFICIO, recuperando un registro de la BD a traves de su id
 		/// </summary>
 		/// <param name="idEdificio">The id Edificio.</param>
-		public EDIFICIO(int idEdificio)
+		public EDIFICIO(int idEdificio) : this()
 		{
 			Obtener(idEdificio);
 		}

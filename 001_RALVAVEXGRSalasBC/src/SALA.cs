@@ -700,7 +700,7 @@ namespace RALVAVEX.GRSalas.BC
         /// <summary>
         /// Constructor de la clase
         /// </summary>
-        public SALA(int id)
+        public SALA(int id) : this()
         {
             Obtener(id);
     }
@@ -708,7 +708,7 @@ namespace RALVAVEX.GRSalas.BC
         /// <summary>
         /// Constructor de la clase
         /// </summary>
-        public SALA(int id, DataLinqDataContext db)
+        public SALA(int id, DataLinqDataContext db) : this()
         {
             Obtener(id, db);
         }

@@ -232,7 +232,7 @@ namespace RALVAVEX.GRSalas.BC
         /// Loads the row with this id into the new instance; if the id does not exist every field
         /// keeps its default, and no exception is thrown.
         /// </summary>
-        public TIME_ZONE(int id)
+        public TIME_ZONE(int id) : this()
         {
             this.Obtener(id);
         }

@@ -326,7 +326,7 @@ namespace RALVAVEX.GRSalas.BC
         /// Constructor que carga los datos desde base de datos a partir del id 
         /// </summary>
         /// <param name="id">Id del registro</param>
-         public TIPO_RECURSO(int id)
+         public TIPO_RECURSO(int id) : this()
         {
             // If no row has this id, the properties keep their defaults, since Obtener copies only
             // when a record is found.
