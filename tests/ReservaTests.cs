@@ -136,6 +136,8 @@ public class ReservaTests
         Assert.Equal("AC", Estados());
         Assert.Same(jefe, HttpContext.Current.Session["USUARIO_SESION"]);
         Assert.Equal(new[] { "True", "False" }, DatosReserva.Db().LOG_OPERACIONES_SALAS.Select(l => l.OPERACION.ToString()));
+        // Each entry lists the attendees of its own occurrence only.
+        Assert.Equal(new[] { "Luis; ", "Luis; " }, DatosReserva.Db().LOG_OPERACIONES_SALAS.Select(l => l.CONVOCADOS));
         Assert.All(DatosReserva.Db().LOG.Where(l => l.TIPO == "Access"), l => Assert.Equal(DatosReserva.Jefe, l.USUARIO));
         // Accepting again, or an occurrence already denied, changes nothing and sends nothing.
         int n = Host.Correos().Count;

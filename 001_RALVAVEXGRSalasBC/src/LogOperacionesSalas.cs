@@ -859,16 +859,15 @@ namespace RALVAVEX.GRSalas.BC
                 log.OBSERVACIONES = reser.OBSERVACIONES;
                 log.ID_SALA = reser.ID_SALA;
                 string stringConvocados = string.Empty;
-                // Only ID_RESERVA is filtered here, so attendees from every repetition of the
-                // booking are listed. For attendees A and B the result is "A; B; ". With no
-                // attendees the result is an empty string, not null.
-                foreach (RESERVA_REPETICION_CONVOCATORIA_ASISTENTE asistentes in dc.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Where(x => x.ID_RESERVA == idReserva))
+                // The attendees of this repetition of the booking are listed. For attendees A and
+                // B the result is "A; B; ". With no attendees the result is an empty string, not
+                // null.
+                foreach (RESERVA_REPETICION_CONVOCATORIA_ASISTENTE asistentes in dc.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Where(x => x.ID_RESERVA == idReserva && x.ID_REPETICION == idRepeticion))
                 {
                     stringConvocados = stringConvocados + asistentes.NOMBRE_ASISTENTE + "; ";
                 }
                 string stringRecursos = string.Empty;
-                // Resources are filtered by both booking and repetition, unlike the attendees
-                // above.
+                // Resources are filtered by both booking and repetition, like the attendees above.
                 foreach (RESERVA_REPETICION_TIPO_RECURSO tiporecurso in dc.RESERVA_REPETICION_TIPO_RECURSO.Where(x => x.ID_RESERVA == idReserva && x.ID_REPETICION == idRepeticion))
                 {
                     // This runs one extra query per resource. First throws if a resource type id
