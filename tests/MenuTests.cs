@@ -36,6 +36,8 @@ public class MenuTests
         Assert.Equal(new object[] { "Reservas", 1, true }, new object[] { m.TEXTO, m.ID_MENU_PADRE, m.CREAR });
         Assert.Equal("Reserva.aspx", m.MENU_PANTALLA.Single().URL);
         Assert.Equal("Bookings", MENU.ObtenerIdioma(2, 2));
+        // With no translation row, the menu item's own text.
+        Assert.Equal("Inicio", MENU.ObtenerIdioma(1, 2));
         Assert.Equal(new[] { 2, 3 }, MENU.ObtenerHijos(1).Select(h => h.ID_MENU).OrderBy(i => i));
         Assert.Equal(new[] { 1, 2, 3 }, MENU.Lista().Select(h => h.ID_MENU));
         Assert.Equal(new[] { 1, 2, 3 }, MENU.Listar().Cast<MENU>().Select(h => h.ID_MENU));

@@ -459,8 +459,8 @@ namespace RALVAVEX.GRSalas.BC
 
         /// <summary>
         /// Returns the label text of one menu item in one language. When no translation row exists,
-        /// FirstOrDefault gives null and reading TEXTO throws. That error is rethrown wrapped like
-        /// every other failure.
+        /// the menu item's own TEXTO is returned. An unknown menu id throws, and that error is
+        /// rethrown wrapped like every other failure.
         /// </summary>
         public static String ObtenerIdioma( Int32 idMenu, int idioma)
         {
@@ -470,6 +470,8 @@ namespace RALVAVEX.GRSalas.BC
                 String conexion = ConfigurationManager.ConnectionStrings["conex"].ToString();
                 DataLinqDataContext bd = new DataLinqDataContext(conexion);
                 MENU_IDIOMA registro = (from registros in bd.MENU_IDIOMA where registros.ID_MENU == idMenu && registros.ID_IDIOMA == idioma select registros).FirstOrDefault<MENU_IDIOMA>();
+                if (registro == null)
+                    return (from registros in bd.MENU where registros.ID_MENU == idMenu select registros).First<MENU>().TEXTO;
                 return registro.TEXTO; 
             }
             catch (Exception ex)
