@@ -216,7 +216,8 @@ namespace System.Data.SqlServerCe
 
         static readonly Dictionary<string, HashSet<string>> columnasTexto = new Dictionary<string, HashSet<string>>();
 
-        // '+' next to a text operand (literal, text parameter, text column) is SQL Server's concatenation: SQLite's '||'.
+        // '+' next to a text operand (literal, text parameter, text column; on its left, also one closing a parenthesis) is
+        // SQL Server's concatenation: SQLite's '||'.
         string Concatena(string sql, SqlCeConnection con)
         {
             if (!sql.Contains("+")) return sql;
@@ -240,7 +241,7 @@ namespace System.Data.SqlServerCe
             for (int i = 0; i < sql.Length; i++)
             {
                 if (sql[i] == '\'') literal = !literal;
-                if (sql[i] == '+' && !literal && (EsTexto(Regex.Match(sql.Substring(0, i), @"('[^']*'|@\w+|\[\w+\])\s*$"))
+                if (sql[i] == '+' && !literal && (EsTexto(Regex.Match(sql.Substring(0, i), @"('[^']*'|@\w+|\[\w+\])[\s)]*$"))
                     || EsTexto(Regex.Match(sql.Substring(i + 1), @"^\s*('|@\w+|(\[\w+\]\.)?\[\w+\])")))) sb.Append("||");
                 else sb.Append(sql[i]);
             }
