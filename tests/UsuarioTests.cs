@@ -23,8 +23,10 @@ public class UsuarioTests
         Assert.Equal("Recepción", new USUARIO(u.ID_USUARIO).OBSERVACIONES);
         Assert.Equal(new[] { "Bea", "Carmen", "Luis" }, USUARIO.Lista().Select(x => x.NOMBRE));
         Assert.Equal(new[] { u.ID_USUARIO.ToString(), "3", "1" }, Filas(USUARIO.Listar(), "Codigo"));
-        Assert.Equal("Luis Gil Sanz", Filas(USUARIO.Listar(), "Descripcion")[2]);
+        // A missing surname counts as empty text, as in C#, so the name is still listed.
+        Assert.Equal(new[] { "Bea  ", "Carmen Ruiz ", "Luis Gil Sanz" }, Filas(USUARIO.Listar(), "Descripcion"));
         Assert.Equal(new[] { "Luis Gil Sanz  [luis@grsalas.test]" }, Filas(USUARIO.Listar("", "sanz", ""), "Descripcion"));
+        Assert.Equal(new[] { "Carmen Ruiz   [carmen@grsalas.test]" }, Filas(USUARIO.Listar("", "ruiz", ""), "Descripcion"));
         Assert.Equal(new[] { "Luis Gil Sanz", "Bea  [bea@grsalas.test]" }, Filas(USUARIO.Listar("", "", "", true, "Descripcion desc"), "Descripcion"));
         Assert.Equal(new[] { "Carmen Ruiz   [carmen@grsalas.test]" }, Filas(USUARIO.Listar("", "", "", false, "Codigo"), "Descripcion"));
         Assert.Equal(new[] { "carmen@grsalas.test" }, USUARIO.ListarUsuarios("ar", "", "grsalas").Select(x => x.EMAIL));

@@ -479,7 +479,7 @@ namespace RALVAVEX.GRSalas.BC
                                                     select new
                                                     {
                                                         Codigo = registros.ID_USUARIO,
-                                                        Descripcion = registros.NOMBRE + " " + registros.APELLIDO1 + " " + registros.APELLIDO2
+                                                        Descripcion = registros.NOMBRE + " " + (registros.APELLIDO1 ?? "") + " " + (registros.APELLIDO2 ?? "")
                                                     };
 
             }
@@ -507,7 +507,7 @@ namespace RALVAVEX.GRSalas.BC
                     select new
                                           {
                                               Codigo = registros.ID_USUARIO,
-                                              Descripcion = registros.NOMBRE + " " + registros.APELLIDO1 + " " + registros.APELLIDO2 + "  [" + registros.EMAIL + "]"
+                                              Descripcion = registros.NOMBRE + " " + (registros.APELLIDO1 ?? "") + " " + (registros.APELLIDO2 ?? "") + "  [" + registros.EMAIL + "]"
                                           };
             }
             catch (Exception ex)
@@ -537,7 +537,7 @@ namespace RALVAVEX.GRSalas.BC
                                          ? registros.NOMBRE + "  [" + registros.EMAIL + "]"
                                          : ((registros.APELLIDO1 != null && registros.APELLIDO2 == null)
                                              ? registros.NOMBRE + " " + registros.APELLIDO1 + "   [" + registros.EMAIL + "]"
-                                             : registros.NOMBRE + " " + registros.APELLIDO1 + " " + registros.APELLIDO2),
+                                             : registros.NOMBRE + " " + (registros.APELLIDO1 ?? "") + " " + registros.APELLIDO2),
                                      Email = registros.EMAIL,
                                      Activo = registros.ACTIVO
                                  };
