@@ -53,6 +53,9 @@ public class EdificioTests
         Assert.Equal("Sede Norte", Filas(EDIFICIO.Listar("", true, null, null), "Descripcion"));
         new EDIFICIO(2).Borrar();
         Assert.Equal(new[] { "Sede Norte" }, EDIFICIO.Lista().Select(x => x.DESC_EDIFICIO));
+        // Deactivating a building that is gone changes nothing and leaves no transaction open on the thread.
+        new EDIFICIO(2).Baja();
+        Assert.Null(System.Transactions.Transaction.Current);
 
         // Each Guardar leaves its audit row, with the session user and the SQL it sent.
         var log = Bd().LOG.Where(l => l.FUNCION == "Guardar" && l.MODULO == typeof(EDIFICIO).FullName).ToList();

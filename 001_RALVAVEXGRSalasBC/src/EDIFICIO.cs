@@ -843,6 +843,11 @@ namespace RALVAVEX.GRSalas.BC
 			{
 				throw new System.Exception (Resources.Resource.Err_Fallo_Metodo + "  " + MethodBase.GetCurrentMethod().Name + ". " , ex);
 			}
+			finally
+			{
+				if (oTx != null)
+					oTx.Dispose();
+			}
 		}
 
 		/// <summary>
