@@ -34,7 +34,10 @@ public class EdificioTests
         var usuario = Host.Inicia();
         int id = Edificio("Sede Central", 34);
         new TIME_ZONE { ID_TIME_ZONE = 2, DESC_TIME_ZONE = "Londres", VTIMEZONE = "BEGIN:VTIMEZONE\r\nTZID:Europe/London\r\nEND:VTIMEZONE" }.Guardar();
-        new EDIFICIO { DESC_EDIFICIO = "Torre Londres", ID_PAIS = 44, ID_TIME_ZONE = 2 }.Guardar();
+        var londres = new EDIFICIO { DESC_EDIFICIO = "Torre Londres", ID_PAIS = 44, ID_TIME_ZONE = 2 };
+        londres.Guardar();
+        // Saved again, the new building is updated, not inserted twice.
+        londres.Guardar();
         var e = new EDIFICIO(id);
         e.DESC_EDIFICIO = "Sede Norte";
         e.Guardar();
@@ -59,7 +62,7 @@ public class EdificioTests
 
         // Each Guardar leaves its audit row, with the session user and the SQL it sent.
         var log = Bd().LOG.Where(l => l.FUNCION == "Guardar" && l.MODULO == typeof(EDIFICIO).FullName).ToList();
-        Assert.Equal(3, log.Count);
+        Assert.Equal(4, log.Count);
         Assert.All(log, l => Assert.Equal(usuario.EMAIL, l.USUARIO));
         Assert.Contains("UPDATE [dbo].[EDIFICIO]", log.Select(l => l.DESCRIPCION).Last());
     }

@@ -565,6 +565,7 @@ namespace RALVAVEX.GRSalas.BC
 						System.IO.StringWriter writer = new System.IO.StringWriter();
 						db.Log = writer;
 						db.SubmitChanges();
+						this.ID_EDIFICIO = Edificio.ID_EDIFICIO;
 						
 					}
 
