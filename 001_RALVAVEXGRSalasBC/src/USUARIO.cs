@@ -351,6 +351,7 @@ namespace RALVAVEX.GRSalas.BC
                         System.IO.TextWriter textWriter = new System.IO.StringWriter();
                         baseDatos.Log = textWriter;
                         baseDatos.SubmitChanges();
+                        ID_USUARIO = row.ID_USUARIO;
                     }
 
                     transa.Complete();
