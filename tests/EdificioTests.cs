@@ -1,6 +1,8 @@
 using System;
 using System.Configuration;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using Avalora.ExceptionManagement;
 using RALVAVEX.GRSalas.BC;
 using Xunit;
@@ -32,7 +34,10 @@ public class EdificioTests
         var usuario = Host.Inicia();
         int id = Edificio("Sede Central", 34);
         new TIME_ZONE { ID_TIME_ZONE = 2, DESC_TIME_ZONE = "Londres", VTIMEZONE = "BEGIN:VTIMEZONE\r\nTZID:Europe/London\r\nEND:VTIMEZONE" }.Guardar();
-        new EDIFICIO { DESC_EDIFICIO = "Torre Londres", ID_PAIS = 44, ID_TIME_ZONE = 2 }.Guardar();
+        var londres = new EDIFICIO { DESC_EDIFICIO = "Torre Londres", ID_PAIS = 44, ID_TIME_ZONE = 2 };
+        londres.Guardar();
+        // Saved again, the new building is updated, not inserted twice.
+        londres.Guardar();
         var e = new EDIFICIO(id);
         e.DESC_EDIFICIO = "Sede Norte";
         e.Guardar();
@@ -43,16 +48,21 @@ public class EdificioTests
         Assert.Equal("2 1", Filas(EDIFICIO.Listar("", false, null, null, "Codigo DESC"), "Codigo"));
         Assert.Equal("Calle Mayor 1", EDIFICIO.ListarEdificios("", null, null, 1).Single().DIRECCION);
         Assert.False(e.ExisteRelaciones());
+        // The id constructor with an id that has no row gives an empty building, as the default one does: it serializes.
+        new DataContractSerializer(typeof(EDIFICIO)).WriteObject(Stream.Null, new EDIFICIO(9));
 
         e.Baja();
         Assert.True(new EDIFICIO(id).BAJA);
         Assert.Equal("Sede Norte", Filas(EDIFICIO.Listar("", true, null, null), "Descripcion"));
         new EDIFICIO(2).Borrar();
         Assert.Equal(new[] { "Sede Norte" }, EDIFICIO.Lista().Select(x => x.DESC_EDIFICIO));
+        // Deactivating a building that is gone changes nothing and leaves no transaction open on the thread.
+        new EDIFICIO(2).Baja();
+        Assert.Null(System.Transactions.Transaction.Current);
 
         // Each Guardar leaves its audit row, with the session user and the SQL it sent.
         var log = Bd().LOG.Where(l => l.FUNCION == "Guardar" && l.MODULO == typeof(EDIFICIO).FullName).ToList();
-        Assert.Equal(3, log.Count);
+        Assert.Equal(4, log.Count);
         Assert.All(log, l => Assert.Equal(usuario.EMAIL, l.USUARIO));
         Assert.Contains("UPDATE [dbo].[EDIFICIO]", log.Select(l => l.DESCRIPCION).Last());
     }

@@ -1,6 +1,8 @@
 using System;
 using System.Configuration;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using RALVAVEX.GRSalas.BC;
 using Xunit;
 
@@ -22,6 +24,8 @@ public class MenuTests
 
         Assert.Equal("English", new IDIOMA(2).DESC_IDIOMA);
         Assert.Equal(1, new IDIOMA("es-ES").ID_IDIOMA);
+        // The id constructor with an id or culture that has no row gives an empty language, as the default one does: it serializes.
+        foreach (var i in new[] { new IDIOMA(9), new IDIOMA("fr-FR") }) new DataContractSerializer(typeof(IDIOMA)).WriteObject(Stream.Null, i);
         Assert.Equal(new[] { 2, 1 }, IDIOMA.Lista().Select(i => i.ID_IDIOMA));
         Assert.Equal(new[] { 1, 2 }, IDIOMA.ListaByID().Select(i => i.ID_IDIOMA));
         Assert.Equal(new[] { "English", "Español" }, IDIOMA.Listar().Cast<object>().AsEnumerable().Select(f => f.GetType().GetProperty("Descripcion").GetValue(f)));
@@ -32,6 +36,8 @@ public class MenuTests
         Assert.Equal(new object[] { "Reservas", 1, true }, new object[] { m.TEXTO, m.ID_MENU_PADRE, m.CREAR });
         Assert.Equal("Reserva.aspx", m.MENU_PANTALLA.Single().URL);
         Assert.Equal("Bookings", MENU.ObtenerIdioma(2, 2));
+        // With no translation row, the menu item's own text.
+        Assert.Equal("Inicio", MENU.ObtenerIdioma(1, 2));
         Assert.Equal(new[] { 2, 3 }, MENU.ObtenerHijos(1).Select(h => h.ID_MENU).OrderBy(i => i));
         Assert.Equal(new[] { 1, 2, 3 }, MENU.Lista().Select(h => h.ID_MENU));
         Assert.Equal(new[] { 1, 2, 3 }, MENU.Listar().Cast<MENU>().Select(h => h.ID_MENU));

@@ -34,6 +34,8 @@ public class ReservaTests
         Assert.Equal(Lista(Texto("Val_Fecha_Inicio_Incorrecta")), Error(1, r => r.FECHA_INI = DateTime.Today.AddDays(-1)));
         Assert.Equal(Lista(Texto("Val_ReservaExcedidaEnTiempo", 365)), Error(2, r => { r.INTERVALO = 400; r.REPETICIONES = 2; }, true));
         Assert.Equal(Lista(Texto("Val_NumeroRepeticionesSalaMayor", 3)), Error(1, r => r.REPETICIONES = 4, true));
+        // No room chosen: the building and room messages.
+        Assert.Equal(Lista(Texto("Val_Edificio") + "</LI><LI>" + Texto("Val_Sala")), Error(1, r => r.SALA = null));
 
         DatosReserva.Reserva(1, dia, u);
         Assert.Equal(Lista(Texto("Val_Fecha_Coincidencia", "Sala Libre", dia.ToShortDateString(), "10:30/11:30")),
@@ -134,6 +136,8 @@ public class ReservaTests
         Assert.Equal("AC", Estados());
         Assert.Same(jefe, HttpContext.Current.Session["USUARIO_SESION"]);
         Assert.Equal(new[] { "True", "False" }, DatosReserva.Db().LOG_OPERACIONES_SALAS.Select(l => l.OPERACION.ToString()));
+        // Each entry lists the attendees of its own occurrence only.
+        Assert.Equal(new[] { "Luis; ", "Luis; " }, DatosReserva.Db().LOG_OPERACIONES_SALAS.Select(l => l.CONVOCADOS));
         Assert.All(DatosReserva.Db().LOG.Where(l => l.TIPO == "Access"), l => Assert.Equal(DatosReserva.Jefe, l.USUARIO));
         // Accepting again, or an occurrence already denied, changes nothing and sends nothing.
         int n = Host.Correos().Count;

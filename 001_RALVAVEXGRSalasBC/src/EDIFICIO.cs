@@ -381,7 +381,7 @@ namespace RALVAVEX.GRSalas.BC
 		/// inicializa el objeto EDIFICIO, recuperando un registro de la BD a traves de su id
 		/// </summary>
 		/// <param name="idEdificio">The id Edificio.</param>
-		public EDIFICIO(int idEdificio)
+		public EDIFICIO(int idEdificio) : this()
 		{
 			Obtener(idEdificio);
 		}
@@ -565,6 +565,7 @@ namespace RALVAVEX.GRSalas.BC
 						System.IO.StringWriter writer = new System.IO.StringWriter();
 						db.Log = writer;
 						db.SubmitChanges();
+						this.ID_EDIFICIO = Edificio.ID_EDIFICIO;
 						
 					}
 
@@ -842,6 +843,11 @@ namespace RALVAVEX.GRSalas.BC
 			catch (System.Exception ex)
 			{
 				throw new System.Exception (Resources.Resource.Err_Fallo_Metodo + "  " + MethodBase.GetCurrentMethod().Name + ". " , ex);
+			}
+			finally
+			{
+				if (oTx != null)
+					oTx.Dispose();
 			}
 		}
 

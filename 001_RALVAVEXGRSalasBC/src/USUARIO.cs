@@ -351,6 +351,7 @@ namespace RALVAVEX.GRSalas.BC
                         System.IO.TextWriter textWriter = new System.IO.StringWriter();
                         baseDatos.Log = textWriter;
                         baseDatos.SubmitChanges();
+                        ID_USUARIO = row.ID_USUARIO;
                     }
 
                     transa.Complete();
@@ -479,7 +480,7 @@ namespace RALVAVEX.GRSalas.BC
                                                     select new
                                                     {
                                                         Codigo = registros.ID_USUARIO,
-                                                        Descripcion = registros.NOMBRE + " " + registros.APELLIDO1 + " " + registros.APELLIDO2
+                                                        Descripcion = registros.NOMBRE + " " + (registros.APELLIDO1 ?? "") + " " + (registros.APELLIDO2 ?? "")
                                                     };
 
             }
@@ -507,7 +508,7 @@ namespace RALVAVEX.GRSalas.BC
                     select new
                                           {
                                               Codigo = registros.ID_USUARIO,
-                                              Descripcion = registros.NOMBRE + " " + registros.APELLIDO1 + " " + registros.APELLIDO2 + "  [" + registros.EMAIL + "]"
+                                              Descripcion = registros.NOMBRE + " " + (registros.APELLIDO1 ?? "") + " " + (registros.APELLIDO2 ?? "") + "  [" + registros.EMAIL + "]"
                                           };
             }
             catch (Exception ex)
@@ -537,7 +538,7 @@ namespace RALVAVEX.GRSalas.BC
                                          ? registros.NOMBRE + "  [" + registros.EMAIL + "]"
                                          : ((registros.APELLIDO1 != null && registros.APELLIDO2 == null)
                                              ? registros.NOMBRE + " " + registros.APELLIDO1 + "   [" + registros.EMAIL + "]"
-                                             : registros.NOMBRE + " " + registros.APELLIDO1 + " " + registros.APELLIDO2),
+                                             : registros.NOMBRE + " " + (registros.APELLIDO1 ?? "") + " " + registros.APELLIDO2),
                                      Email = registros.EMAIL,
                                      Activo = registros.ACTIVO
                                  };
