@@ -650,13 +650,13 @@ namespace RALVAVEX.GRSalas.BC
                                         _reserva_repeticion_tipo_recurso.ID_RESERVA = this.ID_RESERVA;
                                         _reserva_repeticion_tipo_recurso.ID_REPETICION = _reserva_repeticion.ID_REPETICION;
                                         _reserva_repeticion_tipo_recurso.ID_TIPO_RECURSO = _entitie.RESERVA_TIPO_RECURSO[ii].ID_TIPO_RECURSO;
-                                        _entitie.RESERVA_REPETICION[i].RESERVA_REPETICION_TIPO_RECURSO.Add(_reserva_repeticion_tipo_recurso);
+                                        _reserva_repeticion.RESERVA_REPETICION_TIPO_RECURSO.Add(_reserva_repeticion_tipo_recurso);
                                     }
                                 }
                                 
                                 if (_entitie.RESERVA_CONVOCATORIA != null && this.RESERVA_CONVOCATORIA.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE != null)
                                 {
-                                    _entitie.RESERVA_REPETICION[i].RESERVA_REPETICION_CONVOCATORIA_ASISTENTE = this.RESERVA_REPETICION[i].RESERVA_REPETICION_CONVOCATORIA_ASISTENTE;
+                                    _reserva_repeticion.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE = this.RESERVA_REPETICION[i].RESERVA_REPETICION_CONVOCATORIA_ASISTENTE;
                                 }
                             }
                         }
