@@ -94,7 +94,10 @@ public class Reservas365Tests
         r.DESCRIPCION = "Comité aplazado";
         r.HORA_INI = new TimeSpan(11, 0, 0);
         r.HORA_FIN = new TimeSpan(12, 0, 0);
+        ReservaCambiosTests.Correos();
         Guardar365(r, ev.Id, true);
+        // Without a room manager the requester is told of the new hours.
+        Assert.Contains($"Reserva de sala: {ReservaCambiosTests.Hueco("Sala Sur", Lunes, 11)} | {email} |  ", ReservaCambiosTests.Correos());
         var cambiado = Inquilino.Eventos(email).Single();
         Assert.Equal((ev.Id, "Comité aplazado", "2030-05-06T09:00:00.0000000"), (cambiado.Id, cambiado.Subject, cambiado.Start.DateTime));
         var fila = new DataLinqDataContext(Conex).RESERVA.Single(x => x.ID_RESERVA == r.ID_RESERVA);

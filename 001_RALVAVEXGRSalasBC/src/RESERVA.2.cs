@@ -691,7 +691,7 @@ namespace RALVAVEX.GRSalas.BC
 
                     if (blnReglas == false)
                     {
-                        if (correoWarning == true)
+                        if (correoWarning == false)
                         {
                             if (correoError == true)
                             {
