@@ -111,6 +111,14 @@ public class ReservaTests
         Assert.EndsWith(" | ana@grsalas.test", correos[0]);
         Assert.EndsWith(", " + DatosReserva.Asistente + " | REQUEST | " + rep.FECHA.ToString("yyyyMMdd") + "T100000", correos[1]);
         Assert.EndsWith(" | " + DatosReserva.Tecnico, correos[2]);
+
+        // Moving the approved booking to other hours also tells the resource's manager.
+        r = new RESERVA(r.ID_RESERVA);
+        r.HORA_INI = new TimeSpan(12, 0, 0);
+        r.HORA_FIN = new TimeSpan(13, 0, 0);
+        n = Host.Correos().Count;
+        r.Guardar();
+        Assert.Contains(Correos().Skip(n), c => c.EndsWith(" | " + DatosReserva.Tecnico));
     }
 
     [Fact]

@@ -39,8 +39,8 @@ public class Reservas365Tests
         return s;
     }
 
-    // Weekly on Monday and Wednesday, 4 times, 09:00-10:30, the room taken from a context as the BC does.
-    static RESERVA Reserva(SALA sala, string email)
+    // Weekly on Monday and Wednesday, 4 times, 09:00-10:30, the room taken from a context as the BC does; Bea invited if convocada.
+    static RESERVA Reserva(SALA sala, string email, bool convocada = false)
     {
         var db = new DataLinqDataContext(Conex);
         var r = new RESERVA { FECHA_INI = Lunes, HORA_INI = new TimeSpan(9, 0, 0), HORA_FIN = new TimeSpan(10, 30, 0), DESCRIPCION = "Comité", OBSERVACIONES = "Presupuesto",
@@ -48,6 +48,10 @@ public class Reservas365Tests
             DIAS_SEMANA_MO = true, DIAS_SEMANA_TU = false, DIAS_SEMANA_WE = true, DIAS_SEMANA_TH = false, DIAS_SEMANA_FR = false, DIAS_SEMANA_SA = false, DIAS_SEMANA_SU = false };
         r.SALA = db.SALA.Single(s => s.ID_SALA == sala.ID_SALA);
         r.CalculaDatos();
+        if (!convocada) return r;
+        r.RESERVA_CONVOCATORIA = new RESERVA_CONVOCATORIA();
+        r.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Add(new RESERVA_CONVOCATORIA_ASISTENTE { EMAIL_ASISTENTE = "bea@grsalas.test", NOMBRE_ASISTENTE = "Bea" });
+        foreach (var rep in r.RESERVA_REPETICION) rep.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Add(new RESERVA_REPETICION_CONVOCATORIA_ASISTENTE { EMAIL_ASISTENTE = "bea@grsalas.test", NOMBRE_ASISTENTE = "Bea" });
         return r;
     }
 
@@ -72,10 +76,7 @@ public class Reservas365Tests
     {
         var email = Inicia();
         var sala = Sala("Sala Sur");
-        var r = Reserva(sala, email);
-        r.RESERVA_CONVOCATORIA = new RESERVA_CONVOCATORIA();
-        r.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Add(new RESERVA_CONVOCATORIA_ASISTENTE { EMAIL_ASISTENTE = "bea@grsalas.test", NOMBRE_ASISTENTE = "Bea" });
-        foreach (var rep in r.RESERVA_REPETICION) rep.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Add(new RESERVA_REPETICION_CONVOCATORIA_ASISTENTE { EMAIL_ASISTENTE = "bea@grsalas.test", NOMBRE_ASISTENTE = "Bea" });
+        var r = Reserva(sala, email, convocada: true);
         Guardar365(r, teams: true);
         Assert.Equal(r.ID_RESERVA, new DataLinqDataContext(Conex).RESERVA.Single().ID_RESERVA);
         Assert.Equal("1 A 09:00-10:30 2 A 09:00-10:30 3 A 09:00-10:30 4 A 09:00-10:30", Ocurrencias(r.ID_RESERVA));
@@ -107,12 +108,13 @@ public class Reservas365Tests
     }
 
     // With a room manager the occurrences are stored pending with their resource; each approval link names the stored booking.
+    // Moving the approved booking to other hours also tells its attendee.
     [Fact]
     public void Guardar365_EnSalaConResponsableQuedaPendienteHastaQueLaAprueba()
     {
         var email = Inicia();
         int proyector = TipoRecursoTests.Tipo("Proyector");
-        var r = Reserva(Sala("Sala Jefa", responsable: DatosReserva.Jefe), email);
+        var r = Reserva(Sala("Sala Jefa", responsable: DatosReserva.Jefe), email, convocada: true);
         r.RESERVA_TIPO_RECURSO.Add(new RESERVA_TIPO_RECURSO { ID_TIPO_RECURSO = proyector });
         Guardar365(r);
         Assert.Equal("1 P 09:00-10:30 2 P 09:00-10:30 3 P 09:00-10:30 4 P 09:00-10:30", Ocurrencias(r.ID_RESERVA));
@@ -124,6 +126,12 @@ public class Reservas365Tests
         var guardada = new RESERVA(r.ID_RESERVA);
         guardada.AceptaReserva(guardada.ObtenerRepeticion(1));
         Assert.StartsWith("1 A ", Ocurrencias(r.ID_RESERVA));
+        guardada = new RESERVA(r.ID_RESERVA);
+        guardada.HORA_INI = new TimeSpan(11, 0, 0);
+        guardada.HORA_FIN = new TimeSpan(12, 0, 0);
+        ReservaCambiosTests.Correos();
+        Guardar365(guardada, Inquilino.Eventos(email).Single().Id);
+        Assert.Contains(ReservaCambiosTests.Correos(), c => c.StartsWith("Cancelada: Convocatoria de reunión: Comité | bea@grsalas.test | CANCEL"));
     }
 
     // The approval link's data, decrypted with the key file as the front end's ReservaExt.aspx reads it.

@@ -462,6 +462,9 @@ namespace RALVAVEX.GRSalas.BC
                         _ctx.RESERVA_REPETICION.DeleteAllOnSubmit(resInsRepeticion);
                         if (this.RESERVA_REPETICION != null)
                         {
+                            // The first incoming repetition's status as it came, before the
+                            // loop below sets it to pending.
+                            string estadoPrimeraRepeticion = this.RESERVA_REPETICION.Select(repeticion => repeticion.ESTADO.ToString().ToLower()).FirstOrDefault();
                             for (int i = 0; i <= this.RESERVA_REPETICION.Count - 1; i++)
                             {
                                 // Only repetitions dated today or later are stored. ID_REPETICION
@@ -497,11 +500,11 @@ namespace RALVAVEX.GRSalas.BC
                                         // approved, the attendees are told of the change. If both
                                         // are 'c', the room manager is mailed. Any other pair
                                         // notifies with the original data only.
-                                        if (Registro.RESERVA_REPETICION.First().ESTADO.ToString().ToLower() == "a" && this.RESERVA_REPETICION.First().ESTADO.ToString().ToLower() == "a")
+                                        if (Registro.RESERVA_REPETICION.First().ESTADO.ToString().ToLower() == "a" && estadoPrimeraRepeticion == "a")
                                         {
                                             blnConvocados = true;
                                         }
-                                        else if (Registro.RESERVA_REPETICION.First().ESTADO.ToString().ToLower() == "c" && this.RESERVA_REPETICION.First().ESTADO.ToString().ToLower() == "c")
+                                        else if (Registro.RESERVA_REPETICION.First().ESTADO.ToString().ToLower() == "c" && estadoPrimeraRepeticion == "c")
                                         {
                                             blnReservaOriginal = true;
                                         }

@@ -372,6 +372,9 @@ namespace RALVAVEX.GRSalas.BC
 
                         if (this.RESERVA_REPETICION != null)
                         {
+                            // The first requested repetition's state as it came, before the loop
+                            // below sets it to pending.
+                            string estadoPrimeraSolicitada = this.RESERVA_REPETICION.Select(repeticion => repeticion.ESTADO.ToString().ToLower()).FirstOrDefault();
                             for (int i = 0; i <= this.RESERVA_REPETICION.Count - 1; i++)
                             {
                                 // Only repetitions dated today or later are saved, so past
@@ -415,11 +418,11 @@ namespace RALVAVEX.GRSalas.BC
                                             // approved booking was changed. 'c' with 'c' means a
                                             // cancelled one was changed. Anything else is treated
                                             // as an attendee change.
-                                            if (Registro.RESERVA_REPETICION.First().ESTADO.ToString().ToLower() == "a" && this.RESERVA_REPETICION.First().ESTADO.ToString().ToLower() == "a")
+                                            if (Registro.RESERVA_REPETICION.First().ESTADO.ToString().ToLower() == "a" && estadoPrimeraSolicitada == "a")
                                             {
                                                 SecambiaronLosRecursosDesdeUnaReservaAprobadaVigenteYEmailDiferente = true;
                                             }
-                                            else if (Registro.RESERVA_REPETICION.First().ESTADO.ToString().ToLower() == "c" && this.RESERVA_REPETICION.First().ESTADO.ToString().ToLower() == "c")
+                                            else if (Registro.RESERVA_REPETICION.First().ESTADO.ToString().ToLower() == "c" && estadoPrimeraSolicitada == "c")
                                             {
                                                 todaslasRepeticionesModificadasCreacionReserva = true;
                                             }
