@@ -112,13 +112,14 @@ public class ReservaTests
         Assert.EndsWith(", " + DatosReserva.Asistente + " | REQUEST | " + rep.FECHA.ToString("yyyyMMdd") + "T100000", correos[1]);
         Assert.EndsWith(" | " + DatosReserva.Tecnico, correos[2]);
 
-        // Moving the approved booking to other hours also tells the resource's manager.
+        // Moving the approved booking to other hours also tells the resource's manager, and the attendee gets the meeting at them.
         r = new RESERVA(r.ID_RESERVA);
         r.HORA_INI = new TimeSpan(12, 0, 0);
         r.HORA_FIN = new TimeSpan(13, 0, 0);
         n = Host.Correos().Count;
         r.Guardar();
         Assert.Contains(Correos().Skip(n), c => c.EndsWith(" | " + DatosReserva.Tecnico));
+        Assert.Contains(Correos().Skip(n), c => c.EndsWith(", " + DatosReserva.Asistente + " | REQUEST | " + rep.FECHA.ToString("yyyyMMdd") + "T120000"));
     }
 
     [Fact]

@@ -97,8 +97,10 @@ public class Reservas365Tests
         r.HORA_FIN = new TimeSpan(12, 0, 0);
         ReservaCambiosTests.Correos();
         Guardar365(r, ev.Id, true);
-        // Without a room manager the requester is told of the new hours.
-        Assert.Contains($"Reserva de sala: {ReservaCambiosTests.Hueco("Sala Sur", Lunes, 11)} | {email} |  ", ReservaCambiosTests.Correos());
+        // Without a room manager the requester is told of the new hours, the attendee gets the meeting at them.
+        var correos = ReservaCambiosTests.Correos();
+        Assert.Contains($"Reserva de sala: {ReservaCambiosTests.Hueco("Sala Sur", Lunes, 11)} | {email} |  ", correos);
+        Assert.Contains($"Convocatoria de reunión: Comité aplazado | {email}, bea@grsalas.test | REQUEST 20300506T110000", correos);
         var cambiado = Inquilino.Eventos(email).Single();
         Assert.Equal((ev.Id, "Comité aplazado", "2030-05-06T09:00:00.0000000"), (cambiado.Id, cambiado.Subject, cambiado.Start.DateTime));
         var fila = new DataLinqDataContext(Conex).RESERVA.Single(x => x.ID_RESERVA == r.ID_RESERVA);

@@ -482,6 +482,10 @@ namespace RALVAVEX.GRSalas.BC
                                     _reserva_repeticion.FECHA = this.RESERVA_REPETICION[i].FECHA;
                                     _reserva_repeticion.HORA_INI = this.HORA_INI;
                                     _reserva_repeticion.HORA_FIN = this.HORA_FIN;
+                                    // The incoming repetition takes the same hours, so the mails
+                                    // sent afterwards show the hours stored.
+                                    this.RESERVA_REPETICION[i].HORA_INI = this.HORA_INI;
+                                    this.RESERVA_REPETICION[i].HORA_FIN = this.HORA_FIN;
 
                                     // Without approval rules every stored repetition is approved
                                     // ('A'). With rules and a schedule change it goes back to

@@ -394,6 +394,10 @@ namespace RALVAVEX.GRSalas.BC
                                     ResRepe.FECHA = this.RESERVA_REPETICION[i].FECHA;
                                     ResRepe.HORA_INI = HORA_INI;
                                     ResRepe.HORA_FIN = HORA_FIN;
+                                    // The requested repetition takes the same hours, so the mails
+                                    // sent after the commit show the hours saved.
+                                    this.RESERVA_REPETICION[i].HORA_INI = HORA_INI;
+                                    this.RESERVA_REPETICION[i].HORA_FIN = HORA_FIN;
 
                                     // With no approver, each repetition is stored as approved
                                     // ('A').
