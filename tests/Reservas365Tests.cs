@@ -107,6 +107,12 @@ public class Reservas365Tests
         Assert.Equal(("Comité aplazado", new TimeSpan(11, 0, 0)), (fila.DESCRIPCION, fila.HORA_INI));
         Assert.Equal("1 A 11:00-12:00 2 A 11:00-12:00 3 A 11:00-12:00 4 A 11:00-12:00", Ocurrencias(r.ID_RESERVA));
         Assert.Equal("1 2 3 4", string.Join(" ", new DataLinqDataContext(Conex).RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Where(a => a.EMAIL_ASISTENTE == "bea@grsalas.test").Select(a => a.ID_REPETICION).OrderBy(i => i)));
+
+        // An update without a convocation drops the stored one.
+        r = new RESERVA(r.ID_RESERVA);
+        r.RESERVA_CONVOCATORIA = null;
+        Guardar365(r, ev.Id, true);
+        Assert.Empty(new DataLinqDataContext(Conex).RESERVA_CONVOCATORIA);
     }
 
     // With a room manager the occurrences are stored pending with their resource; each approval link names the stored booking.

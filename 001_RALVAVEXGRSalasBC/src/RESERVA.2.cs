@@ -424,6 +424,7 @@ namespace RALVAVEX.GRSalas.BC
                             if (resInsConv.Count() == 0)
                             {
                                 resInsConv = _ctx.RESERVA_CONVOCATORIA.Where(registros => registros.ID_RESERVA == this.ID_RESERVA);
+                                _ctx.RESERVA_CONVOCATORIA.DeleteAllOnSubmit(resInsConv);
                                 Registro.RESERVA_CONVOCATORIA = new RESERVA_CONVOCATORIA();
 
                                 Guid _guid = Guid.NewGuid();
@@ -434,6 +435,7 @@ namespace RALVAVEX.GRSalas.BC
                         }
                         else if (resInsConv != null)
                         {
+                            _ctx.RESERVA_CONVOCATORIA.DeleteAllOnSubmit(resInsConv);
                             Registro.RESERVA_CONVOCATORIA = null;
                         }
                         else
