@@ -39,8 +39,8 @@ public class Reservas365Tests
         return s;
     }
 
-    // Weekly on Monday and Wednesday, 4 times, 09:00-10:30, the room taken from a context as the BC does.
-    static RESERVA Reserva(SALA sala, string email)
+    // Weekly on Monday and Wednesday, 4 times, 09:00-10:30, the room taken from a context as the BC does; Bea invited if convocada.
+    static RESERVA Reserva(SALA sala, string email, bool convocada = false)
     {
         var db = new DataLinqDataContext(Conex);
         var r = new RESERVA { FECHA_INI = Lunes, HORA_INI = new TimeSpan(9, 0, 0), HORA_FIN = new TimeSpan(10, 30, 0), DESCRIPCION = "Comité", OBSERVACIONES = "Presupuesto",
@@ -48,6 +48,10 @@ public class Reservas365Tests
             DIAS_SEMANA_MO = true, DIAS_SEMANA_TU = false, DIAS_SEMANA_WE = true, DIAS_SEMANA_TH = false, DIAS_SEMANA_FR = false, DIAS_SEMANA_SA = false, DIAS_SEMANA_SU = false };
         r.SALA = db.SALA.Single(s => s.ID_SALA == sala.ID_SALA);
         r.CalculaDatos();
+        if (!convocada) return r;
+        r.RESERVA_CONVOCATORIA = new RESERVA_CONVOCATORIA();
+        r.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Add(new RESERVA_CONVOCATORIA_ASISTENTE { EMAIL_ASISTENTE = "bea@grsalas.test", NOMBRE_ASISTENTE = "Bea" });
+        foreach (var rep in r.RESERVA_REPETICION) rep.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Add(new RESERVA_REPETICION_CONVOCATORIA_ASISTENTE { EMAIL_ASISTENTE = "bea@grsalas.test", NOMBRE_ASISTENTE = "Bea" });
         return r;
     }
 
@@ -72,10 +76,7 @@ public class Reservas365Tests
     {
         var email = Inicia();
         var sala = Sala("Sala Sur");
-        var r = Reserva(sala, email);
-        r.RESERVA_CONVOCATORIA = new RESERVA_CONVOCATORIA();
-        r.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Add(new RESERVA_CONVOCATORIA_ASISTENTE { EMAIL_ASISTENTE = "bea@grsalas.test", NOMBRE_ASISTENTE = "Bea" });
-        foreach (var rep in r.RESERVA_REPETICION) rep.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Add(new RESERVA_REPETICION_CONVOCATORIA_ASISTENTE { EMAIL_ASISTENTE = "bea@grsalas.test", NOMBRE_ASISTENTE = "Bea" });
+        var r = Reserva(sala, email, convocada: true);
         Guardar365(r, teams: true);
         Assert.Equal(r.ID_RESERVA, new DataLinqDataContext(Conex).RESERVA.Single().ID_RESERVA);
         Assert.Equal("1 A 09:00-10:30 2 A 09:00-10:30 3 A 09:00-10:30 4 A 09:00-10:30", Ocurrencias(r.ID_RESERVA));
@@ -94,22 +95,34 @@ public class Reservas365Tests
         r.DESCRIPCION = "Comité aplazado";
         r.HORA_INI = new TimeSpan(11, 0, 0);
         r.HORA_FIN = new TimeSpan(12, 0, 0);
+        ReservaCambiosTests.Correos();
         Guardar365(r, ev.Id, true);
+        // Without a room manager the requester is told of the new hours, the attendee gets the meeting at them.
+        var correos = ReservaCambiosTests.Correos();
+        Assert.Contains($"Reserva de sala: {ReservaCambiosTests.Hueco("Sala Sur", Lunes, 11)} | {email} |  ", correos);
+        Assert.Contains($"Convocatoria de reunión: Comité aplazado | {email}, bea@grsalas.test | REQUEST 20300506T110000", correos);
         var cambiado = Inquilino.Eventos(email).Single();
         Assert.Equal((ev.Id, "Comité aplazado", "2030-05-06T09:00:00.0000000"), (cambiado.Id, cambiado.Subject, cambiado.Start.DateTime));
         var fila = new DataLinqDataContext(Conex).RESERVA.Single(x => x.ID_RESERVA == r.ID_RESERVA);
         Assert.Equal(("Comité aplazado", new TimeSpan(11, 0, 0)), (fila.DESCRIPCION, fila.HORA_INI));
         Assert.Equal("1 A 11:00-12:00 2 A 11:00-12:00 3 A 11:00-12:00 4 A 11:00-12:00", Ocurrencias(r.ID_RESERVA));
         Assert.Equal("1 2 3 4", string.Join(" ", new DataLinqDataContext(Conex).RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Where(a => a.EMAIL_ASISTENTE == "bea@grsalas.test").Select(a => a.ID_REPETICION).OrderBy(i => i)));
+
+        // An update without a convocation drops the stored one.
+        r = new RESERVA(r.ID_RESERVA);
+        r.RESERVA_CONVOCATORIA = null;
+        Guardar365(r, ev.Id, true);
+        Assert.Empty(new DataLinqDataContext(Conex).RESERVA_CONVOCATORIA);
     }
 
     // With a room manager the occurrences are stored pending with their resource; each approval link names the stored booking.
+    // Moving the approved booking to other hours also tells its attendee.
     [Fact]
     public void Guardar365_EnSalaConResponsableQuedaPendienteHastaQueLaAprueba()
     {
         var email = Inicia();
         int proyector = TipoRecursoTests.Tipo("Proyector");
-        var r = Reserva(Sala("Sala Jefa", responsable: DatosReserva.Jefe), email);
+        var r = Reserva(Sala("Sala Jefa", responsable: DatosReserva.Jefe), email, convocada: true);
         r.RESERVA_TIPO_RECURSO.Add(new RESERVA_TIPO_RECURSO { ID_TIPO_RECURSO = proyector });
         Guardar365(r);
         Assert.Equal("1 P 09:00-10:30 2 P 09:00-10:30 3 P 09:00-10:30 4 P 09:00-10:30", Ocurrencias(r.ID_RESERVA));
@@ -121,6 +134,12 @@ public class Reservas365Tests
         var guardada = new RESERVA(r.ID_RESERVA);
         guardada.AceptaReserva(guardada.ObtenerRepeticion(1));
         Assert.StartsWith("1 A ", Ocurrencias(r.ID_RESERVA));
+        guardada = new RESERVA(r.ID_RESERVA);
+        guardada.HORA_INI = new TimeSpan(11, 0, 0);
+        guardada.HORA_FIN = new TimeSpan(12, 0, 0);
+        ReservaCambiosTests.Correos();
+        Guardar365(guardada, Inquilino.Eventos(email).Single().Id);
+        Assert.Contains(ReservaCambiosTests.Correos(), c => c.StartsWith("Cancelada: Convocatoria de reunión: Comité | bea@grsalas.test | CANCEL"));
     }
 
     // The approval link's data, decrypted with the key file as the front end's ReservaExt.aspx reads it.

@@ -424,6 +424,7 @@ namespace RALVAVEX.GRSalas.BC
                             if (resInsConv.Count() == 0)
                             {
                                 resInsConv = _ctx.RESERVA_CONVOCATORIA.Where(registros => registros.ID_RESERVA == this.ID_RESERVA);
+                                _ctx.RESERVA_CONVOCATORIA.DeleteAllOnSubmit(resInsConv);
                                 Registro.RESERVA_CONVOCATORIA = new RESERVA_CONVOCATORIA();
 
                                 Guid _guid = Guid.NewGuid();
@@ -434,6 +435,7 @@ namespace RALVAVEX.GRSalas.BC
                         }
                         else if (resInsConv != null)
                         {
+                            _ctx.RESERVA_CONVOCATORIA.DeleteAllOnSubmit(resInsConv);
                             Registro.RESERVA_CONVOCATORIA = null;
                         }
                         else
@@ -462,6 +464,9 @@ namespace RALVAVEX.GRSalas.BC
                         _ctx.RESERVA_REPETICION.DeleteAllOnSubmit(resInsRepeticion);
                         if (this.RESERVA_REPETICION != null)
                         {
+                            // The first incoming repetition's status as it came, before the
+                            // loop below sets it to pending.
+                            string estadoPrimeraRepeticion = this.RESERVA_REPETICION.Select(repeticion => repeticion.ESTADO.ToString().ToLower()).FirstOrDefault();
                             for (int i = 0; i <= this.RESERVA_REPETICION.Count - 1; i++)
                             {
                                 // Only repetitions dated today or later are stored. ID_REPETICION
@@ -479,6 +484,10 @@ namespace RALVAVEX.GRSalas.BC
                                     _reserva_repeticion.FECHA = this.RESERVA_REPETICION[i].FECHA;
                                     _reserva_repeticion.HORA_INI = this.HORA_INI;
                                     _reserva_repeticion.HORA_FIN = this.HORA_FIN;
+                                    // The incoming repetition takes the same hours, so the mails
+                                    // sent afterwards show the hours stored.
+                                    this.RESERVA_REPETICION[i].HORA_INI = this.HORA_INI;
+                                    this.RESERVA_REPETICION[i].HORA_FIN = this.HORA_FIN;
 
                                     // Without approval rules every stored repetition is approved
                                     // ('A'). With rules and a schedule change it goes back to
@@ -497,11 +506,11 @@ namespace RALVAVEX.GRSalas.BC
                                         // approved, the attendees are told of the change. If both
                                         // are 'c', the room manager is mailed. Any other pair
                                         // notifies with the original data only.
-                                        if (Registro.RESERVA_REPETICION.First().ESTADO.ToString().ToLower() == "a" && this.RESERVA_REPETICION.First().ESTADO.ToString().ToLower() == "a")
+                                        if (Registro.RESERVA_REPETICION.First().ESTADO.ToString().ToLower() == "a" && estadoPrimeraRepeticion == "a")
                                         {
                                             blnConvocados = true;
                                         }
-                                        else if (Registro.RESERVA_REPETICION.First().ESTADO.ToString().ToLower() == "c" && this.RESERVA_REPETICION.First().ESTADO.ToString().ToLower() == "c")
+                                        else if (Registro.RESERVA_REPETICION.First().ESTADO.ToString().ToLower() == "c" && estadoPrimeraRepeticion == "c")
                                         {
                                             blnReservaOriginal = true;
                                         }
@@ -650,13 +659,13 @@ namespace RALVAVEX.GRSalas.BC
                                         _reserva_repeticion_tipo_recurso.ID_RESERVA = this.ID_RESERVA;
                                         _reserva_repeticion_tipo_recurso.ID_REPETICION = _reserva_repeticion.ID_REPETICION;
                                         _reserva_repeticion_tipo_recurso.ID_TIPO_RECURSO = _entitie.RESERVA_TIPO_RECURSO[ii].ID_TIPO_RECURSO;
-                                        _entitie.RESERVA_REPETICION[i].RESERVA_REPETICION_TIPO_RECURSO.Add(_reserva_repeticion_tipo_recurso);
+                                        _reserva_repeticion.RESERVA_REPETICION_TIPO_RECURSO.Add(_reserva_repeticion_tipo_recurso);
                                     }
                                 }
                                 
                                 if (_entitie.RESERVA_CONVOCATORIA != null && this.RESERVA_CONVOCATORIA.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE != null)
                                 {
-                                    _entitie.RESERVA_REPETICION[i].RESERVA_REPETICION_CONVOCATORIA_ASISTENTE = this.RESERVA_REPETICION[i].RESERVA_REPETICION_CONVOCATORIA_ASISTENTE;
+                                    _reserva_repeticion.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE = this.RESERVA_REPETICION[i].RESERVA_REPETICION_CONVOCATORIA_ASISTENTE;
                                 }
                             }
                         }
@@ -691,7 +700,7 @@ namespace RALVAVEX.GRSalas.BC
 
                     if (blnReglas == false)
                     {
-                        if (correoWarning == true)
+                        if (correoWarning == false)
                         {
                             if (correoError == true)
                             {
