@@ -88,6 +88,29 @@ public class ReservaCambiosTests
         Assert.Contains($"Reserva de sala: {Hueco(L, d, 15)} | otro@grsalas.test |  ", Correos());
     }
 
+    // A kept occurrence whose date moves is cancelled and announced again, whether the edit drops or adds occurrences.
+    [Fact]
+    public void Guardar_con_otras_repeticiones_avisa_de_la_movida()
+    {
+        var u = DatosReserva.Inicia();
+        int id = Serie(1, u).ID_RESERVA;
+        var d = DatosReserva.Dia();
+        List<string> Edita(int intervalo, int veces)
+        {
+            var r = new RESERVA(id);
+            r.INTERVALO = intervalo; r.REPETICIONES = veces; r.RESERVA_REPETICION.Clear(); r.CalculaDatos();
+            r.Guardar();
+            return Correos().Where(c => c.Contains("eserva de sala")).ToList();
+        }
+        string Cancela(int dias) => $"Cancelación de reserva de sala: {Hueco(L, d.AddDays(dias), 10)} | {Ana} |  ";
+        string Reserva(int dias) => $"Reserva de sala: {Hueco(L, d.AddDays(dias), 10)} | {Ana} |  ";
+        // Weekly three times, to every 3 days twice: the second moves, the third goes.
+        Assert.Equal(new[] { Cancela(7), Reserva(3), Cancela(14) }, Edita(3, 2));
+        Assert.Equal(new[] { d, d.AddDays(3) }, DatosReserva.Db().RESERVA_REPETICION.OrderBy(x => x.ID_REPETICION).Select(x => x.FECHA));
+        // Then every 2 days three times: the second moves, a third comes.
+        Assert.Equal(new[] { Cancela(3), Reserva(2), Reserva(4) }, Edita(2, 3));
+    }
+
     [Fact]
     public void Guardar_cambia_asistentes()
     {

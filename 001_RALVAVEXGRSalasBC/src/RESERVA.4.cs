@@ -109,8 +109,8 @@ namespace RALVAVEX.GRSalas.BC
             {
                 List<RESERVA_REPETICION> ReservasAct = ListaReservaRepeticion(Rva.ID_RESERVA);
                 // Repetitions are matched by list position, old against new. With old [d1,d2] and
-                // new [d1,d3,d4], index 1 differs and is announced, then index 2 is announced as
-                // new. Extra new rows always get a notice.
+                // new [d1,d3,d4], index 1 differs, so d2 is cancelled and d3 announced, then index
+                // 2 is announced as new. Extra new rows always get a notice.
                 if (ReservasAct.Count() > RvaOldRep.Count())
                 {
                     //comparar una a una si las fechas son diferentes notificar.
@@ -120,6 +120,7 @@ namespace RALVAVEX.GRSalas.BC
                     {
                         if (ReservasAct[iCont].FECHA != RvaOldRep[iCont].FECHA)
                         {
+                            Notifica_Del_Repeticiones(lConAprobador, OldRva, RvaOldRep, iCont, lAprobada);
                             Notifica_New_Repetciones(lConAprobador, ReservasAct, iCont);
                         }
                     }
@@ -142,6 +143,7 @@ namespace RALVAVEX.GRSalas.BC
                             if (ReservasAct[iCont].FECHA != RvaOldRep[iCont].FECHA)
                             {
                                 Notifica_Del_Repeticiones(lConAprobador, OldRva, RvaOldRep, iCont, lAprobada);
+                                Notifica_New_Repetciones(lConAprobador, ReservasAct, iCont);
                             }
                         }
                         // Mirrors the case above: repetitions past the new count exist only in the
@@ -197,6 +199,7 @@ namespace RALVAVEX.GRSalas.BC
                     {
                         if (ReservasAct[iCont].FECHA != OldRva.RESERVA_REPETICION[iCont].FECHA)
                         {
+                            Notifica_Del_RepeticionesConDato(lConAprobador, OldRva, OldRva.RESERVA_REPETICION[iCont].ID_REPETICION, lAprobada);
                             Notifica_New_Repetciones(lConAprobador, ReservasAct, iCont);
                         }
                     }
@@ -217,6 +220,7 @@ namespace RALVAVEX.GRSalas.BC
                             if (ReservasAct[iCont].FECHA != OldRva.RESERVA_REPETICION[iCont].FECHA)
                             {
                                 Notifica_Del_RepeticionesConDato(lConAprobador,OldRva,OldRva.RESERVA_REPETICION[iCont].ID_REPETICION, lAprobada);
+                                Notifica_New_Repetciones(lConAprobador, ReservasAct, iCont);
                             }
                         }
                         for (int i = iCont; i < OldRva.RESERVA_REPETICION.Count(); i++)
