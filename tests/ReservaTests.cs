@@ -143,6 +143,22 @@ public class ReservaTests
         Assert.Equal(n, Host.Correos().Count);
     }
 
+    // The link from the mail, with no user in the session: the room manager it names accepts or denies.
+    [Fact]
+    public void Aceptar_y_denegar_desde_el_correo_sin_sesion()
+    {
+        var r = Pendiente(out var rep, 2);
+        HttpContext.Current.Session.Remove("USUARIO_SESION");
+        int n = Host.Correos().Count;
+        r.AceptaReservaExternamente(rep);
+        r.CancelaReservaExternamente(r.ObtenerRepeticion(2));
+        Assert.Equal("AC", Estados());
+        Assert.Equal(new[] { "True:   (jefe@grsalas.test)", "False:   (jefe@grsalas.test)" }, DatosReserva.Db().LOG_OPERACIONES_SALAS.Select(l => l.OPERACION + ":" + l.USUARIO_OPERACION));
+        Assert.All(DatosReserva.Db().LOG.Where(l => l.TIPO == "Access"), l => Assert.Equal(DatosReserva.Jefe, l.USUARIO));
+        Assert.Equal(5, Host.Correos().Count - n);
+        Assert.Null(HttpContext.Current.Session["USUARIO_SESION"]);
+    }
+
     [Fact]
     public void GestionaRecurso()
     {

@@ -67,6 +67,9 @@ namespace RALVAVEX.GRSalas.BC
                     // query is evaluated again for the requester's e-mail on the next line.
                     qrr.First().ESTADO = 'A';
                     string peticionario = qrr.First().RESERVA.EMAIL_PETICIONARIO;
+                    // With no user in the session (the approver followed the link in the mail), the
+                    // one who accepts is the room manager, whom that link names.
+                    USUARIO aprobador = (USUARIO)HttpContext.Current.Session["USUARIO_SESION"] ?? new USUARIO { EMAIL = qrr.First().SALA.EMAIL_RESPONSABLE };
 
                     StringWriter log = new StringWriter();
                     // The log is attached only now, so it captures just the UPDATE sent by
@@ -87,7 +90,7 @@ namespace RALVAVEX.GRSalas.BC
                     scope = null;
 
                     //GUARDO EN EL LOG
-                    LogEntry logEntry = new LogEntry(LogType.Access, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, "Aceptar Reserva Externa", ((USUARIO)HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, db.Log.ToString());
+                    LogEntry logEntry = new LogEntry(LogType.Access, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, "Aceptar Reserva Externa", aprobador.EMAIL, db.Log.ToString());
 
                     // The session user is saved before it is swapped for the requester, so the
                     // finally block can put it back.
@@ -95,7 +98,7 @@ namespace RALVAVEX.GRSalas.BC
                     {
                         usuarioTemp = (USUARIO)HttpContext.Current.Session["USUARIO_SESION"];
                     }
-                    USUARIO u = (USUARIO)HttpContext.Current.Session["USUARIO_SESION"];
+                    USUARIO u = aprobador;
                     // The operations log identifies the user as "Name Surname1 Surname2 (email)",
                     // for example "Ana Ruiz Gil (ana@x)".
                     string usuario = u.NOMBRE + " " + u.APELLIDO1 + " " + u.APELLIDO2 + " (" + u.EMAIL + ")";
@@ -105,11 +108,11 @@ namespace RALVAVEX.GRSalas.BC
                     log_operaciones.GuardarDatosLOG(rep.ID_RESERVA, rep.ID_REPETICION, true, rep.FECHA, usuario);
 
                     // The requester is looked up by e-mail. ID_USUARIO 0 means no matching user,
-                    // and then the current session user stays in place.
+                    // and then the approver stays in place.
                     USUARIO uTemp = new USUARIO(peticionario); // cargo datos de usuario que ha reservado de forma externa
                     if (uTemp == null || uTemp.ID_USUARIO == 0)
                     { // si no hay, no modifico el usuario de sesion
-                        uTemp = (USUARIO)HttpContext.Current.Session["USUARIO_SESION"];
+                        uTemp = aprobador;
                     }
                     // The requester is put in the session so the mail methods below read the
                     // requester's data. The previous session user is kept in usuarioTemp and
@@ -336,6 +339,9 @@ namespace RALVAVEX.GRSalas.BC
                     // The room manager's e-mail is read before the commit, while the data context
                     // is still in use.
                     string email_responsable = registros.First().SALA.EMAIL_RESPONSABLE;
+                    // With no user in the session (the manager followed the link in the mail), the
+                    // one who denies is the room manager, whom that link names.
+                    USUARIO aprobador = (USUARIO)HttpContext.Current.Session["USUARIO_SESION"] ?? new USUARIO { EMAIL = email_responsable };
                     registros.First().Equals(rep);
 
                     StringWriter log = new StringWriter();
@@ -350,7 +356,7 @@ namespace RALVAVEX.GRSalas.BC
                     scope = null;
 
                     //GUARDO EN EL LOG
-                    LogEntry logEntry = new LogEntry(LogType.Access, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, "Denegar Reserva Externa", ((USUARIO)HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, db.Log.ToString());
+                    LogEntry logEntry = new LogEntry(LogType.Access, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, "Denegar Reserva Externa", aprobador.EMAIL, db.Log.ToString());
 
                     // The current session user is saved so the finally block can restore it.
                     if (HttpContext.Current.Session["USUARIO_SESION"] != null)
@@ -359,12 +365,11 @@ namespace RALVAVEX.GRSalas.BC
                     }
 
                     // The room manager is put in the session while the cancellation mails are
-                    // built. ID_USUARIO 0 means no match, and then the current session user is
-                    // kept.
+                    // built. ID_USUARIO 0 means no match, and then the approver is kept.
                     USUARIO uTemp = new USUARIO(email_responsable); // cargo datos del responsable de la sala
                     if (uTemp == null || uTemp.ID_USUARIO == 0)
                     { // si no hay, no modifico el usuario de sesion
-                        uTemp = (USUARIO)HttpContext.Current.Session["USUARIO_SESION"];
+                        uTemp = aprobador;
                     }
                     HttpContext.Current.Session.Add("USUARIO_SESION", uTemp);
 
