@@ -251,14 +251,12 @@ namespace RALVAVEX.GRSalas.BC
 					{
 						EnviaMailResponsableTipoRecurso(rep);
 					}
+					//lanzando la insercion en el log de operaciones
+					USUARIO uLogCancel = (USUARIO)HttpContext.Current.Session["USUARIO_SESION"];
+					string usuarioLogCancel = uLogCancel.NOMBRE + " " + uLogCancel.APELLIDO1 + " " + uLogCancel.APELLIDO2 + " (" + uLogCancel.EMAIL + ")";
+					LogOperacionesSalas log_operacionesCancel = new LogOperacionesSalas();
+					log_operacionesCancel.GuardarDatosLOG(rep.ID_RESERVA, rep.ID_REPETICION, true, rep.FECHA, usuarioLogCancel);
 				}
-                //lanzando la insercion en el log de operaciones
-                USUARIO uLogCancel = (USUARIO)HttpContext.Current.Session["USUARIO_SESION"];
-                // The operations log is written after the if block, so it is written even when no
-                // pending date matched.
-                string usuarioLogCancel = uLogCancel.NOMBRE + " " + uLogCancel.APELLIDO1 + " " + uLogCancel.APELLIDO2 + " (" + uLogCancel.EMAIL + ")";
-                LogOperacionesSalas log_operacionesCancel = new LogOperacionesSalas();
-                log_operacionesCancel.GuardarDatosLOG(rep.ID_RESERVA, rep.ID_REPETICION, true, rep.FECHA, usuarioLogCancel);
             }
 
             #region bloqueCatch
@@ -481,16 +479,14 @@ namespace RALVAVEX.GRSalas.BC
                     // The room manager is notified first, then the requester.
                     this.EnviaMailResponsableSalaCancelacion(rep.RESERVA, rep);
                     EnviaMailSolicitanteCancelada(this, rep, true);
+
+
+                    //lanzando la insercion en el log de operaciones
+                    USUARIO uLogCancel = (USUARIO)HttpContext.Current.Session["USUARIO_SESION"];
+                    string usuarioLogCancel = uLogCancel.NOMBRE + " " + uLogCancel.APELLIDO1 + " " + uLogCancel.APELLIDO2 + " (" + uLogCancel.EMAIL + ")";
+                    LogOperacionesSalas log_operacionesCancel = new LogOperacionesSalas();
+                    log_operacionesCancel.GuardarDatosLOG(rep.ID_RESERVA, rep.ID_REPETICION, false, rep.FECHA, usuarioLogCancel);
                 }
-
-
-                //lanzando la insercion en el log de operaciones
-                USUARIO uLogCancel = (USUARIO)HttpContext.Current.Session["USUARIO_SESION"];
-                // The operations log is written after the if block, so it is written even when
-                // nothing was cancelled.
-                string usuarioLogCancel = uLogCancel.NOMBRE + " " + uLogCancel.APELLIDO1 + " " + uLogCancel.APELLIDO2 + " (" + uLogCancel.EMAIL + ")";
-                LogOperacionesSalas log_operacionesCancel = new LogOperacionesSalas();
-                log_operacionesCancel.GuardarDatosLOG(rep.ID_RESERVA, rep.ID_REPETICION, false, rep.FECHA, usuarioLogCancel);
             }
 
             #region bloqueCatch
