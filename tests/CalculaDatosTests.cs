@@ -33,4 +33,21 @@ public class CalculaDatosTests
         Assert.Equal("2030-03-15 2030-05-15 2030-07-15 | 2030-03-15 2030-07-15",
             Calcula(new RESERVA { TIPO_FRECUENCIA = 'm', FECHA_INI = new DateTime(2030, 1, 20), INTERVALO = 2, REPETICIONES = 3, DIA_MES = 15 }));
     }
+
+    // Monthly on the ORDEN_MES-th Monday (the front end puts the weekday, 1 = Monday, in the session).
+    // The Mondays of March 2030 are the 4th, 11th, 18th and 25th.
+    [Fact]
+    public void Mensual_enesimo_dia_de_la_semana()
+    {
+        Host.Inicia();
+        System.Web.HttpContext.Current.Session["DiaSemana"] = 1;
+        string Mensual(int dia, int orden, int veces) =>
+            Calcula(new RESERVA { TIPO_FRECUENCIA = 'm', FECHA_INI = new DateTime(2030, 3, dia), INTERVALO = 1, REPETICIONES = veces, ORDEN_MES = orden });
+        // The second Monday, from 1 March: the series starts on it, not on the first Monday.
+        Assert.Equal("2030-03-11 2030-04-08 2030-05-13 | 2030-03-11 2030-05-13", Mensual(1, 2, 3));
+        // From 5 March, after the first Monday but before the second: March's second Monday is kept.
+        Assert.Equal("2030-03-11 2030-04-08 2030-05-13 | 2030-03-11 2030-05-13", Mensual(5, 2, 3));
+        // A fifth Monday, in a month that has four, falls on the last one.
+        Assert.Equal("2030-03-25 2030-04-29 | 2030-03-25 2030-04-29", Mensual(1, 5, 2));
+    }
 }

@@ -696,12 +696,14 @@ namespace RALVAVEX.GRSalas.BC
 
 									fecha = new DateTime(fecha.Year, fecha.Month, j);
 
-									if(n==0 && !fechainiAux.HasValue)
+									if(n==0 && (exitFlag || j + 7 > DateTime.DaysInMonth(fecha.Year, fecha.Month)))
 									{
 										fechainiAux = fecha;
-										// If the first weekday found in the first month already
-										// lies before the start date, this pass is abandoned. The
-										// whole series is then rebuilt from a later month.
+										// The first month's occurrence (the ORDEN_MES-th weekday,
+										// or the month's last one when it has fewer) starts the
+										// series. If it lies before the start date, this pass is
+										// abandoned and the whole series is rebuilt from a later
+										// month.
 										if(fechainiAux<fechaInicio)
 										{
 											cambiarFecha = true;
@@ -726,7 +728,7 @@ namespace RALVAVEX.GRSalas.BC
 
 									fecha = new DateTime(fecha.Year, fecha.Month, j);
 
-									if (n == 0 && !fechainiAux.HasValue)
+									if (n == 0 && (exitFlag || j + 7 > DateTime.DaysInMonth(fecha.Year, fecha.Month)))
 									{
 										fechainiAux = fecha;
 										if (fechainiAux < fechaInicio)
@@ -753,7 +755,7 @@ namespace RALVAVEX.GRSalas.BC
 
 									fecha = new DateTime(fecha.Year, fecha.Month, j);
 
-									if (n == 0 && !fechainiAux.HasValue)
+									if (n == 0 && (exitFlag || j + 7 > DateTime.DaysInMonth(fecha.Year, fecha.Month)))
 									{
 										fechainiAux = fecha;
 										if (fechainiAux < fechaInicio)
@@ -779,7 +781,7 @@ namespace RALVAVEX.GRSalas.BC
 										diaAux++;
 									fecha = new DateTime(fecha.Year, fecha.Month, j);
 
-									if (n == 0 && !fechainiAux.HasValue)
+									if (n == 0 && (exitFlag || j + 7 > DateTime.DaysInMonth(fecha.Year, fecha.Month)))
 									{
 										fechainiAux = fecha;
 										if (fechainiAux < fechaInicio)
@@ -806,7 +808,7 @@ namespace RALVAVEX.GRSalas.BC
 
 									fecha = new DateTime(fecha.Year, fecha.Month, j);
 
-									if (n == 0 && !fechainiAux.HasValue)
+									if (n == 0 && (exitFlag || j + 7 > DateTime.DaysInMonth(fecha.Year, fecha.Month)))
 									{
 										fechainiAux = fecha;
 										if (fechainiAux < fechaInicio)
@@ -833,7 +835,7 @@ namespace RALVAVEX.GRSalas.BC
 
 									fecha = new DateTime(fecha.Year, fecha.Month, j);
 
-									if (n == 0 && !fechainiAux.HasValue)
+									if (n == 0 && (exitFlag || j + 7 > DateTime.DaysInMonth(fecha.Year, fecha.Month)))
 									{
 										fechainiAux = fecha;
 										if (fechainiAux < fechaInicio)
@@ -860,7 +862,7 @@ namespace RALVAVEX.GRSalas.BC
 
 									fecha = new DateTime(fecha.Year, fecha.Month, j);
 
-									if (n == 0 && !fechainiAux.HasValue)
+									if (n == 0 && (exitFlag || j + 7 > DateTime.DaysInMonth(fecha.Year, fecha.Month)))
 									{
 										fechainiAux = fecha;
 										if (fechainiAux < fechaInicio)
