@@ -60,10 +60,10 @@ namespace RALVAVEX.GRSalas.BC
 									auxFechaDiaria = auxFechaDiaria.AddDays(interval);
 								}
 
-								// Both branches give the same date when there is one repetition at
-								// interval 1; otherwise FECHA_FIN = start + interval * (reps - 1),
-								// so the 10th in the example above.
-								if ((repNumber == 1) && (interval == 1))
+								// With one repetition or none the booking ends on its start date;
+								// otherwise FECHA_FIN = start + interval * (reps - 1), so the 10th
+								// in the example above.
+								if (repNumber <= 1)
 									this.FECHA_FIN = fechaInicio.Value;
 								else
 									this.FECHA_FIN = fechaInicio.Value.AddDays(interval * (repNumber - 1));
