@@ -350,6 +350,7 @@ namespace RALVAVEX.GRSalas.BC
                         }
                         Controla_Cambios_RepeticionConDato(lstAsistentesExistentes, lstAsistentesNew, lstAsistentesDel, lstRecNuevos, lstDatosRecEliminados, RvaRepeticionBBDD, true, reservaAntigua);
                     }
+                    context.Dispose();
 
                 }
 
