@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Threading;
+using System.Web;
 using RALVAVEX.GRSalas.BC;
 using Xunit;
 
@@ -124,6 +127,31 @@ public class ReservaCambiosTests
         var db = DatosReserva.Db();
         Assert.Equal(2, db.RESERVA_REPETICION.Single().ID_REPETICION);
         Assert.Equal(1, db.RESERVA.Single().REPETICIONES);
+    }
+
+    // The resource-type manager prefers English; the requester's request keeps its own language after the deletion,
+    // also when another request, on its own thread and with an English session, deletes an occurrence meanwhile.
+    [Fact]
+    public void BorrarRepeticion_deja_el_idioma_de_la_sesion()
+    {
+        var u = DatosReserva.Inicia();
+        var r = Serie(1, u);
+        var db = DatosReserva.Db();
+        db.IDIOMA.InsertAllOnSubmit(new[] { new IDIOMA { ID_IDIOMA = 1, DESC_IDIOMA = "Español", CULTURA = "es-ES" }, new IDIOMA { ID_IDIOMA = 2, DESC_IDIOMA = "English", CULTURA = "en-GB" } });
+        db.PREFERENCIAS.InsertOnSubmit(new PREFERENCIAS { EMAIL_USUARIO = DatosReserva.Tecnico, ID_EDIFICIO = 1, ID_SALA = 1, ID_TIME_ZONE = 1, ID_IDIOMA = 2 });
+        db.SubmitChanges();
+        var cultura = typeof(RESERVA).Assembly.GetType("RALVAVEX.GRSalas.BC.Resources.Resource").GetProperty("Culture", BindingFlags.NonPublic | BindingFlags.Static);
+        r.BorrarRepeticion(RESERVA.ObtenerRepeticion(r.ID_RESERVA, 1));
+        Assert.EndsWith($"{DatosReserva.Dia().ToString(new CultureInfo("en-GB").DateTimeFormat.LongDatePattern)} 10:00 - 11:00 | {DatosReserva.Tecnico} |  ", Correos().Last());
+        Assert.Equal("es-ES", ((CultureInfo)cultura.GetValue(null)).Name);
+
+        var ctx = HttpContext.Current;
+        var otra = new Thread(() => { HttpContext.Current = ctx; ctx.Session["IDIOMA"] = "en-GB"; r.BorrarRepeticion(RESERVA.ObtenerRepeticion(r.ID_RESERVA, 3)); });
+        otra.Start();
+        otra.Join();
+        ctx.Session.Remove("IDIOMA");
+        Assert.Equal(3, Correos().Count);
+        Assert.Equal("es-ES", ((CultureInfo)cultura.GetValue(null)).Name);
     }
 
     [Fact]

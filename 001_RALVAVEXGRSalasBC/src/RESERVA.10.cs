@@ -79,6 +79,7 @@ namespace RALVAVEX.GRSalas.BC
                         }
                     }
                 }
+                IdiomaRecursos();
             }
             catch (Exception ex)
             {
@@ -144,6 +145,7 @@ namespace RALVAVEX.GRSalas.BC
                         }
                     }
                 }
+                IdiomaRecursos();
             }
             catch (Exception ex)
             {
@@ -404,6 +406,7 @@ namespace RALVAVEX.GRSalas.BC
                         }
                     }
                 }
+                IdiomaRecursos();
             }
             catch (Exception ex)
             {

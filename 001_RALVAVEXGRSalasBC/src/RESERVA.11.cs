@@ -131,6 +131,7 @@ namespace RALVAVEX.GRSalas.BC
                         break;
                     }
                 }
+                IdiomaRecursos();
             }
             catch (Exception exMail)
             {
@@ -245,6 +246,7 @@ namespace RALVAVEX.GRSalas.BC
                         break;
                     }
                 }
+                IdiomaRecursos();
             }
             catch (Exception exMail)
             {
@@ -348,6 +350,7 @@ namespace RALVAVEX.GRSalas.BC
                         break;
                     }
                 }
+                IdiomaRecursos();
             }
             catch (Exception exMail)
             {
@@ -521,6 +524,7 @@ namespace RALVAVEX.GRSalas.BC
                         }
                     }
                 }
+                IdiomaRecursos();
             }
             catch (Exception exMail)
             {

@@ -219,8 +219,7 @@ namespace RALVAVEX.GRSalas.BC
 
                     // Resource.Culture must be set before the subject, the body and the dates are
                     // built, so that resource texts and LongDatePattern come out in the
-                    // requester's language. It is a static setting, so it stays in force for any
-                    // later use of Resource in this process.
+                    // requester's language. After the send the session's language is put back.
                     Resource.Culture = new System.Globalization.CultureInfo(cultura);
 
                     int port = GetPortSmtp();
@@ -272,6 +271,7 @@ namespace RALVAVEX.GRSalas.BC
 
                     smpt.SendMail();
                 }
+                IdiomaRecursos();
 
             }
             catch (Exception ex)
@@ -682,6 +682,7 @@ namespace RALVAVEX.GRSalas.BC
                            ((USUARIO)HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, ex.Message);
                 }
             }
+            IdiomaRecursos();
         }
         #endregion
     }

@@ -45,9 +45,9 @@ namespace RALVAVEX.GRSalas.BC
                         if (preferencias != null && preferencias.IDIOMA != null)
                             cultura = preferencias.IDIOMA.CULTURA;
 
-                        // Resource.Culture is static, so this choice holds for every later
-                        // resource lookup, including the subject, the body and the error text in
-                        // the catch block. It has to be set before any of those strings are built.
+                        // This choice holds for the subject and the body, so it has to be set
+                        // before those strings are built; the session's language is put back after
+                        // the loop.
                         RALVAVEX.GRSalas.BC.Resources.Resource.Culture = new System.Globalization.CultureInfo(cultura);
 
                         // The SMTP settings are read again for every mail, so a change in
@@ -100,6 +100,7 @@ namespace RALVAVEX.GRSalas.BC
                     new LogEntry(LogType.Error, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, userSession.EMAIL, ex.Message);
                 }
             }
+            IdiomaRecursos();
         }
 
         /// <summary>
@@ -157,7 +158,7 @@ namespace RALVAVEX.GRSalas.BC
                     mail.Convocatoria = obj.RESERVA.getConvocatoriaRepeticion(obj.RESERVA, obj, mail, metodoConvocatoria);
                     mail.SendMail();
                 }
-
+                IdiomaRecursos();
             }
             catch (Exception ex)
             {
@@ -255,6 +256,7 @@ namespace RALVAVEX.GRSalas.BC
                         break;
                     }
                 }
+                IdiomaRecursos();
             }
             catch (Exception ex)
             {
@@ -319,6 +321,7 @@ namespace RALVAVEX.GRSalas.BC
                     mail.Body = obj.RESERVA.ComponeMailConvocatoriaReunion(obj.RESERVA);
                     mail.Convocatoria = obj.RESERVA.getConvocatoriaRepeticion(obj.RESERVA, obj, mail, metodoConvocatoria);
                     mail.SendMail();
+                    IdiomaRecursos();
 
                     // Leaves the method right after a successful send.
                     return;
@@ -412,6 +415,7 @@ namespace RALVAVEX.GRSalas.BC
                         break;
                     }
                 }
+                IdiomaRecursos();
             }
             catch (Exception ex)
             {

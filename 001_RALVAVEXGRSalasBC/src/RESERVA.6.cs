@@ -402,9 +402,8 @@ namespace RALVAVEX.GRSalas.BC
                         cultura = preferencias.IDIOMA.CULTURA;
                     }
 
-                    // This changes the culture used by the whole shared Resource class, so later
-                    // texts in this request are in the manager's language until something resets
-                    // it.
+                    // The texts of this request are in the manager's language until the mail is
+                    // sent; then the session's language is put back.
                     Resources.Resource.Culture = new System.Globalization.CultureInfo(cultura);
 
                     int SMTP_PORT = GetPortSmtp();
@@ -446,6 +445,7 @@ namespace RALVAVEX.GRSalas.BC
                     s.Body = ComponeMailResponsableSala(Rep, EMAIL_SOLICITANTE);
                     s.SendMail();
                 }
+                IdiomaRecursos();
             }
             catch (Exception ex)
             {

@@ -128,6 +128,7 @@ namespace RALVAVEX.GRSalas.BC
                     O_email.Body = ComponeMailResponsableSalaCancelacion(ReservaAntigua, Rep);
                     O_email.SendMail();
                 }
+                IdiomaRecursos();
             }
             catch (Exception err)
             {
@@ -184,6 +185,7 @@ namespace RALVAVEX.GRSalas.BC
                                 O_email.Subject = Resources.Resource.Email_CancelacionReserva + ": " + Rep.SALA.EDIFICIO.DESC_EDIFICIO + " " + Rep.SALA.DESC_SALA + " " + Rep.FECHA.ToString(Resources.Resource.Culture.DateTimeFormat.LongDatePattern) + " " + Rep.HORA_INI.Hours.ToString("00") + ":" + Rep.HORA_INI.Minutes.ToString("00") + " - " + Rep.HORA_FIN.Hours.ToString("00") + ":" + Rep.HORA_FIN.Minutes.ToString("00");
                                 O_email.Body = ComponeMailResponsableSalaCancelacionConDato(ReservaAntigua, idRepeticion);
                                 O_email.SendMail();
+                                IdiomaRecursos();
                             }
                         }
                         return;
@@ -428,6 +430,7 @@ namespace RALVAVEX.GRSalas.BC
                                 , mensaje);
                         }
                     }
+                    IdiomaRecursos();
                 }
             }
             catch (Exception err)

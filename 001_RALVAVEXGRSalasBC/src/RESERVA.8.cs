@@ -187,6 +187,7 @@ namespace RALVAVEX.GRSalas.BC
                             new LogEntry(LogType.Info, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, ((USUARIO)HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, ex.Message);
                         }
                     }
+                    IdiomaRecursos();
                 }
             }
             catch (Exception ex)
@@ -358,6 +359,7 @@ namespace RALVAVEX.GRSalas.BC
                             new LogEntry(LogType.Info, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, ((USUARIO)HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, ex.Message);
                         }
                     }
+                    IdiomaRecursos();
                 }
             }
             catch (Exception ex)

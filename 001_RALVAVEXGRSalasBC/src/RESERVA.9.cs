@@ -219,6 +219,7 @@ namespace RALVAVEX.GRSalas.BC
                     }
 
                 }
+                IdiomaRecursos();
             }
             catch (Exception er)
             {
@@ -515,6 +516,7 @@ namespace RALVAVEX.GRSalas.BC
                         }
                     }
                 }
+                IdiomaRecursos();
 
             }
             catch (Exception er)
@@ -607,6 +609,7 @@ namespace RALVAVEX.GRSalas.BC
                         }
                     }
                 }
+                IdiomaRecursos();
 
             }
             catch (Exception er)

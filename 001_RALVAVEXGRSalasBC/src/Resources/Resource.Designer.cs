@@ -26,6 +26,9 @@ namespace RALVAVEX.GRSalas.BC.Resources {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
+        // One per thread: each request sets it to its recipients' language without changing
+        // the texts of a request running on another thread.
+        [global::System.ThreadStatic]
         private static global::System.Globalization.CultureInfo resourceCulture;
         
         [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
