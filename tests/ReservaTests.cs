@@ -57,8 +57,12 @@ public class ReservaTests
     {
         var u = DatosReserva.Inicia();
         var dia = DatosReserva.Dia();
-        var r = DatosReserva.Reserva(1, dia, u);
         var db = DatosReserva.Db();
+        var sala = db.SALA.Single(s => s.ID_SALA == 1);
+        sala.LOGIN_CUENTA = "sala<1>";
+        sala.PASS_CUENTA2 = "p&ss<1>";
+        db.SubmitChanges();
+        var r = DatosReserva.Reserva(1, dia, u);
         Assert.Equal("A", string.Concat(db.RESERVA_REPETICION.Where(x => x.ID_RESERVA == r.ID_RESERVA).Select(x => x.ESTADO)));
         Assert.Equal(DatosReserva.Asistente, db.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Single().EMAIL_ASISTENTE);
         Assert.False(db.RESERVA_REPETICION_TIPO_RECURSO.Single().GESTIONADO);
@@ -66,6 +70,9 @@ public class ReservaTests
         Assert.Equal(new[] { Texto("Email_ReservaSalaSolicitante") + ":" + fecha + " | " + u.EMAIL,
             Texto("Email_SolicitudRecursoEnSala") + ":" + fecha + " | " + DatosReserva.Tecnico,
             Texto("Email_ConvocatoriaReunion") + ": Comité  | " + u.EMAIL + ", " + DatosReserva.Asistente + " | REQUEST | " + dia.ToString("yyyyMMdd") + "T100000" }, Correos());
+        // The room's PC login and password reach the requester as text, HTML-encoded like the other values.
+        Assert.Contains("Usuario Sala:sala&lt;1&gt;<", Host.Correos()[0]);
+        Assert.Contains("Password Pc Sala:p&amp;ss&lt;1&gt;<", Host.Correos()[0]);
     }
 
     [Fact]

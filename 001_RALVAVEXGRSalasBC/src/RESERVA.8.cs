@@ -57,12 +57,12 @@ namespace RALVAVEX.GRSalas.BC
 
             sb.Append("<p align = \"justify\" style = \"text-align: left\" >");
             sb.Append("                            <font color=\"#00245D\" style=\"font-weight: bolder;\"><font face=\"Tahoma\" size=\"3\">\n");
-            sb.Append("Usuario Sala:" + Rep.SALA.LOGIN_CUENTA + "</ font ></ font >");
+            sb.Append("Usuario Sala:" + HttpUtility.HtmlEncode(Rep.SALA.LOGIN_CUENTA) + "</ font ></ font >");
             sb.Append("</p>\n");
 
             sb.Append("<p align = \"justify\" style = \"text-align: left\" >");
             sb.Append("                            <font color=\"#00245D\" style=\"font-weight: bolder;\"><font face=\"Tahoma\" size=\"3\">\n");
-            sb.Append("Password Pc Sala:" + Rep.SALA.PASS_CUENTA2 + "</ font ></ font >");
+            sb.Append("Password Pc Sala:" + HttpUtility.HtmlEncode(Rep.SALA.PASS_CUENTA2) + "</ font ></ font >");
             sb.Append("</p>\n");
 
             sb.Append("                <p align=\"justify\" style=\"text-align: left\">\n");
