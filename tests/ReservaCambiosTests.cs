@@ -154,6 +154,29 @@ public class ReservaCambiosTests
         Assert.Equal("es-ES", ((CultureInfo)cultura.GetValue(null)).Name);
     }
 
+    // Removing a resource from an occurrence: the room manager is told which resource went, and each remaining
+    // type's manager is told of that type.
+    [Fact]
+    public void Cancelacion_de_recursos_nombra_cada_recurso()
+    {
+        var u = DatosReserva.Inicia();
+        var db = DatosReserva.Db();
+        db.TIPO_RECURSO.InsertOnSubmit(new TIPO_RECURSO { DESC_TIPO_RECURSO = "Pantalla" });
+        db.SubmitChanges();
+        db.SALA_TIPO_RECURSO.InsertOnSubmit(new SALA_TIPO_RECURSO { ID_SALA = 2, ID_TIPO_RECURSO = 2, EMAIL_RESPONSABLE = Eva });
+        db.SubmitChanges();
+        var r = DatosReserva.Nueva(2, DatosReserva.Dia(), u);
+        r.RESERVA_TIPO_RECURSO.Add(new RESERVA_TIPO_RECURSO { ID_TIPO_RECURSO = 2 });
+        r.CalculaDatos();
+        r.Guardar();
+        Correos();
+        var rep = RESERVA.ObtenerRepeticion(r.ID_RESERVA, 1);
+        rep.RESERVA.EnviaMailResponsableTipoRecursoCancelacion(rep.RESERVA, rep, rep.RESERVA.RESERVA_TIPO_RECURSO.Where(t => t.ID_TIPO_RECURSO == 2).ToList());
+        var correos = Host.Correos().Skip(Host.Correos().Count - 3).Select(c => Regex.Match(c, @"(?m)^X-RcptTo: (.*?)\r?$").Groups[1].Value + ": "
+            + Regex.Match(c, @"Recurso cancelado: (\w+)").Groups[1].Value);
+        Assert.Equal(new[] { DatosReserva.Jefe + ": Pantalla", DatosReserva.Tecnico + ": Proyector", Eva + ": Pantalla" }, correos);
+    }
+
     [Fact]
     public void Borrar_en_sala_con_responsable()
     {

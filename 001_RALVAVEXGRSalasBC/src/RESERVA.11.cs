@@ -421,11 +421,8 @@ namespace RALVAVEX.GRSalas.BC
                                                                                                         Rep.HORA_INI.Hours.ToString("00") + ":" + Rep.HORA_INI.Minutes.ToString("00") + " - " +
                                                                                                         Rep.HORA_FIN.Hours.ToString("00") + ":" + Rep.HORA_FIN.Minutes.ToString("00");
 
-                            // The description is always taken from the first resource type of
-                            // ReservaAntigua, not from RepTipoRec. This needs ReservaAntigua to
-                            // have at least one RESERVA_TIPO_RECURSO; with none, First throws and
-                            // the catch records the failure.
-                            string strDescTipoRecurso = ReservaAntigua.RESERVA_TIPO_RECURSO.First().TIPO_RECURSO.DESC_TIPO_RECURSO;
+                            // The body names the removed resource.
+                            string strDescTipoRecurso = RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO;
                             mail.Body = ComponeMailResponsableTipoRecursoCancelacion(Rep, strDescTipoRecurso, ReservaAntigua.EMAIL_SOLICITANTE);
 
                             mail.SendMail();
@@ -498,7 +495,7 @@ namespace RALVAVEX.GRSalas.BC
                                                         Rep.HORA_INI.Hours.ToString("00") + ":" + Rep.HORA_INI.Minutes.ToString("00") + " - " +
                                                         Rep.HORA_FIN.Hours.ToString("00") + ":" + Rep.HORA_FIN.Minutes.ToString("00");
 
-                                        string strDescTipoRecurso = ReservaAntigua.RESERVA_TIPO_RECURSO.First().TIPO_RECURSO.DESC_TIPO_RECURSO;
+                                        string strDescTipoRecurso = RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO;
                                         mail.Body = ComponeMailResponsableTipoRecursoCancelacion(Rep, strDescTipoRecurso, ReservaAntigua.EMAIL_SOLICITANTE);
 
                                         mail.SendMail();
@@ -507,10 +504,7 @@ namespace RALVAVEX.GRSalas.BC
                                     {
                                         IdiomaRecursos();
 
-                                        // First is evaluated again inside the handler, so if the
-                                        // failure came from an empty RESERVA_TIPO_RECURSO this
-                                        // throws too and falls through to the outer catch.
-                                        CapturaErroresCorreosReservas(String.Format(Resources.Resource.CancelacionRecursoReservaResponsable, ReservaAntigua.RESERVA_TIPO_RECURSO.First().TIPO_RECURSO.DESC_TIPO_RECURSO, tipoRecurso.EMAIL_RESPONSABLE));
+                                        CapturaErroresCorreosReservas(String.Format(Resources.Resource.CancelacionRecursoReservaResponsable, RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO, tipoRecurso.EMAIL_RESPONSABLE));
 
                                         new LogEntry(LogType.Error,
                                                      ConfigurationManager.AppSettings["AplicacionNombre"].ToString(),
