@@ -136,6 +136,7 @@ namespace RALVAVEX.GRSalas.BC
                                         }
                                         catch (Exception ex)
                                         {
+                                            IdiomaRecursos();
                                             CapturaErroresCorreosReservas(string.Format(Resources.Resource.NuevoRecursoReservaResponsable, RecursoSala.TIPO_RECURSO.DESC_TIPO_RECURSO, RecursoSala.EMAIL_RESPONSABLE));
                                             LogEntry log = new LogEntry(LogType.Error, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, ((USUARIO)HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, ex.Message);
                                         }
@@ -401,6 +402,7 @@ namespace RALVAVEX.GRSalas.BC
                         }
                         catch (Exception ex)
                         {
+                            IdiomaRecursos();
                             CapturaErroresCorreosReservas(string.Format(Resources.Resource.CancelacionRecursoReservaResponsable, RecursoSala.TIPO_RECURSO.DESC_TIPO_RECURSO, RecursoSala.EMAIL_RESPONSABLE));
                             LogEntry log = new LogEntry(LogType.Error, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, ((USUARIO)HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, ex.Message);
                         }

@@ -112,6 +112,7 @@ namespace RALVAVEX.GRSalas.BC
                                         }
                                         catch (Exception exMail)
                                         {
+                                            IdiomaRecursos();
                                             CapturaErroresCorreosReservas(String.Format(Resources.Resource.CancelacionRecursoReservaResponsable, RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO, tipoRecurso.EMAIL_RESPONSABLE));
 
                                             new LogEntry(LogType.Error,
@@ -228,6 +229,7 @@ namespace RALVAVEX.GRSalas.BC
                                                     // The failure record uses the repetition's own type
                                                     // description, which is the same type as the removed
                                                     // one because the ids matched.
+                                                    IdiomaRecursos();
                                                     CapturaErroresCorreosReservas(String.Format(Resources.Resource.CancelacionRecursoReservaResponsable, RepTipoReserRec.TIPO_RECURSO.DESC_TIPO_RECURSO, tipoRecurso.EMAIL_RESPONSABLE));
 
                                                     new LogEntry(LogType.Error,
@@ -332,6 +334,7 @@ namespace RALVAVEX.GRSalas.BC
                                                 }
                                                 catch (Exception exMail)
                                                 {
+                                                    IdiomaRecursos();
                                                     CapturaErroresCorreosReservas(String.Format(Resources.Resource.CancelacionRecursoReservaResponsable, RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO, tipoRecurso.EMAIL_RESPONSABLE));
 
                                                     new LogEntry(LogType.Error,

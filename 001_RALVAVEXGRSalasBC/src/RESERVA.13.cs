@@ -419,8 +419,7 @@ namespace RALVAVEX.GRSalas.BC
             }
             catch (Exception ex)
             {
-                // This path records a general cancellation message without calling IdiomaRecursos
-                // first, so the text uses whatever culture is in force.
+                IdiomaRecursos();
                 CapturaErroresCorreosReservas(BC.Resources.Resource.CancelaciónConvocatoriasReserva);
                
                 var userSession = (USUARIO)HttpContext.Current.Session["USUARIO_SESION"];

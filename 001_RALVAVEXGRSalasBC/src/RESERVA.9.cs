@@ -530,7 +530,7 @@ namespace RALVAVEX.GRSalas.BC
         /// <summary>
         /// Repetition-level version of EnviaMailResponsableTipoRecurso: the rooms come from
         /// Rep.SALA and the sender from this instance. Unlike the booking-level version, the
-        /// matching test runs before the try, and the catch does not reset the resource culture.
+        /// matching test runs before the try.
         /// </summary>
         public void EnviaMailResponsableTipoRecursoRepeticion(RESERVA_REPETICION_TIPO_RECURSO Recurso, RESERVA_REPETICION Rep)
         {
@@ -600,8 +600,7 @@ namespace RALVAVEX.GRSalas.BC
                             }
                             catch (Exception er)
                             {
-                                // No IdiomaRecursos call here, so the error text uses the culture
-                                // of the manager that failed, not the default one.
+                                IdiomaRecursos();
                                 CapturaErroresCorreosReservas(String.Format(RALVAVEX.GRSalas.BC.Resources.Resource.NuevoRecursoReservaResponsable, o.TIPO_RECURSO.DESC_TIPO_RECURSO, o.EMAIL_RESPONSABLE)); ;
                                 new Avalora.LOG.LogEntry(Avalora.LOG.LogType.Error, System.Configuration.ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.FullName, System.Reflection.MethodBase.GetCurrentMethod().Name, ((USUARIO)System.Web.HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, er.Message);
 
