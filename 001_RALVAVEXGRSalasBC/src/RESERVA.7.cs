@@ -397,6 +397,7 @@ namespace RALVAVEX.GRSalas.BC
                             O_email = new smtpMail(envio, clave, servidor, puerto, activar, defecto, timeout);
                             O_email.Sender = envio;
                             pre = new PREFERENCIAS();
+                            cultura = System.Configuration.ConfigurationManager.AppSettings["IdiomaPorDefecto"].ToString();
                             pre.Obtener(this.EMAIL_SOLICITANTE);
                             if (pre != null)
                             {

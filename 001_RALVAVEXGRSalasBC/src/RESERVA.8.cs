@@ -162,6 +162,8 @@ namespace RALVAVEX.GRSalas.BC
                         {
                             MailNet = new Avalora.Email.smtpMail(MailFrom, MailPassword, SmtpServer, PortSmtp, EnableSsl, UseDefaultCredentials, Timeout);
                             MailNet.Sender = MailFrom;
+                            pref = new PREFERENCIAS();
+                            IdiomaPorDefecto = GetIdiomaPorDefecto();
                             pref.Obtener(this.EMAIL_SOLICITANTE);
                             if (pref != null && pref.IDIOMA != null)
                             {
@@ -327,6 +329,8 @@ namespace RALVAVEX.GRSalas.BC
                         {
                             MailNet = new Avalora.Email.smtpMail(MailFrom, MailPassword, SmtpServer, PortSmtp, EnableSsl, UseDefaultCredentials, Timeout);
                             MailNet.Sender = MailFrom;
+                            pref = new PREFERENCIAS();
+                            IdiomaPorDefecto = GetIdiomaPorDefecto();
                             pref.Obtener(ReservaAntigua.EMAIL_SOLICITANTE);
                             if (pref != null && pref.IDIOMA != null)
                             {

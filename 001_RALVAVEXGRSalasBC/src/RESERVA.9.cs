@@ -154,6 +154,8 @@ namespace RALVAVEX.GRSalas.BC
                                     try
                                     {
                                         //Recursos para envío de Email
+                                        preferencias = new PREFERENCIAS();
+                                        cultura = GetIdiomaPorDefecto();
                                         preferencias.Obtener(ReservaAntigua.EMAIL_SOLICITANTE);
                                         if (preferencias != null && preferencias.IDIOMA != null)
                                         {
