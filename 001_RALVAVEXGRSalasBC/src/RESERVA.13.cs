@@ -189,7 +189,7 @@ namespace RALVAVEX.GRSalas.BC
                     {
                         // A mail is sent only when the date is not in state "c", is today or
                         // later, has at least one attendee and has an invitation id.
-                        if (item.ESTADO.ToString().ToLower() != "c" && item.FECHA >= DateTime.Today && item.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE != null && item.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Count > 0 && reservaAntigua.RESERVA_CONVOCATORIA.ID_CONVOCATORIA != null)
+                        if (item.ESTADO.ToString().ToLower() != "c" && item.FECHA >= DateTime.Today && item.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE != null && item.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Count > 0 && reservaAntigua.RESERVA_CONVOCATORIA != null && reservaAntigua.RESERVA_CONVOCATORIA.ID_CONVOCATORIA != null)
                         {
                             try
                             {
@@ -279,7 +279,7 @@ namespace RALVAVEX.GRSalas.BC
         {
             try
             {
-                if (obj.RESERVA.RESERVA_CONVOCATORIA.ID_CONVOCATORIA != null)
+                if (obj.RESERVA.RESERVA_CONVOCATORIA != null && obj.RESERVA.RESERVA_CONVOCATORIA.ID_CONVOCATORIA != null)
                 {
                     PREFERENCIAS preferencias = new PREFERENCIAS();
                     preferencias.Obtener(obj.RESERVA.EMAIL_SOLICITANTE);
@@ -354,7 +354,7 @@ namespace RALVAVEX.GRSalas.BC
                     // of this block ends the search whether or not a mail was sent.
                     if (item.ID_REPETICION == idRepeticion)
                     {
-                        if (reservaAntigua.RESERVA_CONVOCATORIA.ID_CONVOCATORIA != null && item.FECHA >= DateTime.Today)
+                        if (reservaAntigua.RESERVA_CONVOCATORIA != null && reservaAntigua.RESERVA_CONVOCATORIA.ID_CONVOCATORIA != null && item.FECHA >= DateTime.Today)
                         {
                             try
                             {
