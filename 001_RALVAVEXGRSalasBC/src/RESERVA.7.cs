@@ -376,7 +376,7 @@ namespace RALVAVEX.GRSalas.BC
                     {
                         IdiomaRecursos();
                         CapturaErroresCorreosReservas(Resources.Resource.NuevaReservaPeticionario);
-                        string mensaje = a.StackTrace;
+                        string mensaje = a.Message + a.StackTrace;
                         if (a.InnerException != null)
                         {
                             mensaje += a.InnerException.ToString();
@@ -415,7 +415,7 @@ namespace RALVAVEX.GRSalas.BC
                         }
                         catch (Exception ex)
                         {
-                            string mensaje = ex.StackTrace;
+                            string mensaje = ex.Message + ex.StackTrace;
                             if (ex.InnerException != null)
                             {
                                 mensaje += ex.InnerException.ToString();
