@@ -112,6 +112,7 @@ namespace RALVAVEX.GRSalas.BC
                                         }
                                         catch (Exception exMail)
                                         {
+                                            IdiomaRecursos();
                                             CapturaErroresCorreosReservas(String.Format(Resources.Resource.CancelacionRecursoReservaResponsable, RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO, tipoRecurso.EMAIL_RESPONSABLE));
 
                                             new LogEntry(LogType.Error,
@@ -131,6 +132,7 @@ namespace RALVAVEX.GRSalas.BC
                         break;
                     }
                 }
+                IdiomaRecursos();
             }
             catch (Exception exMail)
             {
@@ -227,6 +229,7 @@ namespace RALVAVEX.GRSalas.BC
                                                     // The failure record uses the repetition's own type
                                                     // description, which is the same type as the removed
                                                     // one because the ids matched.
+                                                    IdiomaRecursos();
                                                     CapturaErroresCorreosReservas(String.Format(Resources.Resource.CancelacionRecursoReservaResponsable, RepTipoReserRec.TIPO_RECURSO.DESC_TIPO_RECURSO, tipoRecurso.EMAIL_RESPONSABLE));
 
                                                     new LogEntry(LogType.Error,
@@ -245,6 +248,7 @@ namespace RALVAVEX.GRSalas.BC
                         break;
                     }
                 }
+                IdiomaRecursos();
             }
             catch (Exception exMail)
             {
@@ -330,6 +334,7 @@ namespace RALVAVEX.GRSalas.BC
                                                 }
                                                 catch (Exception exMail)
                                                 {
+                                                    IdiomaRecursos();
                                                     CapturaErroresCorreosReservas(String.Format(Resources.Resource.CancelacionRecursoReservaResponsable, RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO, tipoRecurso.EMAIL_RESPONSABLE));
 
                                                     new LogEntry(LogType.Error,
@@ -348,6 +353,7 @@ namespace RALVAVEX.GRSalas.BC
                         break;
                     }
                 }
+                IdiomaRecursos();
             }
             catch (Exception exMail)
             {
@@ -418,11 +424,8 @@ namespace RALVAVEX.GRSalas.BC
                                                                                                         Rep.HORA_INI.Hours.ToString("00") + ":" + Rep.HORA_INI.Minutes.ToString("00") + " - " +
                                                                                                         Rep.HORA_FIN.Hours.ToString("00") + ":" + Rep.HORA_FIN.Minutes.ToString("00");
 
-                            // The description is always taken from the first resource type of
-                            // ReservaAntigua, not from RepTipoRec. This needs ReservaAntigua to
-                            // have at least one RESERVA_TIPO_RECURSO; with none, First throws and
-                            // the catch records the failure.
-                            string strDescTipoRecurso = ReservaAntigua.RESERVA_TIPO_RECURSO.First().TIPO_RECURSO.DESC_TIPO_RECURSO;
+                            // The body names the removed resource.
+                            string strDescTipoRecurso = RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO;
                             mail.Body = ComponeMailResponsableTipoRecursoCancelacion(Rep, strDescTipoRecurso, ReservaAntigua.EMAIL_SOLICITANTE);
 
                             mail.SendMail();
@@ -495,7 +498,7 @@ namespace RALVAVEX.GRSalas.BC
                                                         Rep.HORA_INI.Hours.ToString("00") + ":" + Rep.HORA_INI.Minutes.ToString("00") + " - " +
                                                         Rep.HORA_FIN.Hours.ToString("00") + ":" + Rep.HORA_FIN.Minutes.ToString("00");
 
-                                        string strDescTipoRecurso = ReservaAntigua.RESERVA_TIPO_RECURSO.First().TIPO_RECURSO.DESC_TIPO_RECURSO;
+                                        string strDescTipoRecurso = RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO;
                                         mail.Body = ComponeMailResponsableTipoRecursoCancelacion(Rep, strDescTipoRecurso, ReservaAntigua.EMAIL_SOLICITANTE);
 
                                         mail.SendMail();
@@ -504,10 +507,7 @@ namespace RALVAVEX.GRSalas.BC
                                     {
                                         IdiomaRecursos();
 
-                                        // First is evaluated again inside the handler, so if the
-                                        // failure came from an empty RESERVA_TIPO_RECURSO this
-                                        // throws too and falls through to the outer catch.
-                                        CapturaErroresCorreosReservas(String.Format(Resources.Resource.CancelacionRecursoReservaResponsable, ReservaAntigua.RESERVA_TIPO_RECURSO.First().TIPO_RECURSO.DESC_TIPO_RECURSO, tipoRecurso.EMAIL_RESPONSABLE));
+                                        CapturaErroresCorreosReservas(String.Format(Resources.Resource.CancelacionRecursoReservaResponsable, RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO, tipoRecurso.EMAIL_RESPONSABLE));
 
                                         new LogEntry(LogType.Error,
                                                      ConfigurationManager.AppSettings["AplicacionNombre"].ToString(),
@@ -521,6 +521,7 @@ namespace RALVAVEX.GRSalas.BC
                         }
                     }
                 }
+                IdiomaRecursos();
             }
             catch (Exception exMail)
             {

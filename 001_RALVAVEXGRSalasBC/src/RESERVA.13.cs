@@ -45,9 +45,9 @@ namespace RALVAVEX.GRSalas.BC
                         if (preferencias != null && preferencias.IDIOMA != null)
                             cultura = preferencias.IDIOMA.CULTURA;
 
-                        // Resource.Culture is static, so this choice holds for every later
-                        // resource lookup, including the subject, the body and the error text in
-                        // the catch block. It has to be set before any of those strings are built.
+                        // This choice holds for the subject and the body, so it has to be set
+                        // before those strings are built; the session's language is put back after
+                        // the loop.
                         RALVAVEX.GRSalas.BC.Resources.Resource.Culture = new System.Globalization.CultureInfo(cultura);
 
                         // The SMTP settings are read again for every mail, so a change in
@@ -100,6 +100,7 @@ namespace RALVAVEX.GRSalas.BC
                     new LogEntry(LogType.Error, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, userSession.EMAIL, ex.Message);
                 }
             }
+            IdiomaRecursos();
         }
 
         /// <summary>
@@ -157,7 +158,7 @@ namespace RALVAVEX.GRSalas.BC
                     mail.Convocatoria = obj.RESERVA.getConvocatoriaRepeticion(obj.RESERVA, obj, mail, metodoConvocatoria);
                     mail.SendMail();
                 }
-
+                IdiomaRecursos();
             }
             catch (Exception ex)
             {
@@ -188,7 +189,7 @@ namespace RALVAVEX.GRSalas.BC
                     {
                         // A mail is sent only when the date is not in state "c", is today or
                         // later, has at least one attendee and has an invitation id.
-                        if (item.ESTADO.ToString().ToLower() != "c" && item.FECHA >= DateTime.Today && item.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE != null && item.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Count > 0 && reservaAntigua.RESERVA_CONVOCATORIA.ID_CONVOCATORIA != null)
+                        if (item.ESTADO.ToString().ToLower() != "c" && item.FECHA >= DateTime.Today && item.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE != null && item.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Count > 0 && reservaAntigua.RESERVA_CONVOCATORIA != null && reservaAntigua.RESERVA_CONVOCATORIA.ID_CONVOCATORIA != null)
                         {
                             try
                             {
@@ -255,6 +256,7 @@ namespace RALVAVEX.GRSalas.BC
                         break;
                     }
                 }
+                IdiomaRecursos();
             }
             catch (Exception ex)
             {
@@ -277,7 +279,7 @@ namespace RALVAVEX.GRSalas.BC
         {
             try
             {
-                if (obj.RESERVA.RESERVA_CONVOCATORIA.ID_CONVOCATORIA != null)
+                if (obj.RESERVA.RESERVA_CONVOCATORIA != null && obj.RESERVA.RESERVA_CONVOCATORIA.ID_CONVOCATORIA != null)
                 {
                     PREFERENCIAS preferencias = new PREFERENCIAS();
                     preferencias.Obtener(obj.RESERVA.EMAIL_SOLICITANTE);
@@ -319,6 +321,7 @@ namespace RALVAVEX.GRSalas.BC
                     mail.Body = obj.RESERVA.ComponeMailConvocatoriaReunion(obj.RESERVA);
                     mail.Convocatoria = obj.RESERVA.getConvocatoriaRepeticion(obj.RESERVA, obj, mail, metodoConvocatoria);
                     mail.SendMail();
+                    IdiomaRecursos();
 
                     // Leaves the method right after a successful send.
                     return;
@@ -351,7 +354,7 @@ namespace RALVAVEX.GRSalas.BC
                     // of this block ends the search whether or not a mail was sent.
                     if (item.ID_REPETICION == idRepeticion)
                     {
-                        if (reservaAntigua.RESERVA_CONVOCATORIA.ID_CONVOCATORIA != null && item.FECHA >= DateTime.Today)
+                        if (reservaAntigua.RESERVA_CONVOCATORIA != null && reservaAntigua.RESERVA_CONVOCATORIA.ID_CONVOCATORIA != null && item.FECHA >= DateTime.Today)
                         {
                             try
                             {
@@ -412,11 +415,11 @@ namespace RALVAVEX.GRSalas.BC
                         break;
                     }
                 }
+                IdiomaRecursos();
             }
             catch (Exception ex)
             {
-                // This path records a general cancellation message without calling IdiomaRecursos
-                // first, so the text uses whatever culture is in force.
+                IdiomaRecursos();
                 CapturaErroresCorreosReservas(BC.Resources.Resource.CancelaciónConvocatoriasReserva);
                
                 var userSession = (USUARIO)HttpContext.Current.Session["USUARIO_SESION"];

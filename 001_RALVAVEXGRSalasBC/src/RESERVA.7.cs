@@ -128,6 +128,7 @@ namespace RALVAVEX.GRSalas.BC
                     O_email.Body = ComponeMailResponsableSalaCancelacion(ReservaAntigua, Rep);
                     O_email.SendMail();
                 }
+                IdiomaRecursos();
             }
             catch (Exception err)
             {
@@ -184,6 +185,7 @@ namespace RALVAVEX.GRSalas.BC
                                 O_email.Subject = Resources.Resource.Email_CancelacionReserva + ": " + Rep.SALA.EDIFICIO.DESC_EDIFICIO + " " + Rep.SALA.DESC_SALA + " " + Rep.FECHA.ToString(Resources.Resource.Culture.DateTimeFormat.LongDatePattern) + " " + Rep.HORA_INI.Hours.ToString("00") + ":" + Rep.HORA_INI.Minutes.ToString("00") + " - " + Rep.HORA_FIN.Hours.ToString("00") + ":" + Rep.HORA_FIN.Minutes.ToString("00");
                                 O_email.Body = ComponeMailResponsableSalaCancelacionConDato(ReservaAntigua, idRepeticion);
                                 O_email.SendMail();
+                                IdiomaRecursos();
                             }
                         }
                         return;
@@ -374,7 +376,7 @@ namespace RALVAVEX.GRSalas.BC
                     {
                         IdiomaRecursos();
                         CapturaErroresCorreosReservas(Resources.Resource.NuevaReservaPeticionario);
-                        string mensaje = a.StackTrace;
+                        string mensaje = a.Message + a.StackTrace;
                         if (a.InnerException != null)
                         {
                             mensaje += a.InnerException.ToString();
@@ -395,6 +397,7 @@ namespace RALVAVEX.GRSalas.BC
                             O_email = new smtpMail(envio, clave, servidor, puerto, activar, defecto, timeout);
                             O_email.Sender = envio;
                             pre = new PREFERENCIAS();
+                            cultura = System.Configuration.ConfigurationManager.AppSettings["IdiomaPorDefecto"].ToString();
                             pre.Obtener(this.EMAIL_SOLICITANTE);
                             if (pre != null)
                             {
@@ -412,7 +415,7 @@ namespace RALVAVEX.GRSalas.BC
                         }
                         catch (Exception ex)
                         {
-                            string mensaje = ex.StackTrace;
+                            string mensaje = ex.Message + ex.StackTrace;
                             if (ex.InnerException != null)
                             {
                                 mensaje += ex.InnerException.ToString();
@@ -428,6 +431,7 @@ namespace RALVAVEX.GRSalas.BC
                                 , mensaje);
                         }
                     }
+                    IdiomaRecursos();
                 }
             }
             catch (Exception err)

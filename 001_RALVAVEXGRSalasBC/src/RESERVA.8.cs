@@ -57,12 +57,12 @@ namespace RALVAVEX.GRSalas.BC
 
             sb.Append("<p align = \"justify\" style = \"text-align: left\" >");
             sb.Append("                            <font color=\"#00245D\" style=\"font-weight: bolder;\"><font face=\"Tahoma\" size=\"3\">\n");
-            sb.Append("Usuario Sala:" + Rep.SALA.LOGIN_CUENTA + "</ font ></ font >");
+            sb.Append("Usuario Sala:" + HttpUtility.HtmlEncode(Rep.SALA.LOGIN_CUENTA) + "</ font ></ font >");
             sb.Append("</p>\n");
 
             sb.Append("<p align = \"justify\" style = \"text-align: left\" >");
             sb.Append("                            <font color=\"#00245D\" style=\"font-weight: bolder;\"><font face=\"Tahoma\" size=\"3\">\n");
-            sb.Append("Password Pc Sala:" + Rep.SALA.PASS_CUENTA2 + "</ font ></ font >");
+            sb.Append("Password Pc Sala:" + HttpUtility.HtmlEncode(Rep.SALA.PASS_CUENTA2) + "</ font ></ font >");
             sb.Append("</p>\n");
 
             sb.Append("                <p align=\"justify\" style=\"text-align: left\">\n");
@@ -162,6 +162,8 @@ namespace RALVAVEX.GRSalas.BC
                         {
                             MailNet = new Avalora.Email.smtpMail(MailFrom, MailPassword, SmtpServer, PortSmtp, EnableSsl, UseDefaultCredentials, Timeout);
                             MailNet.Sender = MailFrom;
+                            pref = new PREFERENCIAS();
+                            IdiomaPorDefecto = GetIdiomaPorDefecto();
                             pref.Obtener(this.EMAIL_SOLICITANTE);
                             if (pref != null && pref.IDIOMA != null)
                             {
@@ -187,6 +189,7 @@ namespace RALVAVEX.GRSalas.BC
                             new LogEntry(LogType.Info, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, ((USUARIO)HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, ex.Message);
                         }
                     }
+                    IdiomaRecursos();
                 }
             }
             catch (Exception ex)
@@ -326,6 +329,8 @@ namespace RALVAVEX.GRSalas.BC
                         {
                             MailNet = new Avalora.Email.smtpMail(MailFrom, MailPassword, SmtpServer, PortSmtp, EnableSsl, UseDefaultCredentials, Timeout);
                             MailNet.Sender = MailFrom;
+                            pref = new PREFERENCIAS();
+                            IdiomaPorDefecto = GetIdiomaPorDefecto();
                             pref.Obtener(ReservaAntigua.EMAIL_SOLICITANTE);
                             if (pref != null && pref.IDIOMA != null)
                             {
@@ -358,6 +363,7 @@ namespace RALVAVEX.GRSalas.BC
                             new LogEntry(LogType.Info, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, ((USUARIO)HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, ex.Message);
                         }
                     }
+                    IdiomaRecursos();
                 }
             }
             catch (Exception ex)
