@@ -22,9 +22,15 @@ static class Host
 {
     static Process servidorCorreo;
     static string buzon;
+    // The App.config system, taken on the first use of Host, before anything of System.Web (an HttpContext, the
+    // SOAP proxy of the sign-in test) puts the web config system in its place; each Inicia puts it back.
+    static readonly FieldInfo sistema = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+    static readonly object appConfig = sistema.GetValue(null);
+    static Host() { }
 
     public static USUARIO Inicia(string email = "ana@grsalas.test")
     {
+        sistema.SetValue(null, appConfig);
         var dir = Path.Combine(Path.GetTempPath(), "grsalas-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         AppDomain.CurrentDomain.SetData("DataDirectory", dir);
@@ -36,8 +42,6 @@ static class Host
         var usuario = new USUARIO { NOMBRE = "Ana", APELLIDO1 = "Pérez", EMAIL = email, ACTIVO = true };
         // Under Mono, building an HttpContext swaps ConfigurationManager over to the web config system,
         // which finds no web application here; the App.config system is put back.
-        var sistema = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-        var appConfig = sistema.GetValue(null);
         var ctx = new HttpContext(new HttpRequest("", "http://127.0.0.1/GRSalas/", ""), new HttpResponse(TextWriter.Null));
         SessionStateUtility.AddHttpSessionStateToContext(ctx, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
             new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
@@ -56,8 +60,7 @@ static class Host
             buzon = Path.Combine(Path.GetTempPath(), "grsalas-correo-" + Guid.NewGuid().ToString("N"));
             // A free port of this machine, so that runs side by side don't share a mail server; the BC reads it from `port`.
             int puerto = PuertoLibre();
-            var sistema = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            ((Configuration)sistema.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sistema)).AppSettings.Settings["port"].Value = puerto.ToString();
+            ((Configuration)appConfig.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(appConfig)).AppSettings.Settings["port"].Value = puerto.ToString();
             // The server lives as long as this process: it stops when its standard input, held by this process, closes.
             servidorCorreo = Process.Start(new ProcessStartInfo(File.Exists("/usr/bin/python3") ? "/usr/bin/python3" : "python3",
                 "-c \"import subprocess, sys; p = subprocess.Popen([sys.executable, '-m', 'aiosmtpd', '-n', '-l', sys.argv[1], '-c', 'aiosmtpd.handlers.Mailbox', sys.argv[2]]); sys.stdin.read(); p.kill()\" "
