@@ -32,6 +32,9 @@ public class CalculaDatosTests
         // passed, so the first occurrence is two months on.
         Assert.Equal("2030-03-15 2030-05-15 2030-07-15 | 2030-03-15 2030-07-15",
             Calcula(new RESERVA { TIPO_FRECUENCIA = 'm', FECHA_INI = new DateTime(2030, 1, 20), INTERVALO = 2, REPETICIONES = 3, DIA_MES = 15 }));
+        // Monthly on day 31: a shorter month gets its last day, and the next month its 31st again.
+        Assert.Equal("2030-01-31 2030-02-28 2030-03-31 | 2030-01-31 2030-03-31",
+            Calcula(new RESERVA { TIPO_FRECUENCIA = 'm', FECHA_INI = new DateTime(2030, 1, 31), INTERVALO = 1, REPETICIONES = 3, DIA_MES = 31 }));
     }
 
     // Monthly on the ORDEN_MES-th Monday (the front end puts the weekday, 1 = Monday, in the session).

@@ -225,10 +225,10 @@ namespace RALVAVEX.GRSalas.BC
 
 									for (int i = 0; i < repeticionesMes; i++)
 									{
-										// DIA_MES must exist in every month visited; the DateTime
-										// constructor throws for a day such as 31 in a 30-day
-										// month.
-										var fechaMes = new DateTime(auxFecha.Year, auxFecha.Month, diaFijoMes);
+										// The month is chosen from its first day; DIA_MES is
+										// placed in it afterwards, on the month's last day when
+										// the month is shorter (31 in a 30-day month).
+										var fechaMes = new DateTime(auxFecha.Year, auxFecha.Month, 1);
 
 										// The first occurrence stays in the start month only if
 										// the fixed day is not before the start day. Otherwise it
@@ -239,6 +239,7 @@ namespace RALVAVEX.GRSalas.BC
 											auxFecha = fechaMes;
 										else
 											auxFecha = fechaMes.AddMonths(intervaloMes);
+										auxFecha = auxFecha.AddDays(Math.Min(diaFijoMes, DateTime.DaysInMonth(auxFecha.Year, auxFecha.Month)) - 1);
 
 										AgregarRepeticion(auxFecha);
 
