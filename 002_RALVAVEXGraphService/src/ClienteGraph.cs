@@ -83,17 +83,17 @@ namespace RALVAVEX.GraphService
                 {
                     Console.WriteLine("Información de sala " + nombreSala + " recuperada");
                     var datoSala = place[0];
-                    string capacidadSala = datoSala.AdditionalData["nickname"].ToString();
+                    string apodoSala = datoSala.AdditionalData["nickname"].ToString();
                     string capacidadRalvavex = datoSala.AdditionalData["capacity"].ToString();
                     string audioVisual = datoSala.AdditionalData["audioDeviceName"].ToString();
                     string videoConferencia = datoSala.AdditionalData["videoDeviceName"].ToString();
-                    string Recurso = datoSala.AdditionalData["bookingType"].ToString();
-                    if (Recurso == "standard") { dto.Reservable = true; } else { dto.Reservable = false; }
+                    string tipoReserva = datoSala.AdditionalData["bookingType"].ToString();
+                    if (tipoReserva == "standard") { dto.Reservable = true; } else { dto.Reservable = false; }
                     if (audioVisual == "") { dto.AudioVisual = false; } else { dto.AudioVisual = true; }
                     if (videoConferencia == "") { dto.VideoConferencia = false; } else { dto.VideoConferencia = true; }
 
                     dto.Capacidad = capacidadRalvavex;
-                    dto.NombreSala = capacidadSala;
+                    dto.NombreSala = apodoSala;
                 }
                 else
                 {
@@ -178,18 +178,18 @@ namespace RALVAVEX.GraphService
                 string endDate = "endDateTime=" + FechaFin.Year.ToString() + "-" + FechaFin.Month.ToString().PadLeft(2, '0') + "-" + FechaFin.Day.ToString().PadLeft(2, '0') + "T23:59:59Z";
                 string startDate = "startDateTime=" + FechaInicio.Year.ToString() + "-" + FechaInicio.Month.ToString().PadLeft(2, '0') + "-" + FechaInicio.Day.ToString().PadLeft(2, '0') + "T00:00:00Z";
                 string parametros = _cuenta + endDate + "&" + startDate;
-                var user = await new GraphServiceUsersCollectionRequestBuilder(graphClient.Users.AppendSegmentToRequestUrl(parametros), graphClient)
+                var eventos = await new GraphServiceUsersCollectionRequestBuilder(graphClient.Users.AppendSegmentToRequestUrl(parametros), graphClient)
                  .Request().GetAsync();
-                var pagina = user;
+                var pagina = eventos;
                 while (pagina.NextPageRequest != null)
                 {
                     pagina = await pagina.NextPageRequest.GetAsync();
-                    foreach (var evento in pagina.CurrentPage) user.CurrentPage.Add(evento);
+                    foreach (var evento in pagina.CurrentPage) eventos.CurrentPage.Add(evento);
                 }
 
-                for (var conta = 0; conta < user.CurrentPage.Count; conta++)
+                for (var conta = 0; conta < eventos.CurrentPage.Count; conta++)
                 {
-                    var reserva = user.CurrentPage[conta];
+                    var reserva = eventos.CurrentPage[conta];
                     ReservasDTO newReserva = new ReservasDTO();
                     var StartTime = reserva.AdditionalData["start"].ToString();
                     var EndTime = reserva.AdditionalData["end"].ToString();
@@ -251,18 +251,18 @@ namespace RALVAVEX.GraphService
                 string endDate = "endDateTime=" + calendario.Year.ToString() + "-" + calendario.Month.ToString().PadLeft(2, '0') + "-" + calendario.Day.ToString().PadLeft(2, '0') + "T23:59:59Z";
                 string startDate = "startDateTime=" + calendario.Year.ToString() + "-" + calendario.Month.ToString().PadLeft(2, '0') + "-" + calendario.Day.ToString().PadLeft(2, '0') + "T00:00:00Z";
                 string parametros = _cuenta + endDate + "&" + startDate;
-                var user = await new GraphServiceUsersCollectionRequestBuilder(graphClient.Users.AppendSegmentToRequestUrl(parametros), graphClient)
+                var eventos = await new GraphServiceUsersCollectionRequestBuilder(graphClient.Users.AppendSegmentToRequestUrl(parametros), graphClient)
                  .Request().GetAsync();
-                var pagina = user;
+                var pagina = eventos;
                 while (pagina.NextPageRequest != null)
                 {
                     pagina = await pagina.NextPageRequest.GetAsync();
-                    foreach (var evento in pagina.CurrentPage) user.CurrentPage.Add(evento);
+                    foreach (var evento in pagina.CurrentPage) eventos.CurrentPage.Add(evento);
                 }
 
-                for (var conta = 0; conta < user.CurrentPage.Count; conta++)
+                for (var conta = 0; conta < eventos.CurrentPage.Count; conta++)
                 {
-                    var reserva = user.CurrentPage[conta];
+                    var reserva = eventos.CurrentPage[conta];
                     ReservasDTO newReserva = new ReservasDTO();
                     var StartTime = reserva.AdditionalData["start"].ToString();
                     var EndTime = reserva.AdditionalData["end"].ToString();
@@ -342,16 +342,16 @@ namespace RALVAVEX.GraphService
 
                 var dateFormat = "F"; // Full date time format
                 System.Globalization.CultureInfo miCultura = System.Globalization.CultureInfo.GetCultureInfo("es-ES");
-                var variable = DateTime.Parse(reserva.Min_Ini);
+                var fechaInicio = DateTime.Parse(reserva.Min_Ini);
 
-                string vc = variable.ToString(dateFormat, miCultura);
+                string fechaReserva = fechaInicio.ToString(dateFormat, miCultura);
                 if (reserva.ObservacionesOculta != "" & reserva.ObservacionesOculta != null)
                 {
 
                 }
                 else
                 {
-                    descripcion.Append("<div>Fecha/Hora reserva:" + vc + "</div>");
+                    descripcion.Append("<div>Fecha/Hora reserva:" + fechaReserva + "</div>");
                     descripcion.Append("<div>&nbsp;</div>");
                     descripcion.Append("<div STYLE='color:red'>*** ESTE MENSAJE HA SIDO ENVIADO POR UN PROCESO DEL SISTEMA. POR FAVOR NO CONTESTE A ESTE MENSAJE</div>");
                 }
@@ -386,7 +386,7 @@ namespace RALVAVEX.GraphService
 
                 evento.Location.LocationEmailAddress = EMAIL_SALA;
 
-                List<Attendee> optionalAttendees = new List<Attendee>(); //lista asistentes
+                List<Attendee> asistentesEvento = new List<Attendee>(); //lista asistentes
                 EmailAddress address = new EmailAddress()
                 {
                     Address = EMAIL_SALA,
@@ -396,43 +396,43 @@ namespace RALVAVEX.GraphService
                 {
                     EmailAddress = address
                 };
-                optionalAttendees.Add(resource);
+                asistentesEvento.Add(resource);
 
                 foreach (var asis in asistentes)
                 {
-                    var address1 = new EmailAddress
+                    var direccionAsistente = new EmailAddress
                     {
                         Address = asis.EMAIL_ASISTENTE,
                         Name = asis.NOMBRE_ASISTENTE
                     };
-                    var resource1 = new Attendee
+                    var asistente = new Attendee
                     {
-                        EmailAddress = address1,
+                        EmailAddress = direccionAsistente,
                     };
                     if (asis.TIPO != null)
                     {
                         switch (asis.TIPO)
                         {
                             case "REQUIRED":
-                                resource1.Type = AttendeeType.Required;
+                                asistente.Type = AttendeeType.Required;
                                 break;
                             case "OPTIONAL":
-                                resource1.Type = AttendeeType.Optional;
+                                asistente.Type = AttendeeType.Optional;
                                 break;
                             default:
                                 break;
                         }
 
                     }
-                    optionalAttendees.Add(resource1);
+                    asistentesEvento.Add(asistente);
                 }
 
-                evento.Attendees = optionalAttendees;
+                evento.Attendees = asistentesEvento;
 
                 evento.AllowNewTimeProposals = true;
 
 
-                PatternedRecurrence patter = new PatternedRecurrence();
+                PatternedRecurrence patron = new PatternedRecurrence();
                 RecurrencePattern _recurrencia = new RecurrencePattern();
                 if (reserva.patronRecurrencia != null)
                 {
@@ -454,7 +454,7 @@ namespace RALVAVEX.GraphService
                     }
 
                     _recurrencia.Interval = reserva.patronRecurrencia.interval;
-                    patter.Pattern = _recurrencia;
+                    patron.Pattern = _recurrencia;
                     RecurrenceRange rango = new RecurrenceRange();
                     var desdeFecha = DateTime.Parse(reserva.Min_Ini);
 
@@ -499,10 +499,10 @@ namespace RALVAVEX.GraphService
 
                         _recurrencia.DaysOfWeek = dias;
                     }
-                    patter.Range = rango;
-                    if (patter.Range.NumberOfOccurrences > 1)
+                    patron.Range = rango;
+                    if (patron.Range.NumberOfOccurrences > 1)
                     {
-                        evento.Recurrence = patter;
+                        evento.Recurrence = patron;
                     }
 
                 }
@@ -549,33 +549,33 @@ namespace RALVAVEX.GraphService
 
                 for (int conta = 0; conta < totalEventos; conta++)
                 {
-                    var even = eventos[conta];
-                    if (even.Organizer.EmailAddress.Address.ToString().Equals(filtroEmailUsuario, StringComparison.OrdinalIgnoreCase))
+                    var evento = eventos[conta];
+                    if (evento.Organizer.EmailAddress.Address.ToString().Equals(filtroEmailUsuario, StringComparison.OrdinalIgnoreCase))
                     {
                         ReservasDTO reserv = new ReservasDTO();
-                        DateTime fechaIni = DateTime.Parse(even.Start.DateTime.ToString()).ToLocalTime();
-                        DateTime FechaEnd = DateTime.Parse(even.End.DateTime.ToString()).ToLocalTime();
+                        DateTime fechaIni = DateTime.Parse(evento.Start.DateTime.ToString()).ToLocalTime();
+                        DateTime FechaEnd = DateTime.Parse(evento.End.DateTime.ToString()).ToLocalTime();
 
 
                         reserv.Email_Solicitante = filtroEmailUsuario;
-                        reserv.IdEvento = even.Id;
+                        reserv.IdEvento = evento.Id;
                         reserv.Año = fechaIni.Year;
                         reserv.Fecha = fechaIni.ToShortDateString();
                         reserv.HoraInicio = fechaIni.TimeOfDay;
 
                         reserv.HoraFin = FechaEnd.TimeOfDay;
-                        reserv.Descripcion = even.Subject;
+                        reserv.Descripcion = evento.Subject;
                         reserv.Pais = "-";
                         reserv.Edificio = "-";
-                        reserv.DescSala = even.Location.DisplayName;
-                        reserv.NombreSala = even.Location.DisplayName;
-                        if (even.Location.DisplayName.Contains(_TEAMSMEETING))
+                        reserv.DescSala = evento.Location.DisplayName;
+                        reserv.NombreSala = evento.Location.DisplayName;
+                        if (evento.Location.DisplayName.Contains(_TEAMSMEETING))
                         {
                             reserv.isOnlineMeeting = true;
                         }
                         reserv.Estado = "-";
                         reserv.idPais = 1;
-                        reserv.IdReserva = even.Id;
+                        reserv.IdReserva = evento.Id;
                         reserv.idRepeticion = 0;
 
 
@@ -614,8 +614,8 @@ namespace RALVAVEX.GraphService
                 Console.WriteLine("USuario:" + filtroEmailUsuario + " encontrado");
                 if (users.Count > 0)
                 {
-                    string cont = users[0].Id;
-                    await graphClient.Users[cont].Events[idEvent]
+                    string currUserId = users[0].Id;
+                    await graphClient.Users[currUserId].Events[idEvent]
                     .Request()
                     .DeleteAsync();
                 }
@@ -764,9 +764,9 @@ namespace RALVAVEX.GraphService
                                         break;
                                 }
                             }
-                            string alerta = eventSharon.Location.DisplayName;
-                            alerta = alerta.Replace(_TEAMSMEETING+";","").Trim();
-                            if (asistentes[asis].EmailAddress.Name != alerta)
+                            string nombreSala = eventSharon.Location.DisplayName;
+                            nombreSala = nombreSala.Replace(_TEAMSMEETING+";","").Trim();
+                            if (asistentes[asis].EmailAddress.Name != nombreSala)
                             {
                                 newReserva.asistentes.Add(_asistente);
                             }
@@ -1003,17 +1003,17 @@ namespace RALVAVEX.GraphService
                     //Hay problemas con las fechas de la api. aqui le normalizo a 23.59
                     string filtroWherePeriodo = "Start/DateTime gt '" + fecha.ToString() + "T23:59:00.0000000'";
 
-                    string cont = users[0].Id;
-                    var Reservas = await graphClient.Users[cont].Calendar.Events
+                    string currUserId = users[0].Id;
+                    var eventos = await graphClient.Users[currUserId].Calendar.Events
                         .Request().Filter(filtroWherePeriodo)
                         .GetAsync();
 
-                    await AgregarReservas365(reservasDTO, Reservas, filtroEmailUsuario);
+                    await AgregarReservas365(reservasDTO, eventos, filtroEmailUsuario);
 
-                    while (Reservas.NextPageRequest != null)
+                    while (eventos.NextPageRequest != null)
                     {
-                        Reservas = await Reservas.NextPageRequest.GetAsync();
-                        await AgregarReservas365(reservasDTO, Reservas, filtroEmailUsuario);
+                        eventos = await eventos.NextPageRequest.GetAsync();
+                        await AgregarReservas365(reservasDTO, eventos, filtroEmailUsuario);
                     }
 
                 }
