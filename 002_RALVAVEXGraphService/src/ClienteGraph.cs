@@ -103,8 +103,7 @@ namespace RALVAVEX.GraphService
             catch (Exception e)
             {
                 AppendLog("Nombre sala: " + nombreSala + e.Message);
-                string st = e.StackTrace;
-                AppendLog("Nombre sala: " + nombreSala + st);
+                AppendLog("Nombre sala: " + nombreSala + e.StackTrace);
                 if (e.InnerException != null)
                 {
                     AppendLog("Nombre sala: " + nombreSala + e.InnerException.StackTrace);
@@ -839,7 +838,6 @@ namespace RALVAVEX.GraphService
 
                     newReserva.Observaciones = eventSharon.Subject;
                     newReserva.idRepeticion = 0;
-                    string cont = eventSharon.Body.Content.ToString();
                 }
 
                 return newReserva;
