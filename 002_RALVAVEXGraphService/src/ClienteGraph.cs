@@ -814,11 +814,11 @@ namespace RALVAVEX.GraphService
                             }
                             if (reservaConRepeticion.Pattern.Type == RecurrencePatternType.Weekly)
                             {
-                                CalculaDiaMensual(eventSharon, newReserva);
+                                CalculaFechaFin(eventSharon, newReserva);
                             }
                             if (reservaConRepeticion.Pattern.Type == RecurrencePatternType.AbsoluteMonthly) 
                             {
-                                CalculaDiaMensual(eventSharon, newReserva);
+                                CalculaFechaFin(eventSharon, newReserva);
                             }
                             if (reservaConRepeticion.Pattern.DaysOfWeek != null)
                             {
@@ -854,7 +854,7 @@ namespace RALVAVEX.GraphService
             }
         }
 
-        private void CalculaDiaMensual(Microsoft.Graph.Event evento, ReservasDTO reserva)
+        private void CalculaFechaFin(Microsoft.Graph.Event evento, ReservasDTO reserva)
         {
 
             DateTime inicio = DateTime.Parse(reserva.Fecha);
@@ -863,18 +863,18 @@ namespace RALVAVEX.GraphService
 
             try
             {
-                DateTime? FechaFinConRepetetiveMensual = inicio;
+                DateTime? FechaFinConRepeticion = inicio;
                 
                 int interval = reservaConRepeticion.Pattern.Interval.Value;
                 int numeroOcurrencias = reservaConRepeticion.Range.NumberOfOccurrences.Value;
                 var month = reservaConRepeticion.Pattern.Month.Value;
-                var cuentaRepeticiones = reservaConRepeticion.Pattern.FirstDayOfWeek.Value;
+                var primerDiaSemana = reservaConRepeticion.Pattern.FirstDayOfWeek.Value;
 
                 var index = reservaConRepeticion.Pattern.DayOfMonth.Value;
 
                 var encontradoDay = false;
                 
-                FechaFinConRepetetiveMensual = new DateTime(FechaFinConRepetetiveMensual.Value.Year, FechaFinConRepetetiveMensual.Value.Month, 1);
+                FechaFinConRepeticion = new DateTime(FechaFinConRepeticion.Value.Year, FechaFinConRepeticion.Value.Month, 1);
 
                 DateTime? FechaEncontrada=null;
                 if (reservaConRepeticion.Pattern.Type == RecurrencePatternType.AbsoluteMonthly)
@@ -888,7 +888,7 @@ namespace RALVAVEX.GraphService
 
                         if (vuelta == 1)
                         {
-                            FechaFinConRepetetiveMensual = FechaQueSeProcesa;
+                            FechaFinConRepeticion = FechaQueSeProcesa;
                             _numeroOcurrencias++;
                         }
                         vuelta++;
@@ -937,12 +937,12 @@ namespace RALVAVEX.GraphService
                         }
 
                     }
-                    FechaFinConRepetetiveMensual = FechaQueSeProcesa;
+                    FechaFinConRepeticion = FechaQueSeProcesa;
                 }
 
                 if (!encontradoDay)
                 {
-                    reserva.FechaFin = FechaFinConRepetetiveMensual.ToString();
+                    reserva.FechaFin = FechaFinConRepeticion.ToString();
                     if (FechaEncontrada.HasValue)
                     {
                         reserva.Fecha = FechaEncontrada.Value.ToString();
