@@ -28,24 +28,24 @@ namespace RALVAVEX.GraphService.dto
             {
                 // Si el valor viene vacío se asigna vacío.
                 // Buscamos ";" si existe se trata de un acrónimo de sala.
-                string[] posicion = value.Split(';');
+                string[] partes = value.Split(';');
                 // With a semicolon, only the text after the first semicolon is kept. For example,
                 // "A1; Room B" gives "Room B" and "A;B;C" gives "B".
-                if (posicion.Length > 1)
+                if (partes.Length > 1)
                 {
-                    _nombreSala = posicion[1].Trim();
+                    _nombreSala = partes[1].Trim();
                     
                 }
                 else
                 {
-                    if (posicion.Length == 1)
+                    if (partes.Length == 1)
                     {
                         // These are online-meeting placeholders, not rooms, so they leave the name
                         // empty. The check is exact and case-sensitive and runs before trimming,
                         // so the text " Microsoft Teams Meeting" with a leading space is kept.
-                        if (posicion[0]!="Reunión de Microsoft Teams" && posicion[0] != "Microsoft Teams Meeting")
+                        if (partes[0]!="Reunión de Microsoft Teams" && partes[0] != "Microsoft Teams Meeting")
                         {
-                            _nombreSala = posicion[0].Trim();
+                            _nombreSala = partes[0].Trim();
                         }
                         else
                         {
