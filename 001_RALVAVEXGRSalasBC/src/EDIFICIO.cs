@@ -885,7 +885,7 @@ namespace RALVAVEX.GRSalas.BC
 
 				// Returns a deferred query of anonymous rows. It runs only when enumerated, and
 				// the time-zone columns come from a join on TIME_ZONE.
-				var VAL = from registros in db.EDIFICIO
+				var consulta = from registros in db.EDIFICIO
 						  orderby registros.DESC_EDIFICIO
 						  select new { Codigo = registros.ID_EDIFICIO, 
 									 Descripcion = registros.DESC_EDIFICIO, 
@@ -893,7 +893,7 @@ namespace RALVAVEX.GRSalas.BC
 									 IdPais = registros.ID_PAIS,
 									 IdZonaHoraria = registros.TIME_ZONE.ID_TIME_ZONE,
 									 DescZonaHoraria = registros.TIME_ZONE.DESC_TIME_ZONE};
-				return VAL;		
+				return consulta;		
 			}
 			catch(Exception ex)
 			{
@@ -912,7 +912,7 @@ namespace RALVAVEX.GRSalas.BC
 			{
 				DataLinqDataContext db = new DataLinqDataContext(System.Configuration.ConfigurationManager.ConnectionStrings["conex"].ToString());
 
-				var VAL = (from registros in db.EDIFICIO
+				var consulta = (from registros in db.EDIFICIO
 						  where(filtroDescripcion == string.Empty || registros.DESC_EDIFICIO.Contains(filtroDescripcion))
 						  && (filtroBaja == null || registros.BAJA == filtroBaja)
 						  && (filtroIdPais == null || registros.ID_PAIS == filtroIdPais)
@@ -924,7 +924,7 @@ namespace RALVAVEX.GRSalas.BC
 									 IdPais = registros.ID_PAIS,
 									 IdZonaHoraria = registros.TIME_ZONE.ID_TIME_ZONE,
 									 DescZonaHoraria = registros.TIME_ZONE.DESC_TIME_ZONE});
-				return VAL;		
+				return consulta;		
 			}
 			catch(Exception ex)
 			{
@@ -963,7 +963,7 @@ namespace RALVAVEX.GRSalas.BC
 				DataLinqDataContext db = new DataLinqDataContext(System.Configuration.ConfigurationManager.ConnectionStrings["conex"].ToString());
 
 				// Here the inactive flag is always applied as an exact match.
-				var VAL = (from registros in db.EDIFICIO
+				var consulta = (from registros in db.EDIFICIO
 						  where(filtroDescripcion == string.Empty || registros.DESC_EDIFICIO.Contains(filtroDescripcion))
 						  && registros.BAJA == filtroBaja
 						  && (filtroIdPais == null || registros.ID_PAIS.Equals(filtroIdPais))
@@ -974,7 +974,7 @@ namespace RALVAVEX.GRSalas.BC
 									 IdPais = registros.ID_PAIS,
 									 IdZonaHoraria = registros.TIME_ZONE.ID_TIME_ZONE,
 									 DescZonaHoraria = registros.TIME_ZONE.DESC_TIME_ZONE}).OrderBy(ordenadoPor, new object[] {"Codigo,Descripcion"});
-				return VAL;		
+				return consulta;		
 			}
 			catch(Exception ex)
 			{

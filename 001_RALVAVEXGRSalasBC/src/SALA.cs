@@ -1072,7 +1072,7 @@ namespace RALVAVEX.GRSalas.BC
                         }
                     }
 
-                    LogEntry my = new LogEntry(LogType.LogOperacion, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, ((USUARIO)HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, db.Log.ToString());
+                    new LogEntry(LogType.LogOperacion, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, ((USUARIO)HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, db.Log.ToString());
             }
         }
             catch (System.Data.SqlClient.SqlException sqlex)
@@ -1304,7 +1304,7 @@ namespace RALVAVEX.GRSalas.BC
                     oTx.Dispose();
                     oTx = null;
 
-                    LogEntry my = new LogEntry(LogType.LogOperacion, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, ((USUARIO)HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, db.Log.ToString());
+                    new LogEntry(LogType.LogOperacion, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, ((USUARIO)HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, db.Log.ToString());
             }
             }
             catch (System.Data.SqlClient.SqlException sqlex)
@@ -1405,7 +1405,7 @@ namespace RALVAVEX.GRSalas.BC
                         oTx.Dispose();
                         oTx = null;
 
-                        LogEntry my = new LogEntry(LogType.LogOperacion, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, ((USUARIO)HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, db.Log.ToString());
+                        new LogEntry(LogType.LogOperacion, ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), MethodBase.GetCurrentMethod().ReflectedType.FullName, MethodBase.GetCurrentMethod().Name, ((USUARIO)HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, db.Log.ToString());
                     }
 
                     MandarCorreoBajaSala(db); // mail a todos los solicitantes cuando se da de baja una sala.
@@ -1534,8 +1534,7 @@ namespace RALVAVEX.GRSalas.BC
                         int pos = valor.IndexOf('@');
                         if (pos > -1)
                         {
-                            string retTemp = valor.Substring(0, pos);
-                            retorno.Add(retTemp);
+                            retorno.Add(valor.Substring(0, pos));
                         }
                     }
                 }
@@ -1858,19 +1857,19 @@ namespace RALVAVEX.GRSalas.BC
                                         reg.Horas = new List<RETURN_SALAS_RESERVA.HORAS_SALAS_RESERVA>();
                                     }
                                     //Aqui podemos recoger los diferentes resultados del metodo reservasCalendario
-                                    var val = regReservaSalas[iRs];
+                                    var reservaOffice = regReservaSalas[iRs];
                                     RETURN_SALAS_RESERVA.HORAS_SALAS_RESERVA horasRS = new RETURN_SALAS_RESERVA.HORAS_SALAS_RESERVA();
 
-                                    DateTime fechaFin = DateTime.Parse(val.Hora_Fin);
-                                    DateTime fechaIni = DateTime.Parse(val.Hora_Ini);
+                                    DateTime fechaFin = DateTime.Parse(reservaOffice.Hora_Fin);
+                                    DateTime fechaIni = DateTime.Parse(reservaOffice.Hora_Ini);
 
                                     horasRS.Hora_Fin = fechaFin.ToString("HH:mm");
                                     horasRS.Hora_Ini = fechaIni.ToString("HH:mm");
                                     horasRS.Min_Ini = fechaIni.ToString("mm"); ;
                                     horasRS.Min_Fin = fechaFin.ToString("mm"); ;
-                                    horasRS.Solicitante = val.Email_Solicitante;
+                                    horasRS.Solicitante = reservaOffice.Email_Solicitante;
                                     horasRS.CuentaOffice = regSalas.CuentaOffice;
-                                    if (val.IdReserva != "AAMkADhkZTlhMjc2LTBlOWItNDAwYi1iN2Y4LTc1NWIxOTAzZmUwMwBGAAAAAAB1orGOGH0sS7VhcmJ7Uja4BwBKHM8qlW3xQLJEB9_tqsmrAAAAAAENAABKHM8qlW3xQLJEB9_tqsmrAAUFbV5qAAA=")
+                                    if (reservaOffice.IdReserva != "AAMkADhkZTlhMjc2LTBlOWItNDAwYi1iN2Y4LTc1NWIxOTAzZmUwMwBGAAAAAAB1orGOGH0sS7VhcmJ7Uja4BwBKHM8qlW3xQLJEB9_tqsmrAAAAAAENAABKHM8qlW3xQLJEB9_tqsmrAAUFbV5qAAA=")
                                     { 
                                         reg.Horas.Add(horasRS);
                                     }
@@ -1895,19 +1894,19 @@ namespace RALVAVEX.GRSalas.BC
                             {
                                 if (q3.Count() > 0)
                                 {
-                                    foreach (var val in q3)
+                                    foreach (var ocupacion in q3)
                                     {
-                                        reg.Solicitante = val.Email_Solicitante;
+                                        reg.Solicitante = ocupacion.Email_Solicitante;
                                         if (reg.Horas == null)
                                         {
                                             reg.Horas = new List<RETURN_SALAS_RESERVA.HORAS_SALAS_RESERVA>();
                                         }
                                         RETURN_SALAS_RESERVA.HORAS_SALAS_RESERVA horasRS = new RETURN_SALAS_RESERVA.HORAS_SALAS_RESERVA();
-                                        horasRS.Hora_Fin = int.Parse(val.Hora_Fin).ToString("00") + ":" + int.Parse(val.Min_Fin).ToString("00");
-                                        horasRS.Hora_Ini = int.Parse(val.Hora_Ini).ToString("00") + ":" + int.Parse(val.Min_Ini).ToString("00");
-                                        horasRS.Min_Ini = int.Parse(val.Min_Ini).ToString("00");
-                                        horasRS.Min_Fin = int.Parse(val.Min_Fin).ToString("00");
-                                        horasRS.Solicitante = val.Email_Solicitante;
+                                        horasRS.Hora_Fin = int.Parse(ocupacion.Hora_Fin).ToString("00") + ":" + int.Parse(ocupacion.Min_Fin).ToString("00");
+                                        horasRS.Hora_Ini = int.Parse(ocupacion.Hora_Ini).ToString("00") + ":" + int.Parse(ocupacion.Min_Ini).ToString("00");
+                                        horasRS.Min_Ini = int.Parse(ocupacion.Min_Ini).ToString("00");
+                                        horasRS.Min_Fin = int.Parse(ocupacion.Min_Fin).ToString("00");
+                                        horasRS.Solicitante = ocupacion.Email_Solicitante;
                                         reg.Horas.Add(horasRS);
                                     }
                                     lstRetorno.Add(reg);
@@ -1966,19 +1965,19 @@ namespace RALVAVEX.GRSalas.BC
                         {
                             if (q3.Count() > 0)
                             {
-                                foreach (var val in q3)
+                                foreach (var ocupacion in q3)
                                 {
-                                    reg.Solicitante = val.Email_Solicitante;
+                                    reg.Solicitante = ocupacion.Email_Solicitante;
                                     if (reg.Horas == null)
                                     {
                                         reg.Horas = new List<RETURN_SALAS_RESERVA.HORAS_SALAS_RESERVA>();
                                     }
                                     RETURN_SALAS_RESERVA.HORAS_SALAS_RESERVA horasRS = new RETURN_SALAS_RESERVA.HORAS_SALAS_RESERVA();
-                                    horasRS.Hora_Fin = int.Parse(val.Hora_Fin).ToString("00") + ":" + int.Parse(val.Min_Fin).ToString("00");
-                                    horasRS.Hora_Ini = int.Parse(val.Hora_Ini).ToString("00") + ":" + int.Parse(val.Min_Ini).ToString("00");
-                                    horasRS.Min_Ini = int.Parse(val.Min_Ini).ToString("00");
-                                    horasRS.Min_Fin = int.Parse(val.Min_Fin).ToString("00");
-                                    horasRS.Solicitante = val.Email_Solicitante;
+                                    horasRS.Hora_Fin = int.Parse(ocupacion.Hora_Fin).ToString("00") + ":" + int.Parse(ocupacion.Min_Fin).ToString("00");
+                                    horasRS.Hora_Ini = int.Parse(ocupacion.Hora_Ini).ToString("00") + ":" + int.Parse(ocupacion.Min_Ini).ToString("00");
+                                    horasRS.Min_Ini = int.Parse(ocupacion.Min_Ini).ToString("00");
+                                    horasRS.Min_Fin = int.Parse(ocupacion.Min_Fin).ToString("00");
+                                    horasRS.Solicitante = ocupacion.Email_Solicitante;
                                     reg.Horas.Add(horasRS);
                                 }
                                 lstRetorno.Add(reg);
@@ -2003,7 +2002,7 @@ namespace RALVAVEX.GRSalas.BC
         }
 
         /// <summary>
-        /// Foo que lista los paises que tienen salas.
+        /// Función que lista los paises que tienen salas.
         /// </summary>
         /// <param name="lstPaises">Listado de países.</param>
         /// <returns>Listado de países con salas.</returns>
