@@ -6,19 +6,18 @@ using System.Reflection;
 using Avalora.Criptography;
 
 
-[System.CodeDom.Compiler.GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
 public static class Comun
 {
     public static void RellenaPropiedadesObjeto(object dsValores, object miObjeto)
     {
         try
         {
-            FieldInfo[] vi = dsValores.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public);
-            FieldInfo[] vi2 = miObjeto.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public);
-            for (int i = 0; i <= vi2.Length - 1; i++)
+            FieldInfo[] camposValores = dsValores.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public);
+            FieldInfo[] camposObjeto = miObjeto.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public);
+            for (int i = 0; i <= camposObjeto.Length - 1; i++)
             {
-                object valor = vi[i].GetValue(dsValores);
-                vi2[i].SetValue(miObjeto, valor);
+                object valor = camposValores[i].GetValue(dsValores);
+                camposObjeto[i].SetValue(miObjeto, valor);
             }
         }
         catch (Exception mierror)
