@@ -311,13 +311,13 @@ namespace RALVAVEX.GRSalas.BC
 
     internal class MapeardorTipoRecurso
     {
-        public DatoTipoRecurso cargaTipoRecurso(TIPO_RECURSO salaRecursoActual)
+        public DatoTipoRecurso cargaTipoRecurso(TIPO_RECURSO tipoRecursoActual)
         {
             return new DatoTipoRecurso()
             {
-                BAJA = salaRecursoActual.BAJA,
-                DESC_TIPO_RECURSO = salaRecursoActual.DESC_TIPO_RECURSO,
-                ID_TIPO_RECURSO = salaRecursoActual.ID_TIPO_RECURSO
+                BAJA = tipoRecursoActual.BAJA,
+                DESC_TIPO_RECURSO = tipoRecursoActual.DESC_TIPO_RECURSO,
+                ID_TIPO_RECURSO = tipoRecursoActual.ID_TIPO_RECURSO
             };
         }
     }

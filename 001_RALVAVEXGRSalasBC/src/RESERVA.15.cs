@@ -281,10 +281,10 @@ namespace RALVAVEX.GRSalas.BC
 				// ID_REPETICION numbers the rows 1, 2, 3... in the order they are added, so the
 				// row position within this booking is the identifier. Calling this twice on the
 				// same date adds a second row with the next number.
-				var auxRepetición = 1;
+				var idRepeticion = 1;
 
 				if (this.RESERVA_REPETICION != null && this.RESERVA_REPETICION.Count > 0)
-					auxRepetición = this.RESERVA_REPETICION.Count + 1;
+					idRepeticion = this.RESERVA_REPETICION.Count + 1;
 
 				var repeticion = new RESERVA_REPETICION()
 				{
@@ -292,7 +292,7 @@ namespace RALVAVEX.GRSalas.BC
 					HORA_INI = this.HORA_INI,
 					HORA_FIN = this.HORA_FIN,
 					ID_RESERVA = this.ID_RESERVA,
-					ID_REPETICION = auxRepetición,
+					ID_REPETICION = idRepeticion,
 					ID_SALA = this.ID_SALA,
 					ESTADO = char.Parse("P")
 				};
@@ -660,7 +660,7 @@ namespace RALVAVEX.GRSalas.BC
 				var periodo = this.INTERVALO.Value;
 				var repNumber = this.REPETICIONES.Value;
 				var ordenMes = this.ORDEN_MES.Value;
-				var day = System.Web.HttpContext.Current.Session["DiaSemana"].ToString();
+				var diaSemana = System.Web.HttpContext.Current.Session["DiaSemana"].ToString();
 				var cambiarFecha = false;
 				// The month scan always begins on day 1, so weekdays are counted from the start of
 				// the month.
@@ -669,7 +669,7 @@ namespace RALVAVEX.GRSalas.BC
 
 				for (int n = 0; n < repNumber; n++)
 				{
-					var diaAux = 1;
+					var ordenActual = 1;
 
 					if (n > 0)
 						fecha = fecha.AddMonths(1 + (periodo - 1));
@@ -681,19 +681,19 @@ namespace RALVAVEX.GRSalas.BC
 						var fechaAux = new DateTime(fecha.Year, fecha.Month, j);
 
 
-						switch (int.Parse(day))
+						switch (int.Parse(diaSemana))
 						{
 							#region Lunes
 							case 1:
 								if (fechaAux.DayOfWeek == DayOfWeek.Monday)
 								{
-									// diaAux counts matching weekdays; reaching ORDEN_MES ends the
+									// ordenActual counts matching weekdays; reaching ORDEN_MES ends the
 									// scan. If the month has fewer matches than ORDEN_MES, fecha
 									// is left on the last match of that month.
-									if (diaAux == ordenMes)
+									if (ordenActual == ordenMes)
 										exitFlag = true;
 									else
-										diaAux++;
+										ordenActual++;
 
 									fecha = new DateTime(fecha.Year, fecha.Month, j);
 
@@ -722,10 +722,10 @@ namespace RALVAVEX.GRSalas.BC
 							case 2:
 								if (fechaAux.DayOfWeek == DayOfWeek.Tuesday)
 								{
-									if (diaAux == ordenMes)
+									if (ordenActual == ordenMes)
 										exitFlag = true;
 									else
-										diaAux++;
+										ordenActual++;
 
 									fecha = new DateTime(fecha.Year, fecha.Month, j);
 
@@ -749,10 +749,10 @@ namespace RALVAVEX.GRSalas.BC
 							case 3:
 								if (fechaAux.DayOfWeek == DayOfWeek.Wednesday)
 								{
-									if (diaAux == ordenMes)
+									if (ordenActual == ordenMes)
 										exitFlag = true;
 									else
-										diaAux++;
+										ordenActual++;
 
 									fecha = new DateTime(fecha.Year, fecha.Month, j);
 
@@ -776,10 +776,10 @@ namespace RALVAVEX.GRSalas.BC
 							case 4:
 								if (fechaAux.DayOfWeek == DayOfWeek.Thursday)
 								{
-									if (diaAux == ordenMes)
+									if (ordenActual == ordenMes)
 										exitFlag = true;
 									else
-										diaAux++;
+										ordenActual++;
 									fecha = new DateTime(fecha.Year, fecha.Month, j);
 
 									if (n == 0 && (exitFlag || j + 7 > DateTime.DaysInMonth(fecha.Year, fecha.Month)))
@@ -802,10 +802,10 @@ namespace RALVAVEX.GRSalas.BC
 							case 5:
 								if (fechaAux.DayOfWeek == DayOfWeek.Friday)
 								{
-									if (diaAux == ordenMes)
+									if (ordenActual == ordenMes)
 										exitFlag = true;
 									else
-										diaAux++;
+										ordenActual++;
 
 									fecha = new DateTime(fecha.Year, fecha.Month, j);
 
@@ -829,10 +829,10 @@ namespace RALVAVEX.GRSalas.BC
 							case 6:
 								if (fechaAux.DayOfWeek == DayOfWeek.Saturday)
 								{
-									if (diaAux == ordenMes)
+									if (ordenActual == ordenMes)
 										exitFlag = true;
 									else
-										diaAux++;
+										ordenActual++;
 
 									fecha = new DateTime(fecha.Year, fecha.Month, j);
 
@@ -856,10 +856,10 @@ namespace RALVAVEX.GRSalas.BC
 							case 7:
 								if (fechaAux.DayOfWeek == DayOfWeek.Sunday)
 								{
-									if (diaAux == ordenMes)
+									if (ordenActual == ordenMes)
 										exitFlag = true;
 									else
-										diaAux++;
+										ordenActual++;
 
 									fecha = new DateTime(fecha.Year, fecha.Month, j);
 

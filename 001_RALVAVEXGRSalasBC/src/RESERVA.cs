@@ -779,8 +779,6 @@ namespace RALVAVEX.GRSalas.BC
 		{
 			if ((this.PropertyChanging != null))
 			{
-				// emptyChangingEventArgs is not declared in this part of the class, so it must
-				// come from another part of the partial class.
 				this.PropertyChanging(this, emptyChangingEventArgs);
 			}
 		}
@@ -922,7 +920,7 @@ namespace RALVAVEX.GRSalas.BC
 				// The filter uses this._ID_RESERVA, so the instance must already hold a loaded
 				// reservation id, for example through Obtener or the RESERVA(int) constructor;
 				// only the repetition and resource type ids are read from the argument.
-				IQueryable<RESERVA_REPETICION_TIPO_RECURSO> queryCount = DataLQ.RESERVA_REPETICION_TIPO_RECURSO.Where(registros => registros.ID_RESERVA == this._ID_RESERVA
+				IQueryable<RESERVA_REPETICION_TIPO_RECURSO> recursosPendientes = DataLQ.RESERVA_REPETICION_TIPO_RECURSO.Where(registros => registros.ID_RESERVA == this._ID_RESERVA
 																																								&& registros.ID_REPETICION == resreptiporecurso.ID_REPETICION
 																																								&& registros.GESTIONADO==false
 																																								&& registros.ID_TIPO_RECURSO == resreptiporecurso.ID_TIPO_RECURSO);
@@ -931,9 +929,9 @@ namespace RALVAVEX.GRSalas.BC
 				// is submitted, no log is written, and the scope is disposed without Complete, so
 				// the call does nothing and reports no error. If several match, only the first one
 				// is marked.
-				if (queryCount.Count() > 0)
+				if (recursosPendientes.Count() > 0)
 				{
-					queryCount.First().GESTIONADO = true;
+					recursosPendientes.First().GESTIONADO = true;
 					StringWriter Swriter = new StringWriter();
 					// The StringWriter captures the SQL that LINQ to SQL sends during
 					// SubmitChanges, and that text becomes the body of the audit log entry. It
