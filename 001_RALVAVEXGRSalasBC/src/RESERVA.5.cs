@@ -182,7 +182,7 @@ namespace RALVAVEX.GRSalas.BC
         /// before throwing a BusinessException. Returns true only when no check failed, so callers
         /// never see false.
         /// </summary>
-        private static bool ValidarRepeticion(RESERVA_REPETICION obj)    
+        private static bool ValidarRepeticion(RESERVA_REPETICION repeticion)    
         {
             bool lError = false;
 
@@ -194,7 +194,7 @@ namespace RALVAVEX.GRSalas.BC
 
                 // The date checks are chained with else-if, so a date at DateTime.MinValue reports
                 // only Val_Fecha and not also the past-date message.
-                if (obj.FECHA <= DateTime.MinValue)
+                if (repeticion.FECHA <= DateTime.MinValue)
                 {
                     if (lError == false)
                     {
@@ -205,7 +205,7 @@ namespace RALVAVEX.GRSalas.BC
                     }
                     stErrores.Append("<LI>" + Resources.Resource.Val_Fecha + "</LI>");
                 }
-                else if (obj.FECHA < DateTime.Now.Date)
+                else if (repeticion.FECHA < DateTime.Now.Date)
                 {
                     if (lError == false)
                     {
@@ -215,7 +215,7 @@ namespace RALVAVEX.GRSalas.BC
                     stErrores.Append("<LI>" + Resources.Resource.Val_Fecha_Incorrecta + "</LI>");
                 }
 
-                if (obj.HORA_INI <= TimeSpan.MinValue)
+                if (repeticion.HORA_INI <= TimeSpan.MinValue)
                 {
                     if (lError == false)
                     {
@@ -226,7 +226,7 @@ namespace RALVAVEX.GRSalas.BC
                     stErrores.Append("<LI>" + Resources.Resource.Val_HoraInicio + "</LI>");
                 }
 
-                if (obj.HORA_FIN <= TimeSpan.MinValue)
+                if (repeticion.HORA_FIN <= TimeSpan.MinValue)
                 {
                     if (lError == false)
                     {
@@ -240,7 +240,7 @@ namespace RALVAVEX.GRSalas.BC
                 // The whole booking must end within tiempoMaximoReserva days of this occurrence's
                 // date. For example, with 30 days and FECHA on the 1st, a FECHA_FIN after the 31st
                 // fails.
-                if (obj.RESERVA.FECHA_FIN > obj.FECHA.AddDays(tiempoMaximoReserva))
+                if (repeticion.RESERVA.FECHA_FIN > repeticion.FECHA.AddDays(tiempoMaximoReserva))
                 {
                     if (lError == false)
                     {
@@ -254,7 +254,7 @@ namespace RALVAVEX.GRSalas.BC
 
                 // Equal start and end times pass this check. Only a start strictly later than the
                 // end is reported.
-                if (obj.HORA_INI > obj.HORA_FIN)
+                if (repeticion.HORA_INI > repeticion.HORA_FIN)
                 {
                     if (lError == false)
                     {
@@ -266,7 +266,7 @@ namespace RALVAVEX.GRSalas.BC
                 }
 
                 // Only the empty string is caught here. A null e-mail passes this comparison.
-                if (obj.RESERVA.EMAIL_SOLICITANTE == string.Empty)
+                if (repeticion.RESERVA.EMAIL_SOLICITANTE == string.Empty)
                 {
                     if (lError == false)
                     {
@@ -276,7 +276,7 @@ namespace RALVAVEX.GRSalas.BC
                     stErrores.Append("<LI>" + Resources.Resource.Val_EmailSolicitante + "</LI>");
                 }
 
-                if (obj.RESERVA.EMAIL_PETICIONARIO == string.Empty)
+                if (repeticion.RESERVA.EMAIL_PETICIONARIO == string.Empty)
                 {
                     if (lError == false)
                     {
@@ -286,11 +286,11 @@ namespace RALVAVEX.GRSalas.BC
                     stErrores.Append("<LI>" + Resources.Resource.Val_EmailPeticionario + "</LI>");
                 }
 
-                if (obj.RESERVA_REPETICION_TIPO_RECURSO != null)
+                if (repeticion.RESERVA_REPETICION_TIPO_RECURSO != null)
                 {
                     // Each loop stops at its first fault, so at most one resource-type message is
                     // added, even when several entries are wrong.
-                    foreach (RESERVA_REPETICION_TIPO_RECURSO tipoRec in obj.RESERVA_REPETICION_TIPO_RECURSO)
+                    foreach (RESERVA_REPETICION_TIPO_RECURSO tipoRec in repeticion.RESERVA_REPETICION_TIPO_RECURSO)
                     {
                         if (tipoRec.ID_TIPO_RECURSO <= 0)
                         {
@@ -307,7 +307,7 @@ namespace RALVAVEX.GRSalas.BC
                         // Counting matches in the whole collection finds any ID that appears
                         // twice. The first duplicated entry reached raises the error and stops the
                         // loop.
-                        if (obj.RESERVA_REPETICION_TIPO_RECURSO.Where(r => r.ID_TIPO_RECURSO == tipoRec.ID_TIPO_RECURSO).Count() > 1)
+                        if (repeticion.RESERVA_REPETICION_TIPO_RECURSO.Where(r => r.ID_TIPO_RECURSO == tipoRec.ID_TIPO_RECURSO).Count() > 1)
                         {
                             if (lError == false)
                             {
@@ -323,9 +323,9 @@ namespace RALVAVEX.GRSalas.BC
 
                 // The attendee checks run in order: empty, then repeated, then badly formed. An
                 // empty address stops the loop before the repeat or format checks can report it.
-                if (obj.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE != null && obj.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Count > 0)
+                if (repeticion.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE != null && repeticion.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Count > 0)
                 {
-                    foreach (RESERVA_REPETICION_CONVOCATORIA_ASISTENTE asistente in obj.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE)
+                    foreach (RESERVA_REPETICION_CONVOCATORIA_ASISTENTE asistente in repeticion.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE)
                     {
                         if (asistente.EMAIL_ASISTENTE == string.Empty)
                         {
@@ -339,7 +339,7 @@ namespace RALVAVEX.GRSalas.BC
                             break;
                         }
 
-                        if (obj.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Where(r => r.EMAIL_ASISTENTE == asistente.EMAIL_ASISTENTE).Count() > 1)
+                        if (repeticion.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Where(r => r.EMAIL_ASISTENTE == asistente.EMAIL_ASISTENTE).Count() > 1)
                         {
                             if (lError == false)
                             {
@@ -373,7 +373,7 @@ namespace RALVAVEX.GRSalas.BC
 
                 // Runs after the field checks and shares the same flag and builder. It can append
                 // items or start the list, so the closing tag below must come after this call.
-                ValidarHorariosReservas(obj, ref lError, ref stErrores);
+                ValidarHorariosReservas(repeticion, ref lError, ref stErrores);
 
                 // Close the list only when it was opened, so the thrown message is one well-formed
                 // <UL> block.

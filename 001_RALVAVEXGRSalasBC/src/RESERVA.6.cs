@@ -355,7 +355,7 @@ namespace RALVAVEX.GRSalas.BC
                 s.To.Add(new System.Net.Mail.MailAddress(EMAIL_SOLICITANTE));
 
                 // Configuración de cultura en el mail
-                System.Globalization.CultureInfo ci_Ing = System.Globalization.CultureInfo.CreateSpecificCulture("es-ES");
+                System.Globalization.CultureInfo ci_Esp = System.Globalization.CultureInfo.CreateSpecificCulture("es-ES");
 
                 
 
@@ -364,7 +364,7 @@ namespace RALVAVEX.GRSalas.BC
                 // Hora_Ini and Hora_Fin must hold at least five characters, such as "09:30:00"
                 // giving "09:30", or Substring throws. Min_Ini must be parseable by DateTime.Parse
                 // under the current culture.
-                string Fecha_hora_Reserva = System.DateTime.Parse(RESERVA365.Min_Ini).ToString(ci_Ing.DateTimeFormat.LongDatePattern) + " " + RESERVA365.Hora_Ini.Substring(0,5) + " - " + RESERVA365.Hora_Fin.Substring(0, 5);
+                string Fecha_hora_Reserva = System.DateTime.Parse(RESERVA365.Min_Ini).ToString(ci_Esp.DateTimeFormat.LongDatePattern) + " " + RESERVA365.Hora_Ini.Substring(0,5) + " - " + RESERVA365.Hora_Fin.Substring(0, 5);
 
                 s.Subject = "Reserva de sala: " + DESC_SALA + ". " + Fecha_hora_Reserva;
                 s.Body = ComponeMailResponsableSala365(RESERVA365, EMAIL_SOLICITANTE, DESC_SALA, CUENTA_OFFICE);
@@ -471,10 +471,10 @@ namespace RALVAVEX.GRSalas.BC
             sb.Append(style0 + "Password Pc Sala: " + System.Net.WebUtility.HtmlEncode(RESERVA365.PassCuenta2) + style1);
 
             // Configuración de cultura en el mail
-            System.Globalization.CultureInfo ci_Ing = System.Globalization.CultureInfo.CreateSpecificCulture("es-ES");
+            System.Globalization.CultureInfo ci_Esp = System.Globalization.CultureInfo.CreateSpecificCulture("es-ES");
             
 
-            string Fecha_hora_Reserva = System.DateTime.Parse(RESERVA365.Min_Ini).ToString(ci_Ing.DateTimeFormat.LongDatePattern) + " " + RESERVA365.Hora_Ini.Substring(0, 5) + " - " + RESERVA365.Hora_Fin.Substring(0, 5);
+            string Fecha_hora_Reserva = System.DateTime.Parse(RESERVA365.Min_Ini).ToString(ci_Esp.DateTimeFormat.LongDatePattern) + " " + RESERVA365.Hora_Ini.Substring(0, 5) + " - " + RESERVA365.Hora_Fin.Substring(0, 5);
             
             sb.Append(style0 + "Fecha/Hora de Reserva: " + System.Net.WebUtility.HtmlEncode(Fecha_hora_Reserva) + style1);
             

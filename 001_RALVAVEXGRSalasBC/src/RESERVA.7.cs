@@ -55,22 +55,22 @@ namespace RALVAVEX.GRSalas.BC
             strMensaje.Append("                                " + Resources.Resource.Email_FechaHoraReserva + ": " + Rep.FECHA.ToString(Resources.Resource.Culture.DateTimeFormat.LongDatePattern) + " " + Rep.HORA_INI.Hours.ToString("00") + ":" + Rep.HORA_INI.Minutes.ToString("00") + " - " + Rep.HORA_FIN.Hours.ToString("00") + ":" + Rep.HORA_FIN.Minutes.ToString("00") + "   ");
             strMensaje.Append("                            </font></font>\n");
             strMensaje.Append("                </p>\n");
-            string connect = string.Empty;
+            string idCifrado = string.Empty;
             string url = string.Empty;
             url = HttpContext.Current.Request.Url.Scheme + "://" + HttpContext.Current.Request.Url.Authority + HttpContext.Current.Request.ApplicationPath + "/ReservaExt.aspx";
-            connect = this.SALA.EMAIL_RESPONSABLE + ";GestionReserva;" + ID_RESERVA.ToString() + ";" + Rep.ID_REPETICION.ToString();
+            idCifrado = this.SALA.EMAIL_RESPONSABLE + ";GestionReserva;" + ID_RESERVA.ToString() + ";" + Rep.ID_REPETICION.ToString();
             string ruta = AppDomain.CurrentDomain.BaseDirectory + "Claves";
             if (!System.IO.Directory.Exists(ruta))
             {
                 ruta = @"C:\usuario\desarrollo_3\RALVAVEX_GRSalas\Development\RALVAVEX.GRSalas.UI\Claves";
             }
-            connect = Avalora.Criptography.Criptography.Cifrar(connect
+            idCifrado = Avalora.Criptography.Criptography.Cifrar(idCifrado
                 , string.Format(@"{0}\{1}", ruta, System.Configuration.ConfigurationManager.AppSettings["ficheroClaves"].ToString()));
             strMensaje.Append("                <p align=\"justify\" style=\"text-align: left\">\n");
             strMensaje.Append("                            <font color=\"#00245D\" style=\"font-weight: bolder;\"><font face=\"Tahoma\" size=\"3\">\n");
             strMensaje.Append(Resources.Resource.Email_EnlaceReserva +
                               "                                <a href=" + url + "?Rep=" + Rep.ID_REPETICION.ToString() + "&ID=" +
-                              connect + "> " + Resources.Resource.PulseAqui + " <a/>   ");
+                              idCifrado + "> " + Resources.Resource.PulseAqui + " <a/>   ");
             strMensaje.Append("                            </font></font>\n");
             strMensaje.Append("                </p>\n");
             strMensaje.Append("                    </blockquote>\n");
@@ -372,15 +372,15 @@ namespace RALVAVEX.GRSalas.BC
                         O_email.Body = ComponeMailSolicitud(Rep);
                         O_email.SendMail();
                     }
-                    catch (Exception a)
+                    catch (Exception ex)
                     {
                         IdiomaRecursos();
                         CapturaErroresCorreosReservas(Resources.Resource.NuevaReservaPeticionario);
-                        string mensaje = a.Message + a.StackTrace;
-                        if (a.InnerException != null)
+                        string mensaje = ex.Message + ex.StackTrace;
+                        if (ex.InnerException != null)
                         {
-                            mensaje += a.InnerException.ToString();
-                            mensaje += a.InnerException.StackTrace;
+                            mensaje += ex.InnerException.ToString();
+                            mensaje += ex.InnerException.StackTrace;
                         }
                         new Avalora.LOG.LogEntry(Avalora.LOG.LogType.Advertencia
                             , System.Configuration.ConfigurationManager.AppSettings["AplicacionNombre"].ToString()

@@ -105,7 +105,7 @@ namespace RALVAVEX.GRSalas.BC
                     string MailFrom = GetMailFrom();
                     string SmtpServer = GetSmtpServer();
                     int Timeout = GetTimeout();
-                    string IdiomaPorDefecto = GetIdiomaPorDefecto();
+                    string cultura = GetIdiomaPorDefecto();
                     Avalora.Email.smtpMail MailNet = new Avalora.Email.smtpMail(MailFrom, MailPassword, SmtpServer, PortSmtp, EnableSsl, UseDefaultCredentials, Timeout);
 
                     try
@@ -113,10 +113,10 @@ namespace RALVAVEX.GRSalas.BC
                         pref.Obtener(this.EMAIL_PETICIONARIO);
                         if (pref != null && pref.IDIOMA != null)
                         {
-                            IdiomaPorDefecto = pref.IDIOMA.CULTURA;
+                            cultura = pref.IDIOMA.CULTURA;
                         }
 
-                        Resources.Resource.Culture = new System.Globalization.CultureInfo(IdiomaPorDefecto);
+                        Resources.Resource.Culture = new System.Globalization.CultureInfo(cultura);
                         MailNet.Sender = MailFrom;
                         var personas = (WSRalvavexBuscador.WsPersona[])HttpContext.Current.Session["PERSONAS_SESION"];
 
@@ -163,14 +163,14 @@ namespace RALVAVEX.GRSalas.BC
                             MailNet = new Avalora.Email.smtpMail(MailFrom, MailPassword, SmtpServer, PortSmtp, EnableSsl, UseDefaultCredentials, Timeout);
                             MailNet.Sender = MailFrom;
                             pref = new PREFERENCIAS();
-                            IdiomaPorDefecto = GetIdiomaPorDefecto();
+                            cultura = GetIdiomaPorDefecto();
                             pref.Obtener(this.EMAIL_SOLICITANTE);
                             if (pref != null && pref.IDIOMA != null)
                             {
-                                IdiomaPorDefecto = pref.IDIOMA.CULTURA;
+                                cultura = pref.IDIOMA.CULTURA;
                             }
 
-                            Resources.Resource.Culture = new System.Globalization.CultureInfo(IdiomaPorDefecto);
+                            Resources.Resource.Culture = new System.Globalization.CultureInfo(cultura);
 
                             MailNet.From = mailAddress;
 
@@ -281,7 +281,7 @@ namespace RALVAVEX.GRSalas.BC
                     string MailFrom = GetMailFrom();
                     string SmtpServer = GetSmtpServer();
                     int Timeout = GetTimeout();
-                    string IdiomaPorDefecto = GetIdiomaPorDefecto();
+                    string cultura = GetIdiomaPorDefecto();
                     Avalora.Email.smtpMail MailNet = new Avalora.Email.smtpMail(MailFrom, MailPassword, SmtpServer, PortSmtp, EnableSsl, UseDefaultCredentials, Timeout);
 
                     try
@@ -289,10 +289,10 @@ namespace RALVAVEX.GRSalas.BC
                         pref.Obtener(ReservaAntigua.EMAIL_PETICIONARIO);
                         if (pref != null && pref.IDIOMA != null)
                         {
-                            IdiomaPorDefecto = pref.IDIOMA.CULTURA;
+                            cultura = pref.IDIOMA.CULTURA;
                         }
 
-                        Resources.Resource.Culture = new System.Globalization.CultureInfo(IdiomaPorDefecto);
+                        Resources.Resource.Culture = new System.Globalization.CultureInfo(cultura);
                         MailNet.Sender = MailFrom;
                         var personas = (WSRalvavexBuscador.WsPersona[])HttpContext.Current.Session["PERSONAS_SESION"];
                         if (ReservaAntigua != null && ReservaAntigua.SALA != null)
@@ -330,14 +330,14 @@ namespace RALVAVEX.GRSalas.BC
                             MailNet = new Avalora.Email.smtpMail(MailFrom, MailPassword, SmtpServer, PortSmtp, EnableSsl, UseDefaultCredentials, Timeout);
                             MailNet.Sender = MailFrom;
                             pref = new PREFERENCIAS();
-                            IdiomaPorDefecto = GetIdiomaPorDefecto();
+                            cultura = GetIdiomaPorDefecto();
                             pref.Obtener(ReservaAntigua.EMAIL_SOLICITANTE);
                             if (pref != null && pref.IDIOMA != null)
                             {
-                                IdiomaPorDefecto = pref.IDIOMA.CULTURA;
+                                cultura = pref.IDIOMA.CULTURA;
                             }
 
-                            Resources.Resource.Culture = new System.Globalization.CultureInfo(IdiomaPorDefecto);
+                            Resources.Resource.Culture = new System.Globalization.CultureInfo(cultura);
 
                             MailNet.From = mailAddress;
 

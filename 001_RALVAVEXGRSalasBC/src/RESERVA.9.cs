@@ -22,20 +22,20 @@ namespace RALVAVEX.GRSalas.BC
             {
                 // Only the first repetition with a matching id is used, because of the break
                 // below. If no id matches, no message is sent.
-                foreach (DatoReservaRepeticion o in ReservaAntigua.RESERVA_REPETICION)
+                foreach (DatoReservaRepeticion rep in ReservaAntigua.RESERVA_REPETICION)
                 {
-                    if (o.ID_REPETICION == idRepeticion)
+                    if (rep.ID_REPETICION == idRepeticion)
                     {
                         // Only repetitions that are not already cancelled ("c" in either case) and
                         // fall on today or a later date get a message. Past or already-cancelled
                         // dates are skipped without any error.
-                        if (o.ESTADO.ToString().ToLower() != "c" && o.FECHA >= DateTime.Today)
+                        if (rep.ESTADO.ToString().ToLower() != "c" && rep.FECHA >= DateTime.Today)
                         {
                             // The ESTADO test repeats the one above. The condition is met as soon
                             // as either address is present, but later lines always use
                             // EMAIL_PETICIONARIO, so an empty value there fails inside the inner
                             // try.
-                            if (o.ESTADO.ToString().ToLower() != "c" && (ReservaAntigua.EMAIL_PETICIONARIO != string.Empty || o.SALA.EMAIL_RESPONSABLE != null))
+                            if (rep.ESTADO.ToString().ToLower() != "c" && (ReservaAntigua.EMAIL_PETICIONARIO != string.Empty || rep.SALA.EMAIL_RESPONSABLE != null))
                             {
                              
                                 PREFERENCIAS preferencias = new PREFERENCIAS();
@@ -43,14 +43,14 @@ namespace RALVAVEX.GRSalas.BC
                                 bool enable = GetEnableSsl();
                                 String password = GetEmailPassword();
                                 bool credenciales = GetUseDefaultCredentials();
-                                string from2 = GetMailFrom();
+                                string mailFrom = GetMailFrom();
                                 String host = GetSmtpServer();
                                 int timeout = GetTimeout();
                                 // This default culture is kept when the requester has no stored
                                 // language preference.
                                 string cultura = GetIdiomaPorDefecto();
 
-                                Avalora.Email.smtpMail sm = new Avalora.Email.smtpMail(from2, password, host, port, enable, credenciales, timeout);
+                                Avalora.Email.smtpMail sm = new Avalora.Email.smtpMail(mailFrom, password, host, port, enable, credenciales, timeout);
 
                                 try
                                 {
@@ -68,7 +68,7 @@ namespace RALVAVEX.GRSalas.BC
                                     // recipient's language until the culture is changed again.
                                     RALVAVEX.GRSalas.BC.Resources.Resource.Culture = new System.Globalization.CultureInfo(cultura);
 
-                                    sm.Sender = from2;
+                                    sm.Sender = mailFrom;
 
                                     // sesion_temp is read but never used afterwards. A cast
                                     // failure on this line, though, would still send control to
@@ -80,7 +80,7 @@ namespace RALVAVEX.GRSalas.BC
                                     // practice only the SALA check can stop this block. When it is
                                     // skipped, From stays at whatever smtpMail gave it when it was
                                     // built.
-                                    if (ReservaAntigua != null && o.SALA != null)
+                                    if (ReservaAntigua != null && rep.SALA != null)
                                     {
                                         // u is read but never used. The cast still needs
                                         // USUARIO_SESION to hold a USUARIO or null.
@@ -103,22 +103,22 @@ namespace RALVAVEX.GRSalas.BC
                                         sm.Subject =
                                             RALVAVEX.GRSalas.BC.Resources.Resource.Email_ReservaCanceladaResponsableSala +
                                             ": "
-                                            + o.SALA.EDIFICIO.DESC_EDIFICIO + " "
-                                            + o.SALA.DESC_SALA + " "
-                                            + o.FECHA.ToString(RALVAVEX.GRSalas.BC.Resources.Resource.Culture.DateTimeFormat.LongDatePattern)
-                                            + " " + o.HORA_INI.Hours.ToString("00") + ":" + o.HORA_INI.Minutes.ToString("00")
-                                            + " - " + o.HORA_FIN.Hours.ToString("00") + ":" + o.HORA_FIN.Minutes.ToString("00");
+                                            + rep.SALA.EDIFICIO.DESC_EDIFICIO + " "
+                                            + rep.SALA.DESC_SALA + " "
+                                            + rep.FECHA.ToString(RALVAVEX.GRSalas.BC.Resources.Resource.Culture.DateTimeFormat.LongDatePattern)
+                                            + " " + rep.HORA_INI.Hours.ToString("00") + ":" + rep.HORA_INI.Minutes.ToString("00")
+                                            + " - " + rep.HORA_FIN.Hours.ToString("00") + ":" + rep.HORA_FIN.Minutes.ToString("00");
                                     }
                                     else
                                     {
                                         sm.Subject =
                                             RALVAVEX.GRSalas.BC.Resources.Resource.Email_CancelacionReserva +
                                             ": "
-                                            + o.SALA.EDIFICIO.DESC_EDIFICIO + " "
-                                            + o.SALA.DESC_SALA + " "
-                                            + o.FECHA.ToString(RALVAVEX.GRSalas.BC.Resources.Resource.Culture.DateTimeFormat.LongDatePattern)
-                                            + " " + o.HORA_INI.Hours.ToString("00") + ":" + o.HORA_INI.Minutes.ToString("00")
-                                            + " - " + o.HORA_FIN.Hours.ToString("00") + ":" + o.HORA_FIN.Minutes.ToString("00");
+                                            + rep.SALA.EDIFICIO.DESC_EDIFICIO + " "
+                                            + rep.SALA.DESC_SALA + " "
+                                            + rep.FECHA.ToString(RALVAVEX.GRSalas.BC.Resources.Resource.Culture.DateTimeFormat.LongDatePattern)
+                                            + " " + rep.HORA_INI.Hours.ToString("00") + ":" + rep.HORA_INI.Minutes.ToString("00")
+                                            + " - " + rep.HORA_FIN.Hours.ToString("00") + ":" + rep.HORA_FIN.Minutes.ToString("00");
                                     }
 
                                     // The body is built while the recipient's culture is still
@@ -165,8 +165,8 @@ namespace RALVAVEX.GRSalas.BC
 
                                         // A fresh smtpMail is built for the second message so that
                                         // its To list does not still hold the first recipient.
-                                        sm = new Avalora.Email.smtpMail(from2, password, host, port, enable, credenciales, timeout);
-                                        sm.Sender = from2;
+                                        sm = new Avalora.Email.smtpMail(mailFrom, password, host, port, enable, credenciales, timeout);
+                                        sm.Sender = mailFrom;
 
                                         // The second message uses the From address that was
                                         // captured from the first one. If the first attempt threw
@@ -179,22 +179,22 @@ namespace RALVAVEX.GRSalas.BC
                                             sm.Subject =
                                                 RALVAVEX.GRSalas.BC.Resources.Resource.Email_ReservaCanceladaResponsableSala +
                                                 ": "
-                                                + o.SALA.EDIFICIO.DESC_EDIFICIO + " "
-                                                + o.SALA.DESC_SALA + " "
-                                                + o.FECHA.ToString(RALVAVEX.GRSalas.BC.Resources.Resource.Culture.DateTimeFormat.LongDatePattern)
-                                                + " " + o.HORA_INI.Hours.ToString("00") + ":" + o.HORA_INI.Minutes.ToString("00")
-                                                + " - " + o.HORA_FIN.Hours.ToString("00") + ":" + o.HORA_FIN.Minutes.ToString("00");
+                                                + rep.SALA.EDIFICIO.DESC_EDIFICIO + " "
+                                                + rep.SALA.DESC_SALA + " "
+                                                + rep.FECHA.ToString(RALVAVEX.GRSalas.BC.Resources.Resource.Culture.DateTimeFormat.LongDatePattern)
+                                                + " " + rep.HORA_INI.Hours.ToString("00") + ":" + rep.HORA_INI.Minutes.ToString("00")
+                                                + " - " + rep.HORA_FIN.Hours.ToString("00") + ":" + rep.HORA_FIN.Minutes.ToString("00");
                                         }
                                         else
                                         {
                                             sm.Subject =
                                                 RALVAVEX.GRSalas.BC.Resources.Resource.Email_CancelacionReserva +
                                                 ": "
-                                                + o.SALA.EDIFICIO.DESC_EDIFICIO + " "
-                                                + o.SALA.DESC_SALA + " "
-                                                + o.FECHA.ToString(RALVAVEX.GRSalas.BC.Resources.Resource.Culture.DateTimeFormat.LongDatePattern)
-                                                + " " + o.HORA_INI.Hours.ToString("00") + ":" + o.HORA_INI.Minutes.ToString("00")
-                                                + " - " + o.HORA_FIN.Hours.ToString("00") + ":" + o.HORA_FIN.Minutes.ToString("00");
+                                                + rep.SALA.EDIFICIO.DESC_EDIFICIO + " "
+                                                + rep.SALA.DESC_SALA + " "
+                                                + rep.FECHA.ToString(RALVAVEX.GRSalas.BC.Resources.Resource.Culture.DateTimeFormat.LongDatePattern)
+                                                + " " + rep.HORA_INI.Hours.ToString("00") + ":" + rep.HORA_INI.Minutes.ToString("00")
+                                                + " - " + rep.HORA_FIN.Hours.ToString("00") + ":" + rep.HORA_FIN.Minutes.ToString("00");
 
                                         }
 
@@ -332,9 +332,9 @@ namespace RALVAVEX.GRSalas.BC
             System.Text.StringBuilder mensaje = new System.Text.StringBuilder();
 
 
-            foreach (DatoReservaRepeticion o in RvaOld.RESERVA_REPETICION)
+            foreach (DatoReservaRepeticion rep in RvaOld.RESERVA_REPETICION)
             {
-                if (o.ID_REPETICION == idRepeticion)
+                if (rep.ID_REPETICION == idRepeticion)
                 {
                     mensaje.Append("<html xmlns=\"http://www.w3.org/1999/xhtml\" >\n");
                     mensaje.Append("<head>\n");
@@ -355,11 +355,11 @@ namespace RALVAVEX.GRSalas.BC
                     {
                         // The room comes from the repetition, not from the booking, so each
                         // repetition can have its own room.
-                        mensaje.Append("                                " + RALVAVEX.GRSalas.BC.Resources.Resource.Email_ReservaCanceladaResponsableSala + ": " + o.SALA.EDIFICIO.DESC_EDIFICIO + " " + o.SALA.DESC_SALA + " " + o.SALA.UBICACION + "   ");
+                        mensaje.Append("                                " + RALVAVEX.GRSalas.BC.Resources.Resource.Email_ReservaCanceladaResponsableSala + ": " + rep.SALA.EDIFICIO.DESC_EDIFICIO + " " + rep.SALA.DESC_SALA + " " + rep.SALA.UBICACION + "   ");
                     }
                     else
                     {
-                        mensaje.Append("                                " + RALVAVEX.GRSalas.BC.Resources.Resource.Email_CancelacionReserva + ": " + o.SALA.EDIFICIO.DESC_EDIFICIO + " " + o.SALA.DESC_SALA + " " + o.SALA.UBICACION + "   ");
+                        mensaje.Append("                                " + RALVAVEX.GRSalas.BC.Resources.Resource.Email_CancelacionReserva + ": " + rep.SALA.EDIFICIO.DESC_EDIFICIO + " " + rep.SALA.DESC_SALA + " " + rep.SALA.UBICACION + "   ");
                     }
                     mensaje.Append("                            </font></font>\n");
                     mensaje.Append("                </p>\n");
@@ -384,9 +384,9 @@ namespace RALVAVEX.GRSalas.BC
                     }
                     mensaje.Append("                <p align=\"justify\" style=\"text-align: left\">\n");
                     mensaje.Append("                            <font color=\"#00245D\" style=\"font-weight: bolder;\"><font face=\"Tahoma\" size=\"3\">\n");
-                    mensaje.Append("                                " + RALVAVEX.GRSalas.BC.Resources.Resource.Email_FechaHoraReserva + ": " + o.FECHA.ToString(RALVAVEX.GRSalas.BC.Resources.Resource.Culture.DateTimeFormat.LongDatePattern)
-                                                                    + " " + o.HORA_INI.Hours.ToString("00") + ":" + o.HORA_INI.Minutes.ToString("00")
-                                                                    + " - " + o.HORA_FIN.Hours.ToString("00") + ":" + o.HORA_FIN.Minutes.ToString("00") + "   ");
+                    mensaje.Append("                                " + RALVAVEX.GRSalas.BC.Resources.Resource.Email_FechaHoraReserva + ": " + rep.FECHA.ToString(RALVAVEX.GRSalas.BC.Resources.Resource.Culture.DateTimeFormat.LongDatePattern)
+                                                                    + " " + rep.HORA_INI.Hours.ToString("00") + ":" + rep.HORA_INI.Minutes.ToString("00")
+                                                                    + " - " + rep.HORA_FIN.Hours.ToString("00") + ":" + rep.HORA_FIN.Minutes.ToString("00") + "   ");
                     mensaje.Append("                            </font></font>\n");
                     mensaje.Append("                </p>\n");
 
@@ -441,11 +441,11 @@ namespace RALVAVEX.GRSalas.BC
             {
                 if (Rep.ESTADO == 'A')
                 {
-                    foreach (SALA_TIPO_RECURSO o in Recurso.RESERVA.SALA.SALA_TIPO_RECURSO)
+                    foreach (SALA_TIPO_RECURSO recursoSala in Recurso.RESERVA.SALA.SALA_TIPO_RECURSO)
                     {
                         try
                         {
-                            if (o.ID_TIPO_RECURSO == Recurso.ID_TIPO_RECURSO && !string.IsNullOrEmpty(o.EMAIL_RESPONSABLE))
+                            if (recursoSala.ID_TIPO_RECURSO == Recurso.ID_TIPO_RECURSO && !string.IsNullOrEmpty(recursoSala.EMAIL_RESPONSABLE))
                             {
 
                                 // When the type navigation is not loaded, a detached TIPO_RECURSO
@@ -461,7 +461,7 @@ namespace RALVAVEX.GRSalas.BC
                                 }
 
                                 PREFERENCIAS preferencias = new PREFERENCIAS();
-                                preferencias.Obtener(o.EMAIL_RESPONSABLE);
+                                preferencias.Obtener(recursoSala.EMAIL_RESPONSABLE);
                                 // This reads the app setting directly instead of using
                                 // GetIdiomaPorDefecto. A missing key throws, and that exception is
                                 // reported as a failure for this manager.
@@ -489,7 +489,7 @@ namespace RALVAVEX.GRSalas.BC
                                 // resource, not this instance.
                                 sm.From = new System.Net.Mail.MailAddress(Recurso.RESERVA.EMAIL_PETICIONARIO, Recurso.RESERVA.NOMBRE_PETICIONARIO);
 
-                                sm.To.Add(new System.Net.Mail.MailAddress(o.EMAIL_RESPONSABLE));
+                                sm.To.Add(new System.Net.Mail.MailAddress(recursoSala.EMAIL_RESPONSABLE));
                                 sm.Subject =
                                     RALVAVEX.GRSalas.BC.Resources.Resource.Email_SolicitudRecursoEnSala +
                                     ": "
@@ -501,7 +501,7 @@ namespace RALVAVEX.GRSalas.BC
 
                                 // The booker shown in the body is taken from this instance, while
                                 // the sender comes from Recurso.RESERVA.
-                                sm.Body = ComponeMailResponsableTipoRecurso(Rep, Recurso, o, this.EMAIL_SOLICITANTE);
+                                sm.Body = ComponeMailResponsableTipoRecurso(Rep, Recurso, recursoSala, this.EMAIL_SOLICITANTE);
 
                                 sm.SendMail();
                             }
@@ -510,10 +510,10 @@ namespace RALVAVEX.GRSalas.BC
                         catch (Exception er)
                         {
                             IdiomaRecursos();
-                            // The error text itself reads o.TIPO_RECURSO. If that is null, the
+                            // The error text itself reads recursoSala.TIPO_RECURSO. If that is null, the
                             // catch throws and the outer catch ends the loop for all remaining
                             // managers.
-                            CapturaErroresCorreosReservas(String.Format(RALVAVEX.GRSalas.BC.Resources.Resource.NuevoRecursoReservaResponsable, o.TIPO_RECURSO.DESC_TIPO_RECURSO, o.EMAIL_RESPONSABLE));
+                            CapturaErroresCorreosReservas(String.Format(RALVAVEX.GRSalas.BC.Resources.Resource.NuevoRecursoReservaResponsable, recursoSala.TIPO_RECURSO.DESC_TIPO_RECURSO, recursoSala.EMAIL_RESPONSABLE));
                             new Avalora.LOG.LogEntry(Avalora.LOG.LogType.Error, System.Configuration.ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.FullName, System.Reflection.MethodBase.GetCurrentMethod().Name, ((USUARIO)System.Web.HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, er.Message);
                         }
                     }
@@ -541,9 +541,9 @@ namespace RALVAVEX.GRSalas.BC
                 if (Rep.ESTADO == 'A')
                 {
                     TIPO_RECURSO original = null;
-                    foreach (SALA_TIPO_RECURSO o in Rep.SALA.SALA_TIPO_RECURSO)
+                    foreach (SALA_TIPO_RECURSO recursoSala in Rep.SALA.SALA_TIPO_RECURSO)
                     {
-                        if (o.ID_TIPO_RECURSO == Recurso.ID_TIPO_RECURSO && !string.IsNullOrEmpty(o.EMAIL_RESPONSABLE))
+                        if (recursoSala.ID_TIPO_RECURSO == Recurso.ID_TIPO_RECURSO && !string.IsNullOrEmpty(recursoSala.EMAIL_RESPONSABLE))
                         {
                             try
                             {
@@ -564,7 +564,7 @@ namespace RALVAVEX.GRSalas.BC
                                 }
 
                                 PREFERENCIAS preferencias = new PREFERENCIAS();
-                                preferencias.Obtener(o.EMAIL_RESPONSABLE);
+                                preferencias.Obtener(recursoSala.EMAIL_RESPONSABLE);
                                 string cultura = System.Configuration.ConfigurationManager.AppSettings["IdiomaPorDefecto"].ToString();
                                 if (preferencias != null && preferencias.IDIOMA != null)
                                 {
@@ -585,7 +585,7 @@ namespace RALVAVEX.GRSalas.BC
                                 string solicitante = ((USUARIO)System.Web.HttpContext.Current.Session["USUARIO_SESION"]).NOMBRE + " " + ((USUARIO)System.Web.HttpContext.Current.Session["USUARIO_SESION"]).APELLIDO1;
                                 sm.From = new System.Net.Mail.MailAddress(this.EMAIL_PETICIONARIO, this.NOMBRE_PETICIONARIO);
 
-                                sm.To.Add(new System.Net.Mail.MailAddress(o.EMAIL_RESPONSABLE));
+                                sm.To.Add(new System.Net.Mail.MailAddress(recursoSala.EMAIL_RESPONSABLE));
                                 sm.Subject =
                                     RALVAVEX.GRSalas.BC.Resources.Resource.Email_SolicitudRecursoEnSala +
                                     ": "
@@ -596,14 +596,14 @@ namespace RALVAVEX.GRSalas.BC
                                     + " - " + Rep.HORA_FIN.Hours.ToString("00") + ":" + Rep.HORA_FIN.Minutes.ToString("00");
 
 
-                                sm.Body = ComponeMailResponsableTipoRecursoRepeticion(Rep, original, o, this.EMAIL_SOLICITANTE);
+                                sm.Body = ComponeMailResponsableTipoRecursoRepeticion(Rep, original, recursoSala, this.EMAIL_SOLICITANTE);
 
                                 sm.SendMail();
                             }
                             catch (Exception er)
                             {
                                 IdiomaRecursos();
-                                CapturaErroresCorreosReservas(String.Format(RALVAVEX.GRSalas.BC.Resources.Resource.NuevoRecursoReservaResponsable, o.TIPO_RECURSO.DESC_TIPO_RECURSO, o.EMAIL_RESPONSABLE)); ;
+                                CapturaErroresCorreosReservas(String.Format(RALVAVEX.GRSalas.BC.Resources.Resource.NuevoRecursoReservaResponsable, recursoSala.TIPO_RECURSO.DESC_TIPO_RECURSO, recursoSala.EMAIL_RESPONSABLE)); ;
                                 new Avalora.LOG.LogEntry(Avalora.LOG.LogType.Error, System.Configuration.ConfigurationManager.AppSettings["AplicacionNombre"].ToString(), System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.FullName, System.Reflection.MethodBase.GetCurrentMethod().Name, ((USUARIO)System.Web.HttpContext.Current.Session["USUARIO_SESION"]).EMAIL, er.Message);
 
                             }
