@@ -255,7 +255,7 @@ namespace RALVAVEX.GRSalas.BC
             return msgEmailBuilder.ToString();
         }
 
-        private string ComponeMailResponsableTipoRecursoRepeticion(RESERVA_REPETICION Rep, TIPO_RECURSO recursoReserva
+        private string ComponeMailResponsableTipoRecursoRepeticion(RESERVA_REPETICION Rep, TIPO_RECURSO tipoRecurso
             , SALA_TIPO_RECURSO recursoSala, String emailSolicitante)
         {
             StringBuilder msgEmailBuilder = new StringBuilder();
@@ -308,7 +308,7 @@ namespace RALVAVEX.GRSalas.BC
 
             msgEmailBuilder.Append("                <p align=\"justify\" style=\"text-align: left\">\n");
             msgEmailBuilder.Append("                            <font color=\"#00245D\" style=\"font-weight: bolder;\"><font face=\"Tahoma\" size=\"3\">\n");
-            msgEmailBuilder.Append("                                " + Resources.Resource.Email_RecursoSolicitado + ": " + recursoReserva.DESC_TIPO_RECURSO + "   ");
+            msgEmailBuilder.Append("                                " + Resources.Resource.Email_RecursoSolicitado + ": " + tipoRecurso.DESC_TIPO_RECURSO + "   ");
             msgEmailBuilder.Append("                            </font></font>\n");
             msgEmailBuilder.Append("                </p>\n");
 
@@ -318,7 +318,7 @@ namespace RALVAVEX.GRSalas.BC
                    + HttpContext.Current.Request.Url.Authority
                    + HttpContext.Current.Request.ApplicationPath + "/ReservaExt.aspx";
             Valor = recursoSala.EMAIL_RESPONSABLE + ";GestionTipoRecurso;" + this.ID_RESERVA.ToString() + ";" + Rep.ID_REPETICION.ToString() + ";"
-                            + recursoReserva.ID_TIPO_RECURSO.ToString();
+                            + tipoRecurso.ID_TIPO_RECURSO.ToString();
             string RutaFicheroClaves = AppDomain.CurrentDomain.BaseDirectory + "Claves";
             if (!Directory.Exists(RutaFicheroClaves))
             {

@@ -102,11 +102,10 @@ namespace RALVAVEX.GRSalas.BC
                                                                                                         Rep.HORA_INI.Hours.ToString("00") + ":" + Rep.HORA_INI.Minutes.ToString("00") + " - " +
                                                                                                         Rep.HORA_FIN.Hours.ToString("00") + ":" + Rep.HORA_FIN.Minutes.ToString("00");
 
-                                            string strDescTipoRecurso = RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO;
                                             // The body lists only the cancelled type's
                                             // description; the rest comes from the repetition
                                             // found by idRepeticion.
-                                            mail.Body = ComponeMailResponsableTipoRecursoCancelacionConDato(ReservaAntigua, idRepeticion, strDescTipoRecurso);
+                                            mail.Body = ComponeMailResponsableTipoRecursoCancelacionConDato(ReservaAntigua, idRepeticion, RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO);
 
                                             mail.SendMail();
                                         }
@@ -169,18 +168,18 @@ namespace RALVAVEX.GRSalas.BC
                         // cancelled.
                         if (Rep.ESTADO.ToString().ToLower() != "c" && Rep.FECHA >= DateTime.Today && recursosBorrados != null)
                         {
-                            foreach (DatoReservaTipoRecurso RepTipoRec in recursosBorrados)
+                            foreach (DatoReservaTipoRecurso recursoBorrado in recursosBorrados)
                             {
                                 if (Rep.RESERVA_REPETICION_TIPO_RECURSO.Count() > 0)
                                 {
-                                    foreach (DatoReservaRepeticionTipoRecurso RepTipoReserRec in Rep.RESERVA_REPETICION_TIPO_RECURSO)
+                                    foreach (DatoReservaRepeticionTipoRecurso RepTipoRec in Rep.RESERVA_REPETICION_TIPO_RECURSO)
                                     {
                                         foreach (DatoSalaTipoRecurso tipoRecurso in Rep.SALA.SALA_TIPO_RECURSO)
                                         {
                                             // A mail is sent only when the removed type is still
                                             // on the repetition and the room defines a responsible
                                             // for it. All three ids must agree.
-                                            if (RepTipoRec.ID_TIPO_RECURSO == RepTipoReserRec.ID_TIPO_RECURSO && tipoRecurso.ID_TIPO_RECURSO == RepTipoReserRec.ID_TIPO_RECURSO && !String.IsNullOrEmpty(tipoRecurso.EMAIL_RESPONSABLE))
+                                            if (recursoBorrado.ID_TIPO_RECURSO == RepTipoRec.ID_TIPO_RECURSO && tipoRecurso.ID_TIPO_RECURSO == RepTipoRec.ID_TIPO_RECURSO && !String.IsNullOrEmpty(tipoRecurso.EMAIL_RESPONSABLE))
                                             {
                                                 try
                                                 {
@@ -219,8 +218,7 @@ namespace RALVAVEX.GRSalas.BC
                                                                                                                               Rep.HORA_INI.Hours.ToString("00") + ":" + Rep.HORA_INI.Minutes.ToString("00") + " - " +
                                                                                                                               Rep.HORA_FIN.Hours.ToString("00") + ":" + Rep.HORA_FIN.Minutes.ToString("00");
 
-                                                    string strDescTipoRecurso = RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO;
-                                                    mail.Body = ComponeMailResponsableTipoRecursoCancelacionConDato(ReservaAntigua, idRepeticion, strDescTipoRecurso);
+                                                    mail.Body = ComponeMailResponsableTipoRecursoCancelacionConDato(ReservaAntigua, idRepeticion, recursoBorrado.TIPO_RECURSO.DESC_TIPO_RECURSO);
 
                                                     mail.SendMail();
                                                 }
@@ -230,7 +228,7 @@ namespace RALVAVEX.GRSalas.BC
                                                     // description, which is the same type as the removed
                                                     // one because the ids matched.
                                                     IdiomaRecursos();
-                                                    CapturaErroresCorreosReservas(String.Format(Resources.Resource.CancelacionRecursoReservaResponsable, RepTipoReserRec.TIPO_RECURSO.DESC_TIPO_RECURSO, tipoRecurso.EMAIL_RESPONSABLE));
+                                                    CapturaErroresCorreosReservas(String.Format(Resources.Resource.CancelacionRecursoReservaResponsable, RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO, tipoRecurso.EMAIL_RESPONSABLE));
 
                                                     new LogEntry(LogType.Error,
                                                                  ConfigurationManager.AppSettings["AplicacionNombre"].ToString(),
@@ -280,15 +278,15 @@ namespace RALVAVEX.GRSalas.BC
                         // Unlike the other overloads there is no FECHA >= today condition here.
                         if (Rep.ESTADO.ToString().ToLower() != "c" && recursosBorrados != null)
                         {
-                            foreach (DatoReservaRepeticionTipoRecurso RepTipoRec in recursosBorrados)
+                            foreach (DatoReservaRepeticionTipoRecurso recursoBorrado in recursosBorrados)
                             {
                                 if (Rep.RESERVA_REPETICION_TIPO_RECURSO.Count() > 0)
                                 {
-                                    foreach (DatoReservaRepeticionTipoRecurso RepTipoReserRec in Rep.RESERVA_REPETICION_TIPO_RECURSO)
+                                    foreach (DatoReservaRepeticionTipoRecurso RepTipoRec in Rep.RESERVA_REPETICION_TIPO_RECURSO)
                                     {
                                         foreach (DatoSalaTipoRecurso tipoRecurso in Rep.SALA.SALA_TIPO_RECURSO)
                                         {
-                                            if (RepTipoRec.ID_TIPO_RECURSO == RepTipoReserRec.ID_TIPO_RECURSO && tipoRecurso.ID_TIPO_RECURSO == RepTipoReserRec.ID_TIPO_RECURSO && !String.IsNullOrEmpty(tipoRecurso.EMAIL_RESPONSABLE))
+                                            if (recursoBorrado.ID_TIPO_RECURSO == RepTipoRec.ID_TIPO_RECURSO && tipoRecurso.ID_TIPO_RECURSO == RepTipoRec.ID_TIPO_RECURSO && !String.IsNullOrEmpty(tipoRecurso.EMAIL_RESPONSABLE))
                                             {
                                                 try
                                                 {
@@ -327,15 +325,14 @@ namespace RALVAVEX.GRSalas.BC
                                                                                                                               Rep.HORA_INI.Hours.ToString("00") + ":" + Rep.HORA_INI.Minutes.ToString("00") + " - " +
                                                                                                                               Rep.HORA_FIN.Hours.ToString("00") + ":" + Rep.HORA_FIN.Minutes.ToString("00");
 
-                                                    string strDescTipoRecurso = RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO;
-                                                    mail.Body = ComponeMailResponsableTipoRecursoCancelacionConDato(ReservaAntigua, idRepeticion, strDescTipoRecurso);
+                                                    mail.Body = ComponeMailResponsableTipoRecursoCancelacionConDato(ReservaAntigua, idRepeticion, recursoBorrado.TIPO_RECURSO.DESC_TIPO_RECURSO);
 
                                                     mail.SendMail();
                                                 }
                                                 catch (Exception exMail)
                                                 {
                                                     IdiomaRecursos();
-                                                    CapturaErroresCorreosReservas(String.Format(Resources.Resource.CancelacionRecursoReservaResponsable, RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO, tipoRecurso.EMAIL_RESPONSABLE));
+                                                    CapturaErroresCorreosReservas(String.Format(Resources.Resource.CancelacionRecursoReservaResponsable, recursoBorrado.TIPO_RECURSO.DESC_TIPO_RECURSO, tipoRecurso.EMAIL_RESPONSABLE));
 
                                                     new LogEntry(LogType.Error,
                                                                  ConfigurationManager.AppSettings["AplicacionNombre"].ToString(),
@@ -382,7 +379,7 @@ namespace RALVAVEX.GRSalas.BC
             {
                 if (recursosBorrados != null)
                 {
-                    foreach (RESERVA_TIPO_RECURSO RepTipoRec in recursosBorrados)
+                    foreach (RESERVA_TIPO_RECURSO recursoBorrado in recursosBorrados)
                     {
                         try
                         {
@@ -425,8 +422,7 @@ namespace RALVAVEX.GRSalas.BC
                                                                                                         Rep.HORA_FIN.Hours.ToString("00") + ":" + Rep.HORA_FIN.Minutes.ToString("00");
 
                             // The body names the removed resource.
-                            string strDescTipoRecurso = RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO;
-                            mail.Body = ComponeMailResponsableTipoRecursoCancelacion(Rep, strDescTipoRecurso, ReservaAntigua.EMAIL_SOLICITANTE);
+                            mail.Body = ComponeMailResponsableTipoRecursoCancelacion(Rep, recursoBorrado.TIPO_RECURSO.DESC_TIPO_RECURSO, ReservaAntigua.EMAIL_SOLICITANTE);
 
                             mail.SendMail();
                         }
@@ -437,7 +433,7 @@ namespace RALVAVEX.GRSalas.BC
                             // recipient's.
                             IdiomaRecursos();
 
-                            CapturaErroresCorreosReservas(String.Format(Resources.Resource.CancelacionRecursoReservaResponsable, RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO, Rep.SALA.EMAIL_RESPONSABLE));
+                            CapturaErroresCorreosReservas(String.Format(Resources.Resource.CancelacionRecursoReservaResponsable, recursoBorrado.TIPO_RECURSO.DESC_TIPO_RECURSO, Rep.SALA.EMAIL_RESPONSABLE));
 
                             new LogEntry(LogType.Error,
                                          ConfigurationManager.AppSettings["AplicacionNombre"].ToString(),
@@ -498,8 +494,7 @@ namespace RALVAVEX.GRSalas.BC
                                                         Rep.HORA_INI.Hours.ToString("00") + ":" + Rep.HORA_INI.Minutes.ToString("00") + " - " +
                                                         Rep.HORA_FIN.Hours.ToString("00") + ":" + Rep.HORA_FIN.Minutes.ToString("00");
 
-                                        string strDescTipoRecurso = RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO;
-                                        mail.Body = ComponeMailResponsableTipoRecursoCancelacion(Rep, strDescTipoRecurso, ReservaAntigua.EMAIL_SOLICITANTE);
+                                        mail.Body = ComponeMailResponsableTipoRecursoCancelacion(Rep, RepTipoRec.TIPO_RECURSO.DESC_TIPO_RECURSO, ReservaAntigua.EMAIL_SOLICITANTE);
 
                                         mail.SendMail();
                                     }

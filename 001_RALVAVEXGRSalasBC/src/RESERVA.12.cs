@@ -612,7 +612,7 @@ namespace RALVAVEX.GRSalas.BC
         public void EnviaMailConvocatoriaReunion(RESERVA Reserva, Av.Email.smtpReunion.MethodType metodoConvocatoria, List<RESERVA_CONVOCATORIA_ASISTENTE> nuevosAsistentes)
         {
             //Enviamos tantos correos como repeticion de reserva existan con la repeticiones seleccionada
-            foreach (RESERVA_REPETICION f in Reserva.RESERVA_REPETICION)
+            foreach (RESERVA_REPETICION Rep in Reserva.RESERVA_REPETICION)
             {
                 try
                 {
@@ -662,9 +662,9 @@ namespace RALVAVEX.GRSalas.BC
                         smpt.Subject = Asunto;
                         smpt.Body = ComponeMailConvocatoriaReunion(Reserva);
 
-                        // The meeting covers only repetition f, through the "--" ID form with
+                        // The meeting covers only repetition Rep, through the "--" ID form with
                         // Count 1.
-                        smpt.Convocatoria = getConvocatoriaRepeticion(Reserva, f, smpt, metodoConvocatoria);
+                        smpt.Convocatoria = getConvocatoriaRepeticion(Reserva, Rep, smpt, metodoConvocatoria);
 
                         smpt.SendMail();
                     }
@@ -675,7 +675,7 @@ namespace RALVAVEX.GRSalas.BC
                     IdiomaRecursos();
                     // The failure message uses this repetition's date and hours, so the notice
                     // names the occurrence that failed.
-                    CapturaErroresCorreosReservas(string.Format(Resource.NuevaConvocatoriaReserva, f.FECHA.ToString(Resource.Culture.DateTimeFormat.LongDatePattern), f.HORA_INI.Hours.ToString("00"), f.HORA_FIN.Hours.ToString("00")));
+                    CapturaErroresCorreosReservas(string.Format(Resource.NuevaConvocatoriaReserva, Rep.FECHA.ToString(Resource.Culture.DateTimeFormat.LongDatePattern), Rep.HORA_INI.Hours.ToString("00"), Rep.HORA_FIN.Hours.ToString("00")));
                     Avalora.LOG.LogEntry registroFallo = new Avalora.LOG.LogEntry(Avalora.LOG.LogType.App,
                            ConfigurationManager.AppSettings["AplicacionNombre"].ToString(),
                            System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.FullName, System.Reflection.MethodBase.GetCurrentMethod().Name,

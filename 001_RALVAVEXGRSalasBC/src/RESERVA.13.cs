@@ -137,14 +137,14 @@ namespace RALVAVEX.GRSalas.BC
                     // The requester always comes first in the recipient list.
                     mail.To.Add(new MailAddress(obj.RESERVA.EMAIL_SOLICITANTE, obj.RESERVA.NOMBRE_SOLICITANTE));
 
-                    foreach (RESERVA_REPETICION_CONVOCATORIA_ASISTENTE item in obj.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE)
+                    foreach (RESERVA_REPETICION_CONVOCATORIA_ASISTENTE asistente in obj.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE)
                     {
                         // Attendees whose address equals the requester's are skipped, so the
                         // requester is not listed twice. This is an exact, case-sensitive string
                         // comparison.
-                        if (item.EMAIL_ASISTENTE != obj.RESERVA.EMAIL_SOLICITANTE)
+                        if (asistente.EMAIL_ASISTENTE != obj.RESERVA.EMAIL_SOLICITANTE)
                         {
-                            mail.To.Add(new System.Net.Mail.MailAddress(item.EMAIL_ASISTENTE, item.NOMBRE_ASISTENTE));
+                            mail.To.Add(new System.Net.Mail.MailAddress(asistente.EMAIL_ASISTENTE, asistente.NOMBRE_ASISTENTE));
                         }
                     }
 
@@ -215,11 +215,11 @@ namespace RALVAVEX.GRSalas.BC
                                 mail.From = new MailAddress(mailFrom);
                                 mail.To.Add(new MailAddress(reservaAntigua.EMAIL_SOLICITANTE, reservaAntigua.NOMBRE_SOLICITANTE));
 
-                                foreach (DatoReservaRepeticionConvocatoriaAsistente item2 in item.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE)
+                                foreach (DatoReservaRepeticionConvocatoriaAsistente asistente in item.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE)
                                 {
-                                    if (item2.EMAIL_ASISTENTE != reservaAntigua.EMAIL_SOLICITANTE)
+                                    if (asistente.EMAIL_ASISTENTE != reservaAntigua.EMAIL_SOLICITANTE)
                                     {
-                                        mail.To.Add(new MailAddress(item2.EMAIL_ASISTENTE, item2.NOMBRE_ASISTENTE));
+                                        mail.To.Add(new MailAddress(asistente.EMAIL_ASISTENTE, asistente.NOMBRE_ASISTENTE));
                                     }
                                 }
 
@@ -305,11 +305,11 @@ namespace RALVAVEX.GRSalas.BC
                     // out below.
                     mail.To.Add(new MailAddress(obj.RESERVA.EMAIL_SOLICITANTE, obj.RESERVA.NOMBRE_SOLICITANTE));
 
-                    foreach (RESERVA_REPETICION_CONVOCATORIA_ASISTENTE item in obj.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE)
+                    foreach (RESERVA_REPETICION_CONVOCATORIA_ASISTENTE asistente in obj.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE)
                     {
-                        if (item.EMAIL_ASISTENTE != obj.RESERVA.EMAIL_SOLICITANTE)
+                        if (asistente.EMAIL_ASISTENTE != obj.RESERVA.EMAIL_SOLICITANTE)
                         {
-                            mail.To.Add(new System.Net.Mail.MailAddress(item.EMAIL_ASISTENTE, item.NOMBRE_ASISTENTE));
+                            mail.To.Add(new System.Net.Mail.MailAddress(asistente.EMAIL_ASISTENTE, asistente.NOMBRE_ASISTENTE));
                         }
                     }
 
@@ -382,11 +382,11 @@ namespace RALVAVEX.GRSalas.BC
 
                                 // The recipients come from the list passed in, not from the
                                 // attendees stored on the date.
-                                foreach (RESERVA_REPETICION_CONVOCATORIA_ASISTENTE item2 in lstAsistentes)
+                                foreach (RESERVA_REPETICION_CONVOCATORIA_ASISTENTE asistente in lstAsistentes)
                                 {
-                                    if (item2.EMAIL_ASISTENTE != reservaAntigua.EMAIL_SOLICITANTE)
+                                    if (asistente.EMAIL_ASISTENTE != reservaAntigua.EMAIL_SOLICITANTE)
                                     {
-                                        mail.To.Add(new MailAddress(item2.EMAIL_ASISTENTE, item2.NOMBRE_ASISTENTE));
+                                        mail.To.Add(new MailAddress(asistente.EMAIL_ASISTENTE, asistente.NOMBRE_ASISTENTE));
                                     }
                                 }
 
@@ -435,17 +435,17 @@ namespace RALVAVEX.GRSalas.BC
         private string ComponeMailConvocatoriaReunion(RESERVA Reserva)
         {
             string MailBody = Resource.Email_ConvocatoriaReunion + ":  " + Reserva.DESCRIPCION + " \r\n ";
-            string NombrePeticionario = string.Empty;
+            string NombreOrganizador = string.Empty;
             // When the petitioner and requester addresses match, ignoring case and surrounding
             // spaces, the petitioner's name is shown. Otherwise the requester's name is shown.
             // Either way the format is "Name (address)".
             if (Reserva.EMAIL_PETICIONARIO.ToLower().Trim() == Reserva.EMAIL_SOLICITANTE.ToLower().Trim())
-                NombrePeticionario = string.Format("{0} ({1})", Reserva.NOMBRE_PETICIONARIO, Reserva.EMAIL_PETICIONARIO);
+                NombreOrganizador = string.Format("{0} ({1})", Reserva.NOMBRE_PETICIONARIO, Reserva.EMAIL_PETICIONARIO);
             else
-                NombrePeticionario = string.Format("{0} ({1})", Reserva.NOMBRE_SOLICITANTE, Reserva.EMAIL_SOLICITANTE);
+                NombreOrganizador = string.Format("{0} ({1})", Reserva.NOMBRE_SOLICITANTE, Reserva.EMAIL_SOLICITANTE);
 
             
-            MailBody += " " + Resource.Email_Organizador + ": " + NombrePeticionario.Trim() + " \r\n ";
+            MailBody += " " + Resource.Email_Organizador + ": " + NombreOrganizador.Trim() + " \r\n ";
 
             // A null or empty OBSERVACIONES gives the fixed text "Sin asunto".
             if (string.IsNullOrEmpty(Reserva.OBSERVACIONES))
@@ -469,17 +469,17 @@ namespace RALVAVEX.GRSalas.BC
         public static string ComponeMailConvocatoriaReunionConDato(DatoReserva ReservaAntigua)
         {
             string MailBody = Resource.Email_ConvocatoriaReunion + ":  " + ReservaAntigua.DESCRIPCION + " \r\n ";
-            string NombrePeticionario = string.Empty;
+            string NombreOrganizador = string.Empty;
             
 
             // The organiser is chosen the same way: the petitioner when both addresses match
             // ignoring case and spaces, otherwise the requester.
             if (ReservaAntigua.EMAIL_PETICIONARIO.ToLower().Trim() == ReservaAntigua.EMAIL_SOLICITANTE.ToLower().Trim())
-                NombrePeticionario = string.Format("{0} ({1})", ReservaAntigua.NOMBRE_PETICIONARIO, ReservaAntigua.EMAIL_PETICIONARIO);
+                NombreOrganizador = string.Format("{0} ({1})", ReservaAntigua.NOMBRE_PETICIONARIO, ReservaAntigua.EMAIL_PETICIONARIO);
             else
-                NombrePeticionario = string.Format("{0} ({1})", ReservaAntigua.NOMBRE_SOLICITANTE, ReservaAntigua.EMAIL_SOLICITANTE);
+                NombreOrganizador = string.Format("{0} ({1})", ReservaAntigua.NOMBRE_SOLICITANTE, ReservaAntigua.EMAIL_SOLICITANTE);
                         
-            MailBody += " " + Resource.Email_Organizador + ": " + NombrePeticionario.Trim() + " \r\n ";
+            MailBody += " " + Resource.Email_Organizador + ": " + NombreOrganizador.Trim() + " \r\n ";
 
             if (string.IsNullOrEmpty(ReservaAntigua.OBSERVACIONES))
             {

@@ -252,10 +252,10 @@ namespace RALVAVEX.GRSalas.BC
 						EnviaMailResponsableTipoRecurso(rep);
 					}
 					//lanzando la insercion en el log de operaciones
-					USUARIO uLogCancel = (USUARIO)HttpContext.Current.Session["USUARIO_SESION"];
-					string usuarioLogCancel = uLogCancel.NOMBRE + " " + uLogCancel.APELLIDO1 + " " + uLogCancel.APELLIDO2 + " (" + uLogCancel.EMAIL + ")";
-					LogOperacionesSalas log_operacionesCancel = new LogOperacionesSalas();
-					log_operacionesCancel.GuardarDatosLOG(rep.ID_RESERVA, rep.ID_REPETICION, true, rep.FECHA, usuarioLogCancel);
+					USUARIO u = (USUARIO)HttpContext.Current.Session["USUARIO_SESION"];
+					string usuario = u.NOMBRE + " " + u.APELLIDO1 + " " + u.APELLIDO2 + " (" + u.EMAIL + ")";
+					LogOperacionesSalas log_operaciones = new LogOperacionesSalas();
+					log_operaciones.GuardarDatosLOG(rep.ID_RESERVA, rep.ID_REPETICION, true, rep.FECHA, usuario);
 				}
             }
 
@@ -550,18 +550,17 @@ namespace RALVAVEX.GRSalas.BC
             {
 
                 // Sacamos el Time Zone establecido en el edificio de la sala.
-                var req = from rr1 in db.EDIFICIO
-                          join rr2 in db.TIME_ZONE
-                          on rr1.ID_TIME_ZONE equals rr2.ID_TIME_ZONE
-                          where rr1.ID_EDIFICIO == sala.ID_EDIFICIO
-                          select rr2;
+                var req = from edificio in db.EDIFICIO
+                          join zona in db.TIME_ZONE
+                          on edificio.ID_TIME_ZONE equals zona.ID_TIME_ZONE
+                          where edificio.ID_EDIFICIO == sala.ID_EDIFICIO
+                          select zona;
 
                 // Only the first time zone linked to the building of the room is used.
                 TIME_ZONE tz = req.FirstOrDefault();
                 // The offset is worked out from the stored VTIMEZONE text. Per the summary it is
                 // in minutes, for example 60 for a zone one hour ahead.
-                double offset = smtpReunion.SacarOffSetTo(tz.VTIMEZONE);
-                return offset;
+                return smtpReunion.SacarOffSetTo(tz.VTIMEZONE);
             }
 
         }
