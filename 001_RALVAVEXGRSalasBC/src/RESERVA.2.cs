@@ -222,9 +222,9 @@ namespace RALVAVEX.GRSalas.BC
                                     // attendees: incoming ones whose e-mail is not among the
                                     // stored attendees.
                                     duplicados = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE
-                                        .Where(asistentesBBDD =>
-                                        !Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Select(nuevosAsistentes => nuevosAsistentes.EMAIL_ASISTENTE)
-                                        .Contains(asistentesBBDD.EMAIL_ASISTENTE)).ToList();
+                                        .Where(nuevosAsistentes =>
+                                        !Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Select(asistentesBBDD => asistentesBBDD.EMAIL_ASISTENTE)
+                                        .Contains(nuevosAsistentes.EMAIL_ASISTENTE)).ToList();
                                 }
                                 else
                                 {
@@ -260,7 +260,7 @@ namespace RALVAVEX.GRSalas.BC
                         // the list.
                         if (Registro.RESERVA_CONVOCATORIA != null && Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE != null)
                         {
-                            asistentesOriginales = Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Select(nuevosAsistentes => nuevosAsistentes).ToList();
+                            asistentesOriginales = Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Select(asistentesBBDD => asistentesBBDD).ToList();
                             if (asistentesOriginales.Count > 0)
                             {
                                 if (blnControlFecha == true || duplicados.Count() > 0 || quitarAsistentes.Count() > 0)
@@ -301,9 +301,9 @@ namespace RALVAVEX.GRSalas.BC
                         // stored resources missing from the incoming list, which are the removed
                         // ones. insertarRecursos takes the resources present on both sides.
                         quitarRecursos = this.RESERVA_TIPO_RECURSO
-                            .Where(recursosBBDD =>
-                            !Registro.RESERVA_TIPO_RECURSO.Select(nuevosRecursos => nuevosRecursos.ID_TIPO_RECURSO)
-                            .Contains(recursosBBDD.ID_TIPO_RECURSO)).ToList();
+                            .Where(nuevosRecursos =>
+                            !Registro.RESERVA_TIPO_RECURSO.Select(recursosBBDD => recursosBBDD.ID_TIPO_RECURSO)
+                            .Contains(nuevosRecursos.ID_TIPO_RECURSO)).ToList();
 
                         quitarRecursosB = Registro.RESERVA_TIPO_RECURSO
                         .Where(recursosBBDD =>
@@ -311,9 +311,9 @@ namespace RALVAVEX.GRSalas.BC
                         .Contains(recursosBBDD.ID_TIPO_RECURSO)).ToList();
 
                         insertarRecursos = this.RESERVA_TIPO_RECURSO
-                            .Where(recursosBBDD =>
-                            Registro.RESERVA_TIPO_RECURSO.Select(nuevosRecursos => nuevosRecursos.ID_TIPO_RECURSO)
-                            .Contains(recursosBBDD.ID_TIPO_RECURSO)).ToList();
+                            .Where(nuevosRecursos =>
+                            Registro.RESERVA_TIPO_RECURSO.Select(recursosBBDD => recursosBBDD.ID_TIPO_RECURSO)
+                            .Contains(nuevosRecursos.ID_TIPO_RECURSO)).ToList();
 
                         // Resources kept across the edit are added to both change lists when the
                         // schedule or any resource changed, so their holders are told too. The

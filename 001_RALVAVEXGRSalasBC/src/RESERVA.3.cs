@@ -107,7 +107,7 @@ namespace RALVAVEX.GRSalas.BC
                                     // These are attendees in the request but not yet stored,
                                     // matched by exact email string. They are the ones being
                                     // added.
-                                    ListaConvocatoriaReservaClon = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Where(asistentesBBDD => !Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Select(nuevosAsistentes => nuevosAsistentes.EMAIL_ASISTENTE).Contains(asistentesBBDD.EMAIL_ASISTENTE)).ToList();
+                                    ListaConvocatoriaReservaClon = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Where(nuevosAsistentes => !Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Select(asistentesBBDD => asistentesBBDD.EMAIL_ASISTENTE).Contains(nuevosAsistentes.EMAIL_ASISTENTE)).ToList();
                                 }
                                 else
                                 {
@@ -155,7 +155,7 @@ namespace RALVAVEX.GRSalas.BC
                         #region TABLA RESERVA_CONVOCATORIA_ASISTENTE VALORES REPETIDOS BBDD Y NUEVOS
                         if (Registro.RESERVA_CONVOCATORIA != null && Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE != null)
                         {
-                            listReservaConvocatoriaAsistenteClon = Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Select(nuevosAsistentes => nuevosAsistentes).ToList();
+                            listReservaConvocatoriaAsistenteClon = Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Select(asistentesBBDD => asistentesBBDD).ToList();
 
                             if (listReservaConvocatoriaAsistenteClon.Count > 0)
                             {
@@ -201,14 +201,14 @@ namespace RALVAVEX.GRSalas.BC
                         #region TABLA RESERVA_TIPO_RECURSO  DIFERENCIA DE PROPIEDADES
                         // These are resource types requested now but not stored, compared by
                         // ID_TIPO_RECURSO.
-                        ListaTipoRecursoReservaClon = this.RESERVA_TIPO_RECURSO.Where(recursosBBDD => !Registro.RESERVA_TIPO_RECURSO.Select(nuevosRecursos => nuevosRecursos.ID_TIPO_RECURSO).Contains(recursosBBDD.ID_TIPO_RECURSO)).ToList();
+                        ListaTipoRecursoReservaClon = this.RESERVA_TIPO_RECURSO.Where(nuevosRecursos => !Registro.RESERVA_TIPO_RECURSO.Select(recursosBBDD => recursosBBDD.ID_TIPO_RECURSO).Contains(nuevosRecursos.ID_TIPO_RECURSO)).ToList();
                         // These are resource types stored but no longer requested.
                         listaTipoRecursoDiferenciaPropiedades = Registro.RESERVA_TIPO_RECURSO.Where(recursosBBDD => !this.RESERVA_TIPO_RECURSO.Select(nuevosRecursos => nuevosRecursos.ID_TIPO_RECURSO).Contains(recursosBBDD.ID_TIPO_RECURSO)).ToList();
                         #endregion
 
                         #region TABLA RESERVA_TIPO_RECURSO VALORES REPETIDOS
                         // These are resource types present on both sides.
-                        var resRepetidos = this.RESERVA_TIPO_RECURSO.Where(recursosBBDD => Registro.RESERVA_TIPO_RECURSO.Select(nuevosRecursos => nuevosRecursos.ID_TIPO_RECURSO).Contains(recursosBBDD.ID_TIPO_RECURSO)).ToList();
+                        var resRepetidos = this.RESERVA_TIPO_RECURSO.Where(nuevosRecursos => Registro.RESERVA_TIPO_RECURSO.Select(recursosBBDD => recursosBBDD.ID_TIPO_RECURSO).Contains(nuevosRecursos.ID_TIPO_RECURSO)).ToList();
                         if (resRepetidos.Count > 0)
                         {
                             // If anything changed, unchanged resources are also reported as both

@@ -116,8 +116,8 @@ namespace RALVAVEX.GRSalas.BC
                             ).ToList();
 
                             lstAsistentesNew = objRepeticion.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Where(
-                            asistentesBBDD => !(RvaRepeticionBBDD.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Select(
-                            nuevosAsistentes => nuevosAsistentes.EMAIL_ASISTENTE).Contains(asistentesBBDD.EMAIL_ASISTENTE))
+                            nuevosAsistentes => !(RvaRepeticionBBDD.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Select(
+                            asistentesBBDD => asistentesBBDD.EMAIL_ASISTENTE).Contains(nuevosAsistentes.EMAIL_ASISTENTE))
                             ).ToList();
                             lstAsistentesExistentes = objRepeticion.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Except(lstAsistentesNew).ToList();
 
@@ -157,14 +157,14 @@ namespace RALVAVEX.GRSalas.BC
                     // Resources are compared by ID_TIPO_RECURSO. They fall into three groups: new
                     // (only in the incoming data), removed (only in the stored data) and kept (in
                     // both).
-                    lstRecNuevos = objRepeticion.RESERVA_REPETICION_TIPO_RECURSO.Where(recursosBBDD =>
-                    !(RvaRepeticionBBDD.RESERVA_REPETICION_TIPO_RECURSO.Select(nuevosRecursos => nuevosRecursos.ID_TIPO_RECURSO).Contains(recursosBBDD.ID_TIPO_RECURSO))).ToList();
+                    lstRecNuevos = objRepeticion.RESERVA_REPETICION_TIPO_RECURSO.Where(nuevosRecursos =>
+                    !(RvaRepeticionBBDD.RESERVA_REPETICION_TIPO_RECURSO.Select(recursosBBDD => recursosBBDD.ID_TIPO_RECURSO).Contains(nuevosRecursos.ID_TIPO_RECURSO))).ToList();
 
 				    recursosEliminados = RvaRepeticionBBDD.RESERVA_REPETICION_TIPO_RECURSO.Where(recursosBBDD =>
 					    !(objRepeticion.RESERVA_REPETICION_TIPO_RECURSO.Select(nuevosRecursos => nuevosRecursos.ID_TIPO_RECURSO).Contains(recursosBBDD.ID_TIPO_RECURSO))).ToList();
 
-				    lstRecMantenidos = objRepeticion.RESERVA_REPETICION_TIPO_RECURSO.Where(recursosBBDD =>
-					    (RvaRepeticionBBDD.RESERVA_REPETICION_TIPO_RECURSO.Select(nuevosRecursos => nuevosRecursos.ID_TIPO_RECURSO).Contains(recursosBBDD.ID_TIPO_RECURSO))).ToList();
+				    lstRecMantenidos = objRepeticion.RESERVA_REPETICION_TIPO_RECURSO.Where(nuevosRecursos =>
+					    (RvaRepeticionBBDD.RESERVA_REPETICION_TIPO_RECURSO.Select(recursosBBDD => recursosBBDD.ID_TIPO_RECURSO).Contains(nuevosRecursos.ID_TIPO_RECURSO))).ToList();
 
                     // Kept resources are added to both the new list and the removed list. Their
                     // managers then get a cancellation for the old slot and a request for the
