@@ -36,10 +36,10 @@ namespace RALVAVEX.GRSalas.BC
             bool blnReservaOriginal = false;
             bool blnConvocadosOriginal = false;
             List<DatoReservaConvocatoriaAsistente> controlModificarConvocado = new List<DatoReservaConvocatoriaAsistente>();
-            List<RESERVA_CONVOCATORIA_ASISTENTE> quitarAsistentes = null, duplicados = null, asistentesOriginales = null;
-            List<RESERVA_TIPO_RECURSO> quitarRecursos = null, quitarRecursosB = null;
+            List<RESERVA_CONVOCATORIA_ASISTENTE> quitarAsistentes = null, asistentesNuevos = null, asistentesOriginales = null;
+            List<RESERVA_TIPO_RECURSO> recursosNuevos = null, recursosQuitados = null;
             List<DatoReservaTipoRecurso> controlModificarRecurso = new List<DatoReservaTipoRecurso>();
-            List<RESERVA_TIPO_RECURSO> insertarRecursos = null;
+            List<RESERVA_TIPO_RECURSO> recursosMantenidos = null;
 
             GraphService.ClienteGraph clienteGraph = new GraphService.ClienteGraph(configuracionGraph);                        
             List<RALVAVEX.GraphService.dto.AsistenteDTO> _lstAsistentes = new List<GraphService.dto.AsistenteDTO>();
@@ -178,12 +178,12 @@ namespace RALVAVEX.GRSalas.BC
                         // new-booking path.
                         datoReservaOriginal = (new MapeadorReserva()).Mapear(Registro);
 
-                        insertarRecursos = new List<RESERVA_TIPO_RECURSO>();
-                        quitarRecursos = new List<RESERVA_TIPO_RECURSO>();
-                        duplicados = new List<RESERVA_CONVOCATORIA_ASISTENTE>();
+                        recursosMantenidos = new List<RESERVA_TIPO_RECURSO>();
+                        recursosNuevos = new List<RESERVA_TIPO_RECURSO>();
+                        asistentesNuevos = new List<RESERVA_CONVOCATORIA_ASISTENTE>();
                         quitarAsistentes = new List<RESERVA_CONVOCATORIA_ASISTENTE>();
                         asistentesOriginales = new List<RESERVA_CONVOCATORIA_ASISTENTE>();
-                        quitarRecursosB = new List<RESERVA_TIPO_RECURSO>();
+                        recursosQuitados = new List<RESERVA_TIPO_RECURSO>();
 
                         // The room the booking had before the edit, used to detect a room change.
                         SALA salaOriginal = _ctx.SALA.Where(registros => registros.ID_SALA == Registro.ID_SALA).FirstOrDefault();
@@ -218,10 +218,10 @@ namespace RALVAVEX.GRSalas.BC
                                         !this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Select(nuevosAsistentes => nuevosAsistentes.EMAIL_ASISTENTE)
                                         .Contains(asistentesBBDD.EMAIL_ASISTENTE)).ToList();
 
-                                    // Despite the name, duplicados holds the newly added
-                                    // attendees: incoming ones whose e-mail is not among the
-                                    // stored attendees.
-                                    duplicados = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE
+                                    // asistentesNuevos holds the newly added attendees:
+                                    // incoming ones whose e-mail is not among the stored
+                                    // attendees.
+                                    asistentesNuevos = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE
                                         .Where(nuevosAsistentes =>
                                         !Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Select(asistentesBBDD => asistentesBBDD.EMAIL_ASISTENTE)
                                         .Contains(nuevosAsistentes.EMAIL_ASISTENTE)).ToList();
@@ -236,7 +236,7 @@ namespace RALVAVEX.GRSalas.BC
                                     }
                                     if (this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Count > 0 && Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Count <= 0)
                                     {
-                                        duplicados = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.ToList();
+                                        asistentesNuevos = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.ToList();
                                     }
                                 }
                             }
@@ -250,7 +250,7 @@ namespace RALVAVEX.GRSalas.BC
                         }
                         else if (this.RESERVA_CONVOCATORIA != null && this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE != null && this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Count > 0)
                         {
-                            duplicados = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.ToList();
+                            asistentesNuevos = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.ToList();
                         }
 
                         // When the room, dates, times or requester changed, or any attendee was
@@ -263,7 +263,7 @@ namespace RALVAVEX.GRSalas.BC
                             asistentesOriginales = Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Select(asistentesBBDD => asistentesBBDD).ToList();
                             if (asistentesOriginales.Count > 0)
                             {
-                                if (blnControlFecha == true || duplicados.Count() > 0 || quitarAsistentes.Count() > 0)
+                                if (blnControlFecha == true || asistentesNuevos.Count() > 0 || quitarAsistentes.Count() > 0)
                                 {
                                     for (int itAsistentesOriginales = 0; itAsistentesOriginales < asistentesOriginales.Count; itAsistentesOriginales++)
                                     {
@@ -296,21 +296,21 @@ namespace RALVAVEX.GRSalas.BC
                             controlModificarConvocado.Add(mapeadorReservaConvocatoriaAsistente.cargaReservaConvocatoriaAsistente(_reserva_convocatoria_asistente));
                         }
 
-                        // quitarRecursos takes the incoming resources whose ID_TIPO_RECURSO is not
-                        // stored yet, which are the added ones. quitarRecursosB, below, takes the
+                        // recursosNuevos takes the incoming resources whose ID_TIPO_RECURSO is not
+                        // stored yet, which are the added ones. recursosQuitados, below, takes the
                         // stored resources missing from the incoming list, which are the removed
-                        // ones. insertarRecursos takes the resources present on both sides.
-                        quitarRecursos = this.RESERVA_TIPO_RECURSO
+                        // ones. recursosMantenidos takes the resources present on both sides.
+                        recursosNuevos = this.RESERVA_TIPO_RECURSO
                             .Where(nuevosRecursos =>
                             !Registro.RESERVA_TIPO_RECURSO.Select(recursosBBDD => recursosBBDD.ID_TIPO_RECURSO)
                             .Contains(nuevosRecursos.ID_TIPO_RECURSO)).ToList();
 
-                        quitarRecursosB = Registro.RESERVA_TIPO_RECURSO
+                        recursosQuitados = Registro.RESERVA_TIPO_RECURSO
                         .Where(recursosBBDD =>
                         !this.RESERVA_TIPO_RECURSO.Select(nuevosRecursos => nuevosRecursos.ID_TIPO_RECURSO)
                         .Contains(recursosBBDD.ID_TIPO_RECURSO)).ToList();
 
-                        insertarRecursos = this.RESERVA_TIPO_RECURSO
+                        recursosMantenidos = this.RESERVA_TIPO_RECURSO
                             .Where(nuevosRecursos =>
                             Registro.RESERVA_TIPO_RECURSO.Select(recursosBBDD => recursosBBDD.ID_TIPO_RECURSO)
                             .Contains(nuevosRecursos.ID_TIPO_RECURSO)).ToList();
@@ -319,29 +319,29 @@ namespace RALVAVEX.GRSalas.BC
                         // schedule or any resource changed, so their holders are told too. The
                         // copies come from the snapshot taken before the edit, not from the
                         // tracked rows.
-                        if (insertarRecursos.Count > 0)
+                        if (recursosMantenidos.Count > 0)
                         {
-                            if (blnControlFecha == true || quitarRecursosB.Count() > 0 || quitarRecursos.Count() > 0)
+                            if (blnControlFecha == true || recursosQuitados.Count() > 0 || recursosNuevos.Count() > 0)
                             {
-                                for (int itInsertarRecursos = 0; itInsertarRecursos < insertarRecursos.Count; itInsertarRecursos++)
+                                for (int itRecursosMantenidos = 0; itRecursosMantenidos < recursosMantenidos.Count; itRecursosMantenidos++)
                                 {
                                     foreach (DatoReservaTipoRecurso datoReservaTipoRecurso in datoReservaOriginal.RESERVA_TIPO_RECURSO)
                                     {
-                                        if (datoReservaTipoRecurso.ID_TIPO_RECURSO == insertarRecursos[itInsertarRecursos].ID_TIPO_RECURSO)
+                                        if (datoReservaTipoRecurso.ID_TIPO_RECURSO == recursosMantenidos[itRecursosMantenidos].ID_TIPO_RECURSO)
                                         {
-                                            TIPO_RECURSO tReserva = new TIPO_RECURSO();
-                                            RESERVA_TIPO_RECURSO trDTO = new RESERVA_TIPO_RECURSO();
-                                            trDTO.ID_RESERVA = datoReservaTipoRecurso.ID_RESERVA;
-                                            trDTO.ID_TIPO_RECURSO = datoReservaTipoRecurso.ID_TIPO_RECURSO;
+                                            TIPO_RECURSO tipoRecurso = new TIPO_RECURSO();
+                                            RESERVA_TIPO_RECURSO reservaTipoRecurso = new RESERVA_TIPO_RECURSO();
+                                            reservaTipoRecurso.ID_RESERVA = datoReservaTipoRecurso.ID_RESERVA;
+                                            reservaTipoRecurso.ID_TIPO_RECURSO = datoReservaTipoRecurso.ID_TIPO_RECURSO;
 
-                                            tReserva.BAJA = datoReservaTipoRecurso.TIPO_RECURSO.BAJA;
-                                            tReserva.DESC_TIPO_RECURSO = datoReservaTipoRecurso.TIPO_RECURSO.DESC_TIPO_RECURSO;
-                                            tReserva.ID_TIPO_RECURSO = datoReservaTipoRecurso.TIPO_RECURSO.ID_TIPO_RECURSO;
-                                            tReserva.DESC_TIPO_RECURSO = datoReservaTipoRecurso.TIPO_RECURSO.DESC_TIPO_RECURSO;
-                                            trDTO.TIPO_RECURSO = tReserva;
+                                            tipoRecurso.BAJA = datoReservaTipoRecurso.TIPO_RECURSO.BAJA;
+                                            tipoRecurso.DESC_TIPO_RECURSO = datoReservaTipoRecurso.TIPO_RECURSO.DESC_TIPO_RECURSO;
+                                            tipoRecurso.ID_TIPO_RECURSO = datoReservaTipoRecurso.TIPO_RECURSO.ID_TIPO_RECURSO;
+                                            tipoRecurso.DESC_TIPO_RECURSO = datoReservaTipoRecurso.TIPO_RECURSO.DESC_TIPO_RECURSO;
+                                            reservaTipoRecurso.TIPO_RECURSO = tipoRecurso;
 
-                                            quitarRecursos.Add(trDTO);
-                                            quitarRecursosB.Add(trDTO);
+                                            recursosNuevos.Add(reservaTipoRecurso);
+                                            recursosQuitados.Add(reservaTipoRecurso);
                                         }
                                     }
                                 }
@@ -350,10 +350,10 @@ namespace RALVAVEX.GRSalas.BC
 
                         // Only the removed-side list, together with the kept resources added to
                         // it, is mapped for resource notifications.
-                        if (quitarRecursosB.Count > 0)
+                        if (recursosQuitados.Count > 0)
                         {
                             MapeadorReservaTipoRecurso mapeadorReservaTipoRecurso = new MapeadorReservaTipoRecurso();
-                            foreach (var recurso in quitarRecursosB)
+                            foreach (var recurso in recursosQuitados)
                             {
                                 controlModificarRecurso.Add(mapeadorReservaTipoRecurso.cargaReservaTipoRecurso(recurso));
                             }
@@ -361,7 +361,7 @@ namespace RALVAVEX.GRSalas.BC
 
                         // Reassigning the same key when resources changed; the value written
                         // equals the one already stored.
-                        if (quitarRecursos.Count() > 0 || quitarRecursosB.Count() > 0)
+                        if (recursosNuevos.Count() > 0 || recursosQuitados.Count() > 0)
                         {
                             Registro.ID_RESERVA = this.ID_RESERVA;
                         }
@@ -427,8 +427,7 @@ namespace RALVAVEX.GRSalas.BC
                                 _ctx.RESERVA_CONVOCATORIA.DeleteAllOnSubmit(resInsConv);
                                 Registro.RESERVA_CONVOCATORIA = new RESERVA_CONVOCATORIA();
 
-                                Guid _guid = Guid.NewGuid();
-                                this.RESERVA_CONVOCATORIA.ID_CONVOCATORIA = _guid.ToString();
+                                this.RESERVA_CONVOCATORIA.ID_CONVOCATORIA = Guid.NewGuid().ToString();
                                 Registro.RESERVA_CONVOCATORIA.ID_CONVOCATORIA = this.RESERVA_CONVOCATORIA.ID_CONVOCATORIA;
 
                             }
@@ -603,7 +602,7 @@ namespace RALVAVEX.GRSalas.BC
                         if (this.RESERVA_TIPO_RECURSO != null)
                         {
                             // On a new booking every incoming resource counts as added.
-                            quitarRecursos = this.RESERVA_TIPO_RECURSO.ToList();
+                            recursosNuevos = this.RESERVA_TIPO_RECURSO.ToList();
                             for (int i = 0; i <= this.RESERVA_TIPO_RECURSO.Count - 1; i++)
                             {
                                 RESERVA_TIPO_RECURSO _reserva_tipo_recurso = new RESERVA_TIPO_RECURSO();
@@ -617,8 +616,7 @@ namespace RALVAVEX.GRSalas.BC
                         {
                             // A new booking always gets a fresh convocatoria GUID, replacing any
                             // ID the caller set.
-                            Guid _guid = Guid.NewGuid();
-                            this.RESERVA_CONVOCATORIA.ID_CONVOCATORIA = _guid.ToString();
+                            this.RESERVA_CONVOCATORIA.ID_CONVOCATORIA = Guid.NewGuid().ToString();
                             _entitie.RESERVA_CONVOCATORIA = new RESERVA_CONVOCATORIA();
                             _entitie.RESERVA_CONVOCATORIA.ID_CONVOCATORIA = this.RESERVA_CONVOCATORIA.ID_CONVOCATORIA;
                             _entitie.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE;
@@ -692,11 +690,10 @@ namespace RALVAVEX.GRSalas.BC
                         this.ID_RESERVA = _entitie.ID_RESERVA;
                     }
 
-                    var _asistentesCount = this.RESERVA_CONVOCATORIA;
                     var _repeticionCount = this.RESERVA_REPETICION.Count;
-                    // The booking counts as online when it has at least one resource.
+                    // blnRecursos tells whether the booking has at least one resource.
                     // RESERVA_TIPO_RECURSO must be non-null here.
-                    bool blnOnlineMeeting = (this.RESERVA_TIPO_RECURSO.Count > 0);
+                    bool blnRecursos = (this.RESERVA_TIPO_RECURSO.Count > 0);
 
                     if (blnReglas == false)
                     {
@@ -704,8 +701,8 @@ namespace RALVAVEX.GRSalas.BC
                         {
                             if (correoError == true)
                             {
-                                Modifica_ReservaConDato(this, datoReservaOriginal, blnOnlineMeeting, blnReglas, true);
-                                Controla_CambiosConDato(controlModificarConvocado, duplicados, asistentesOriginales, quitarRecursos, controlModificarRecurso, datoReservaOriginal, true);                                
+                                Modifica_ReservaConDato(this, datoReservaOriginal, blnRecursos, blnReglas, true);
+                                Controla_CambiosConDato(controlModificarConvocado, asistentesNuevos, asistentesOriginales, recursosNuevos, controlModificarRecurso, datoReservaOriginal, true);                                
                             }
                         }
                     }
@@ -724,12 +721,12 @@ namespace RALVAVEX.GRSalas.BC
                         // attendee and resource differences are both sent.
                         if (blnConvocados == true)
                         {                                
-                            Modifica_ReservaConDato(this, datoReservaOriginal, blnOnlineMeeting, blnReglas, true);
-                            Controla_CambiosConDato(controlModificarConvocado, duplicados, asistentesOriginales, quitarRecursos, controlModificarRecurso, datoReservaOriginal, true);
+                            Modifica_ReservaConDato(this, datoReservaOriginal, blnRecursos, blnReglas, true);
+                            Controla_CambiosConDato(controlModificarConvocado, asistentesNuevos, asistentesOriginales, recursosNuevos, controlModificarRecurso, datoReservaOriginal, true);
                         }
                         if (blnConvocadosOriginal == true)
                         {                                
-                            Modifica_ReservaConDato(this, datoReservaOriginal, blnOnlineMeeting, blnReglas, true);
+                            Modifica_ReservaConDato(this, datoReservaOriginal, blnRecursos, blnReglas, true);
                         }
                     }
 
@@ -758,7 +755,7 @@ namespace RALVAVEX.GRSalas.BC
                                 }
                             }                            
                         }
-                        Controla_CambiosConDato(controlModificarConvocado, duplicados, asistentesOriginales, quitarRecursos, controlModificarRecurso, datoReservaOriginal, true);
+                        Controla_CambiosConDato(controlModificarConvocado, asistentesNuevos, asistentesOriginales, recursosNuevos, controlModificarRecurso, datoReservaOriginal, true);
                     }
                 }
             }
