@@ -294,7 +294,7 @@ namespace RALVAVEX.GRSalas.BC
 					ID_RESERVA = this.ID_RESERVA,
 					ID_REPETICION = idRepeticion,
 					ID_SALA = this.ID_SALA,
-					ESTADO = char.Parse("P")
+					ESTADO = 'P'
 				};
 
 				this.RESERVA_REPETICION.Add(repeticion);

@@ -33,18 +33,18 @@ namespace RALVAVEX.GRSalas.BC
             bool TodaslasRepeticionesCreadasDesdeEmisorASalaReservaAprobable = false;
             bool TodaslasRepeticionesModificadasDesdeEmisorASalaAprobada = false;
 
-            List<RESERVA_CONVOCATORIA_ASISTENTE> ListaConvocatoriaReservaClon = null;
-            List<RESERVA_CONVOCATORIA_ASISTENTE> listaConvocatoriaDiferenciaPropiedades = null;
+            List<RESERVA_CONVOCATORIA_ASISTENTE> listaAsistentesNuevos = null;
+            List<RESERVA_CONVOCATORIA_ASISTENTE> listaAsistentesQuitados = null;
 
             List<DatoReservaConvocatoriaAsistente> ListaMapeadoConvocatoriaAsistenteModificacion = new List<DatoReservaConvocatoriaAsistente>();
 
-            List<RESERVA_CONVOCATORIA_ASISTENTE> listReservaConvocatoriaAsistenteClon = null;
-            List<RESERVA_TIPO_RECURSO> ListaTipoRecursoReservaClon = null;
+            List<RESERVA_CONVOCATORIA_ASISTENTE> listaAsistentesOriginales = null;
+            List<RESERVA_TIPO_RECURSO> listaRecursosNuevos = null;
 
             List<DatoReservaTipoRecurso> ListaTipoRecursoMapeada = new List<DatoReservaTipoRecurso>();
-            List<RESERVA_TIPO_RECURSO> listaTipoRecursoDiferenciaPropiedades = null;
+            List<RESERVA_TIPO_RECURSO> listaRecursosQuitados = null;
 
-            DatoReserva Mapeador = null;
+            DatoReserva reservaAntigua = null;
 
             try
             {
@@ -62,15 +62,15 @@ namespace RALVAVEX.GRSalas.BC
 
                     if (Registro != null)
                     {
-                        Mapeador = new MapeadorReserva().Mapear(Registro);
+                        reservaAntigua = new MapeadorReserva().Mapear(Registro);
 
-                        listReservaConvocatoriaAsistenteClon = new List<RESERVA_CONVOCATORIA_ASISTENTE>();
-                        ListaTipoRecursoReservaClon = new List<RESERVA_TIPO_RECURSO>();
-                        listaConvocatoriaDiferenciaPropiedades = new List<RESERVA_CONVOCATORIA_ASISTENTE>();
+                        listaAsistentesOriginales = new List<RESERVA_CONVOCATORIA_ASISTENTE>();
+                        listaRecursosNuevos = new List<RESERVA_TIPO_RECURSO>();
+                        listaAsistentesQuitados = new List<RESERVA_CONVOCATORIA_ASISTENTE>();
 
-                        ListaConvocatoriaReservaClon = new List<RESERVA_CONVOCATORIA_ASISTENTE>();
+                        listaAsistentesNuevos = new List<RESERVA_CONVOCATORIA_ASISTENTE>();
                         ListaTipoRecursoMapeada = new List<DatoReservaTipoRecurso>();
-                        listaTipoRecursoDiferenciaPropiedades = new List<RESERVA_TIPO_RECURSO>();
+                        listaRecursosQuitados = new List<RESERVA_TIPO_RECURSO>();
 
                         SALA sala = db.SALA.Where(registros => registros.ID_SALA == Registro.ID_SALA).FirstOrDefault();
 
@@ -103,11 +103,11 @@ namespace RALVAVEX.GRSalas.BC
                                     // These are attendees stored in the database but missing from
                                     // the request, matched by exact email string. They are the
                                     // ones being removed.
-                                    listaConvocatoriaDiferenciaPropiedades = Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Where(asistentesBBDD => !this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Select(nuevosAsistentes => nuevosAsistentes.EMAIL_ASISTENTE).Contains(asistentesBBDD.EMAIL_ASISTENTE)).ToList();
+                                    listaAsistentesQuitados = Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Where(asistentesBBDD => !this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Select(nuevosAsistentes => nuevosAsistentes.EMAIL_ASISTENTE).Contains(asistentesBBDD.EMAIL_ASISTENTE)).ToList();
                                     // These are attendees in the request but not yet stored,
                                     // matched by exact email string. They are the ones being
                                     // added.
-                                    ListaConvocatoriaReservaClon = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Where(nuevosAsistentes => !Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Select(asistentesBBDD => asistentesBBDD.EMAIL_ASISTENTE).Contains(nuevosAsistentes.EMAIL_ASISTENTE)).ToList();
+                                    listaAsistentesNuevos = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Where(nuevosAsistentes => !Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Select(asistentesBBDD => asistentesBBDD.EMAIL_ASISTENTE).Contains(nuevosAsistentes.EMAIL_ASISTENTE)).ToList();
                                 }
                                 else
                                 {
@@ -115,12 +115,12 @@ namespace RALVAVEX.GRSalas.BC
                                     // removed or added.
                                     if (this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Count <= 0 && Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Count > 0)
                                     {
-                                        listaConvocatoriaDiferenciaPropiedades = Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.ToList();
+                                        listaAsistentesQuitados = Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.ToList();
                                     }
 
                                     if (this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Count > 0 && Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Count <= 0)
                                     {
-                                        ListaConvocatoriaReservaClon = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.ToList();
+                                        listaAsistentesNuevos = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.ToList();
                                     }
                                 }
                             }
@@ -133,7 +133,7 @@ namespace RALVAVEX.GRSalas.BC
                             {
                                 if (Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE != null && (Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Count > 0))
                                 {
-                                    listaConvocatoriaDiferenciaPropiedades = Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.ToList();
+                                    listaAsistentesQuitados = Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.ToList();
                                 }
                             }
                             else
@@ -144,7 +144,7 @@ namespace RALVAVEX.GRSalas.BC
                                     {
                                         if (this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Count > 0)
                                         {
-                                            ListaConvocatoriaReservaClon = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.ToList();
+                                            listaAsistentesNuevos = this.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.ToList();
                                         }
                                     }
                                 }
@@ -155,29 +155,29 @@ namespace RALVAVEX.GRSalas.BC
                         #region TABLA RESERVA_CONVOCATORIA_ASISTENTE VALORES REPETIDOS BBDD Y NUEVOS
                         if (Registro.RESERVA_CONVOCATORIA != null && Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE != null)
                         {
-                            listReservaConvocatoriaAsistenteClon = Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Select(asistentesBBDD => asistentesBBDD).ToList();
+                            listaAsistentesOriginales = Registro.RESERVA_CONVOCATORIA.RESERVA_CONVOCATORIA_ASISTENTE.Select(asistentesBBDD => asistentesBBDD).ToList();
 
-                            if (listReservaConvocatoriaAsistenteClon.Count > 0)
+                            if (listaAsistentesOriginales.Count > 0)
                             {
                                 // When anything changed, all stored attendees are appended to the
                                 // removal list as well. They then receive a cancellation and are
                                 // re-invited with the new details. An attendee who was already
                                 // removed can therefore appear twice.
-                                if (blnCambioUnaPropiedadOCalnceladaODesbloqueada || listaConvocatoriaDiferenciaPropiedades.Count() > 0 || ListaConvocatoriaReservaClon.Count() > 0)
+                                if (blnCambioUnaPropiedadOCalnceladaODesbloqueada || listaAsistentesQuitados.Count() > 0 || listaAsistentesNuevos.Count() > 0)
                                 {
-                                    for (int i = 0; i < listReservaConvocatoriaAsistenteClon.Count; i++)
+                                    for (int i = 0; i < listaAsistentesOriginales.Count; i++)
                                     {
                                         // ASISTENTES REPETIDOS EN ASISTENTES DE BBDD Y NUEVOS en la solicitud
-                                        listaConvocatoriaDiferenciaPropiedades.Add(listReservaConvocatoriaAsistenteClon[i]);
+                                        listaAsistentesQuitados.Add(listaAsistentesOriginales[i]);
                                     }
                                 }
                             }
                         }
 
-                        if (listaConvocatoriaDiferenciaPropiedades.Count > 0)
+                        if (listaAsistentesQuitados.Count > 0)
                         {
                             MapeadorReservaConvocatoriaAsistente mapeadorAsistente = new MapeadorReservaConvocatoriaAsistente();
-                            foreach (RESERVA_CONVOCATORIA_ASISTENTE asistente in listaConvocatoriaDiferenciaPropiedades)
+                            foreach (RESERVA_CONVOCATORIA_ASISTENTE asistente in listaAsistentesQuitados)
                             {
                                 ListaMapeadoConvocatoriaAsistenteModificacion.Add(mapeadorAsistente.cargaReservaConvocatoriaAsistente(asistente));
                             }
@@ -201,9 +201,9 @@ namespace RALVAVEX.GRSalas.BC
                         #region TABLA RESERVA_TIPO_RECURSO  DIFERENCIA DE PROPIEDADES
                         // These are resource types requested now but not stored, compared by
                         // ID_TIPO_RECURSO.
-                        ListaTipoRecursoReservaClon = this.RESERVA_TIPO_RECURSO.Where(nuevosRecursos => !Registro.RESERVA_TIPO_RECURSO.Select(recursosBBDD => recursosBBDD.ID_TIPO_RECURSO).Contains(nuevosRecursos.ID_TIPO_RECURSO)).ToList();
+                        listaRecursosNuevos = this.RESERVA_TIPO_RECURSO.Where(nuevosRecursos => !Registro.RESERVA_TIPO_RECURSO.Select(recursosBBDD => recursosBBDD.ID_TIPO_RECURSO).Contains(nuevosRecursos.ID_TIPO_RECURSO)).ToList();
                         // These are resource types stored but no longer requested.
-                        listaTipoRecursoDiferenciaPropiedades = Registro.RESERVA_TIPO_RECURSO.Where(recursosBBDD => !this.RESERVA_TIPO_RECURSO.Select(nuevosRecursos => nuevosRecursos.ID_TIPO_RECURSO).Contains(recursosBBDD.ID_TIPO_RECURSO)).ToList();
+                        listaRecursosQuitados = Registro.RESERVA_TIPO_RECURSO.Where(recursosBBDD => !this.RESERVA_TIPO_RECURSO.Select(nuevosRecursos => nuevosRecursos.ID_TIPO_RECURSO).Contains(recursosBBDD.ID_TIPO_RECURSO)).ToList();
                         #endregion
 
                         #region TABLA RESERVA_TIPO_RECURSO VALORES REPETIDOS
@@ -213,13 +213,13 @@ namespace RALVAVEX.GRSalas.BC
                         {
                             // If anything changed, unchanged resources are also reported as both
                             // removed and added. Each copy is rebuilt from the pre-save snapshot
-                            // in Mapeador, so the mail shows the stored description even after the
+                            // in reservaAntigua, so the mail shows the stored description even after the
                             // entities below are replaced.
-                            if (blnCambioUnaPropiedadOCalnceladaODesbloqueada || listaTipoRecursoDiferenciaPropiedades.Count() > 0 || ListaTipoRecursoReservaClon.Count() > 0)
+                            if (blnCambioUnaPropiedadOCalnceladaODesbloqueada || listaRecursosQuitados.Count() > 0 || listaRecursosNuevos.Count() > 0)
                             {
                                 for (int i = 0; i < resRepetidos.Count; i++)
                                 {
-                                    foreach (DatoReservaTipoRecurso item in Mapeador.RESERVA_TIPO_RECURSO)
+                                    foreach (DatoReservaTipoRecurso item in reservaAntigua.RESERVA_TIPO_RECURSO)
                                     {
                                         if (item.ID_TIPO_RECURSO == resRepetidos[i].ID_TIPO_RECURSO)
                                         {
@@ -236,8 +236,8 @@ namespace RALVAVEX.GRSalas.BC
 
                                             _RESERVA_TIPO_RECURSO.TIPO_RECURSO = _TIPO_RECURSO;
 
-                                            listaTipoRecursoDiferenciaPropiedades.Add(_RESERVA_TIPO_RECURSO);
-                                            ListaTipoRecursoReservaClon.Add(_RESERVA_TIPO_RECURSO);
+                                            listaRecursosQuitados.Add(_RESERVA_TIPO_RECURSO);
+                                            listaRecursosNuevos.Add(_RESERVA_TIPO_RECURSO);
                                         }
                                     }
                                 }
@@ -247,16 +247,16 @@ namespace RALVAVEX.GRSalas.BC
 
                         // The removed-resource list is mapped to plain data objects before
                         // SubmitChanges detaches or deletes the entities it refers to.
-                        if (listaTipoRecursoDiferenciaPropiedades.Count > 0)
+                        if (listaRecursosQuitados.Count > 0)
                         {
-                            for (int i = 0; i < listaTipoRecursoDiferenciaPropiedades.Count; i++)
+                            for (int i = 0; i < listaRecursosQuitados.Count; i++)
                             {
-                                ListaTipoRecursoMapeada.Add(new MapeadorReservaTipoRecurso().cargaReservaTipoRecurso(listaTipoRecursoDiferenciaPropiedades[i]));
+                                ListaTipoRecursoMapeada.Add(new MapeadorReservaTipoRecurso().cargaReservaTipoRecurso(listaRecursosQuitados[i]));
                             }
                         }
 
 
-                        if (listaTipoRecursoDiferenciaPropiedades.Count() > 0 || ListaTipoRecursoReservaClon.Count() > 0) { Registro.ID_RESERVA = ID_RESERVA; }
+                        if (listaRecursosQuitados.Count() > 0 || listaRecursosNuevos.Count() > 0) { Registro.ID_RESERVA = ID_RESERVA; }
                         // Single throws if the requested room does not exist. That aborts the save
                         // before anything is submitted.
                         Registro.SALA = db.SALA.Single(s => s.ID_SALA == ID_SALA);
@@ -528,7 +528,7 @@ namespace RALVAVEX.GRSalas.BC
                         {
                             // Every resource of a new booking counts as added for the
                             // notifications.
-                            ListaTipoRecursoReservaClon = this.RESERVA_TIPO_RECURSO.ToList();
+                            listaRecursosNuevos = this.RESERVA_TIPO_RECURSO.ToList();
                             for (int i = 0; i <= this.RESERVA_TIPO_RECURSO.Count - 1; i++)
                             {
                                 RESERVA_TIPO_RECURSO Nuevo = new RESERVA_TIPO_RECURSO();
@@ -565,7 +565,7 @@ namespace RALVAVEX.GRSalas.BC
 
                                 // New repetitions are approved at once without an approver and
                                 // pending otherwise, whatever state the request carried.
-                                Rep.ESTADO = !ReservaConAprobador ? char.Parse("A") : char.Parse("P");
+                                Rep.ESTADO = !ReservaConAprobador ? 'A' : 'P';
 
                                 Nueva.RESERVA_REPETICION.Add(Rep);
 
@@ -651,8 +651,8 @@ namespace RALVAVEX.GRSalas.BC
                                 // The first call sends the modified booking. The second sends the
                                 // per-attendee and per-resource add/remove notices computed before
                                 // saving.
-                                Modifica_ReservaConDato(this, Mapeador, quedanRecursos, ReservaConAprobador, true);
-                                Controla_CambiosConDato(ListaMapeadoConvocatoriaAsistenteModificacion, ListaConvocatoriaReservaClon, listReservaConvocatoriaAsistenteClon, ListaTipoRecursoReservaClon, ListaTipoRecursoMapeada, Mapeador, true);
+                                Modifica_ReservaConDato(this, reservaAntigua, quedanRecursos, ReservaConAprobador, true);
+                                Controla_CambiosConDato(ListaMapeadoConvocatoriaAsistenteModificacion, listaAsistentesNuevos, listaAsistentesOriginales, listaRecursosNuevos, ListaTipoRecursoMapeada, reservaAntigua, true);
                             }
                         }
                     }
@@ -669,13 +669,13 @@ namespace RALVAVEX.GRSalas.BC
 
                         if (SecambiaronLosRecursosDesdeUnaReservaAprobadaVigenteYEmailDiferente)
                         {
-                            Modifica_ReservaConDato(this, Mapeador, quedanRecursos, ReservaConAprobador, true);
-                            Controla_CambiosConDato(ListaMapeadoConvocatoriaAsistenteModificacion, ListaConvocatoriaReservaClon, listReservaConvocatoriaAsistenteClon, ListaTipoRecursoReservaClon, ListaTipoRecursoMapeada, Mapeador, true);
+                            Modifica_ReservaConDato(this, reservaAntigua, quedanRecursos, ReservaConAprobador, true);
+                            Controla_CambiosConDato(ListaMapeadoConvocatoriaAsistenteModificacion, listaAsistentesNuevos, listaAsistentesOriginales, listaRecursosNuevos, ListaTipoRecursoMapeada, reservaAntigua, true);
                         }
 
                         if (SecambiaronAsistentesDesdeUnaReservaAprobadaVigenteYEmailDiferente)
                         {
-                            Modifica_ReservaConDato(this, Mapeador, quedanRecursos, ReservaConAprobador, true);
+                            Modifica_ReservaConDato(this, reservaAntigua, quedanRecursos, ReservaConAprobador, true);
                         }
                     }
 
@@ -683,16 +683,16 @@ namespace RALVAVEX.GRSalas.BC
                     // requester email or the attendee/resource lists.
                     if (!todaslasRepeticionesModificadas && !SecambiaronAsistentesDesdeUnaReservaAprobadaVigenteYEmailDiferente && !SecambiaronLosRecursosDesdeUnaReservaAprobadaVigenteYEmailDiferente && !todaslasRepeticionesModificadasCreacionReserva && !todaslasRepeticionesModificadasCreacionReserva && !TodaslasRepeticionesCreadasDesdeEmisorASalaReservaAprobable && !TodaslasRepeticionesModificadasDesdeEmisorASalaAprobada)
                     {
-                        if (Mapeador != null) // CAMBIO SOLO SE MODIFICO EL EMAIL de reserva
+                        if (reservaAntigua != null) // CAMBIO SOLO SE MODIFICO EL EMAIL de reserva
                         {
                             // When only the requester email changed, the old requester gets a
                             // cancellation for every stored repetition and the new requester gets
                             // a schedule mail for every saved one.
-                            if (EMAIL_SOLICITANTE != Mapeador.EMAIL_SOLICITANTE)
+                            if (EMAIL_SOLICITANTE != reservaAntigua.EMAIL_SOLICITANTE)
                             {
-                                for (int i = 0; i < Mapeador.RESERVA_REPETICION.Count(); i++)
+                                for (int i = 0; i < reservaAntigua.RESERVA_REPETICION.Count(); i++)
                                 {
-                                    EnviaMailSolicitanteCanceladaConDato(Mapeador, Mapeador.RESERVA_REPETICION[i].ID_REPETICION, false, false);
+                                    EnviaMailSolicitanteCanceladaConDato(reservaAntigua, reservaAntigua.RESERVA_REPETICION[i].ID_REPETICION, false, false);
                                 }
 
                                 for (int i = 0; i < RESERVA_REPETICION.Count(); i++)
@@ -704,7 +704,7 @@ namespace RALVAVEX.GRSalas.BC
 
                         // Attendee and resource differences are still notified even when the
                         // booking itself did not change.
-                        Controla_CambiosConDato(ListaMapeadoConvocatoriaAsistenteModificacion, ListaConvocatoriaReservaClon, listReservaConvocatoriaAsistenteClon, ListaTipoRecursoReservaClon, ListaTipoRecursoMapeada, Mapeador, true);
+                        Controla_CambiosConDato(ListaMapeadoConvocatoriaAsistenteModificacion, listaAsistentesNuevos, listaAsistentesOriginales, listaRecursosNuevos, ListaTipoRecursoMapeada, reservaAntigua, true);
                     }
                 }//fin Validar
             }

@@ -612,7 +612,7 @@ namespace RALVAVEX.GRSalas.BC
                 // kept; this assumes ListarSalas365DESC returns names in upper case. A booking
                 // with a null NombreSala throws here.
                 IEnumerable<ReservasDTO> _reservasFiltradas = reservas
-                    .Where(_reservasFiltradas => _salas.Contains(_reservasFiltradas.NombreSala.ToUpper()));
+                    .Where(reserva => _salas.Contains(reserva.NombreSala.ToUpper()));
 
                
                 // The filter is enumerated twice: once here for the count that goes to the log and

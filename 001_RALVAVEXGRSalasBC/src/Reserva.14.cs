@@ -36,8 +36,8 @@ namespace RALVAVEX.GRSalas.BC
             bool lCancelada = false;
             bool lRecursos = false;
             bool lConvocatoria = false;
-            bool lCngConvocatoria = false;
-            bool lCngRecursos = false;
+            bool lCambioSinAprobador = false;
+            bool lCambioConAprobador = false;
             List<RESERVA_REPETICION_TIPO_RECURSO> recursosEliminados = null;
             List<RESERVA_REPETICION_TIPO_RECURSO> lstRecNuevos = null;
             List<DatoReservaRepeticionTipoRecurso> lstDatosRecEliminados = new List<DatoReservaRepeticionTipoRecurso>();
@@ -59,7 +59,7 @@ namespace RALVAVEX.GRSalas.BC
                     // Snapshot of the booking taken before any change. The cancellation mails for
                     // old attendees, old resources and the old requester are built from it, so it
                     // must be mapped before the entities below are modified.
-                    reservaAntigua = (DatoReserva)mapRes.Mapear(RvaBBDD);
+                    reservaAntigua = mapRes.Mapear(RvaBBDD);
 
                     // An approver is involved only when the room has a responsible email that
                     // differs from the requester's, compared trimmed and case-insensitively. If
@@ -80,7 +80,7 @@ namespace RALVAVEX.GRSalas.BC
 
                         if (!lConAprobador)
                         {
-                            lCngConvocatoria = true;
+                            lCambioSinAprobador = true;
                         }
                         else
                         {
@@ -98,7 +98,7 @@ namespace RALVAVEX.GRSalas.BC
                             }
                             else
                             {
-                                lCngRecursos = true;
+                                lCambioConAprobador = true;
                             }
                         }
                     }
@@ -200,9 +200,9 @@ namespace RALVAVEX.GRSalas.BC
                     if (recursosEliminados.Count > 0)
                     {
                         MapeadorReservaRepeticionTipoRecurso mapTpoRec = new MapeadorReservaRepeticionTipoRecurso();
-                        foreach (var lstRecursos in recursosEliminados)
+                        foreach (var recurso in recursosEliminados)
                         {
-                            lstDatosRecEliminados.Add(mapTpoRec.cargaReservaRepeticionTipoRecurso(lstRecursos));
+                            lstDatosRecEliminados.Add(mapTpoRec.cargaReservaRepeticionTipoRecurso(recurso));
                         }
                     }
 
@@ -243,8 +243,7 @@ namespace RALVAVEX.GRSalas.BC
                     if (context.RESERVA_CONVOCATORIA.Where(registros => registros.ID_RESERVA == objRepeticion.ID_RESERVA).Count() == 0)
                     {
                         RESERVA_CONVOCATORIA objConvocatoria = new RESERVA_CONVOCATORIA();
-                        Guid idConvocatoria = Guid.NewGuid();
-                        objConvocatoria.ID_CONVOCATORIA = idConvocatoria.ToString();
+                        objConvocatoria.ID_CONVOCATORIA = Guid.NewGuid().ToString();
                         objConvocatoria.ID_RESERVA = objRepeticion.ID_RESERVA;
                         context.RESERVA_CONVOCATORIA.InsertOnSubmit(objConvocatoria);
                     }
@@ -256,14 +255,14 @@ namespace RALVAVEX.GRSalas.BC
                     {
 						for (int i = 0; i <= objRepeticion.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Count - 1; i++)
 						{
-							RESERVA_REPETICION_CONVOCATORIA_ASISTENTE objConvocatoria = new RESERVA_REPETICION_CONVOCATORIA_ASISTENTE();
+							RESERVA_REPETICION_CONVOCATORIA_ASISTENTE objAsistente = new RESERVA_REPETICION_CONVOCATORIA_ASISTENTE();
 
-							objConvocatoria.ID_RESERVA = objRepeticion.ID_RESERVA;
-							objConvocatoria.ID_REPETICION = objRepeticion.ID_REPETICION;
-							objConvocatoria.EMAIL_ASISTENTE = objRepeticion.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE[i].EMAIL_ASISTENTE;
-							objConvocatoria.NOMBRE_ASISTENTE = objRepeticion.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE[i].NOMBRE_ASISTENTE;
+							objAsistente.ID_RESERVA = objRepeticion.ID_RESERVA;
+							objAsistente.ID_REPETICION = objRepeticion.ID_REPETICION;
+							objAsistente.EMAIL_ASISTENTE = objRepeticion.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE[i].EMAIL_ASISTENTE;
+							objAsistente.NOMBRE_ASISTENTE = objRepeticion.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE[i].NOMBRE_ASISTENTE;
 
-							context.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.InsertOnSubmit(objConvocatoria);
+							context.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.InsertOnSubmit(objAsistente);
 						}
 						// lConvocatoria is true only when at least one attendee remains after the
 						// save.
@@ -310,7 +309,7 @@ namespace RALVAVEX.GRSalas.BC
 
 					// Room or time changed and no approver is involved: the requester is told of
 					// the change, and attendees and resource managers are notified.
-					if (lCngConvocatoria)
+					if (lCambioSinAprobador)
                     {
                         Modifica_Reserva_Repeticiondato(RvaRepeticionBBDD, reservaAntigua, objRepeticion.ID_REPETICION, lConAprobador, true, lConvocatoria, lRecursos);
                         Controla_Cambios_RepeticionConDato(lstAsistentesExistentes, lstAsistentesNew, lstAsistentesDel, lstRecNuevos, lstDatosRecEliminados, RvaRepeticionBBDD, true, reservaAntigua);
@@ -326,7 +325,7 @@ namespace RALVAVEX.GRSalas.BC
                     }
                     // Room or time changed with an approver: only the approval request is sent,
                     // and attendee and resource notices are not sent at this point.
-                    if (lCngRecursos)
+                    if (lCambioConAprobador)
                     {
                         Modifica_Reserva_Repeticion(objRepeticion, lConAprobador, false, lConvocatoria, lRecursos);
                     }
@@ -335,7 +334,7 @@ namespace RALVAVEX.GRSalas.BC
                     // No room or time change: if the requester changed, the old requester gets a
                     // cancellation (unless the occurrence was already cancelled) and the new one
                     // gets confirmation. Attendee and resource differences are then mailed.
-                    if (!lCngConvocatoria && !lCancelada && !lAprobada && !lCngRecursos)
+                    if (!lCambioSinAprobador && !lCancelada && !lAprobada && !lCambioConAprobador)
                     {
                         if (reservaAntigua != null)
                         {
