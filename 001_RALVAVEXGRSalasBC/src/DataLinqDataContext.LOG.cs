@@ -227,8 +227,7 @@ namespace RALVAVEX.GRSalas.BC
         }
 
         /// <summary>
-        /// Left empty because LOG has no associations, but it is still called on deserialization to
-        /// mirror IDIOMA.
+        /// Left empty because LOG has no associations, but it is still called on deserialization.
         /// </summary>
         private void Initialize()
         {

@@ -862,9 +862,9 @@ namespace RALVAVEX.GRSalas.BC
                 // The attendees of this repetition of the booking are listed. For attendees A and
                 // B the result is "A; B; ". With no attendees the result is an empty string, not
                 // null.
-                foreach (RESERVA_REPETICION_CONVOCATORIA_ASISTENTE asistentes in dc.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Where(x => x.ID_RESERVA == idReserva && x.ID_REPETICION == idRepeticion))
+                foreach (RESERVA_REPETICION_CONVOCATORIA_ASISTENTE asistente in dc.RESERVA_REPETICION_CONVOCATORIA_ASISTENTE.Where(x => x.ID_RESERVA == idReserva && x.ID_REPETICION == idRepeticion))
                 {
-                    stringConvocados = stringConvocados + asistentes.NOMBRE_ASISTENTE + "; ";
+                    stringConvocados = stringConvocados + asistente.NOMBRE_ASISTENTE + "; ";
                 }
                 string stringRecursos = string.Empty;
                 // Resources are filtered by both booking and repetition, like the attendees above.
@@ -951,11 +951,11 @@ namespace RALVAVEX.GRSalas.BC
         /// </summary>
         public DatoReservaConvocatoria cargaReservaConvocatoria(RESERVA_CONVOCATORIA reservaConvocatoriaActual)
         {
-            DatoReservaConvocatoria reserva = null;
+            DatoReservaConvocatoria reservaConvocatoria = null;
 
             if (reservaConvocatoriaActual != null)
             {
-                reserva = new DatoReservaConvocatoria()
+                reservaConvocatoria = new DatoReservaConvocatoria()
                 {
                     ID_CONVOCATORIA = reservaConvocatoriaActual.ID_CONVOCATORIA,
                     ID_RESERVA = reservaConvocatoriaActual.ID_RESERVA,
@@ -966,11 +966,11 @@ namespace RALVAVEX.GRSalas.BC
                 // them.
                 foreach (RESERVA_CONVOCATORIA_ASISTENTE reservaConvocatoriaAsistenteActual in reservaConvocatoriaActual.RESERVA_CONVOCATORIA_ASISTENTE)
                 {
-                    reserva.RESERVA_CONVOCATORIA_ASISTENTE.Add(mapeadorReservaConvocatoriaAsistente.cargaReservaConvocatoriaAsistente(reservaConvocatoriaAsistenteActual));
+                    reservaConvocatoria.RESERVA_CONVOCATORIA_ASISTENTE.Add(mapeadorReservaConvocatoriaAsistente.cargaReservaConvocatoriaAsistente(reservaConvocatoriaAsistenteActual));
                 }
             }
 
-            return reserva;
+            return reservaConvocatoria;
         }
     }
 

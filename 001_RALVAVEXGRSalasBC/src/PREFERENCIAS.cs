@@ -456,14 +456,14 @@ namespace RALVAVEX.GRSalas.BC
         /// </summary>
         private bool Validar()
         {
-            bool mensaje = false;
+            bool hayErrores = false;
             StringBuilder msg = new StringBuilder();
 
             if (String.IsNullOrEmpty(this.EMAIL_USUARIO))
             {
-                if (mensaje == false)
+                if (hayErrores == false)
                 {
-                    mensaje = true;
+                    hayErrores = true;
                     msg.Append("<UL>");
                 }
                 msg.Append("<LI>" + Resources.Resource.Val_Email + "</LI>");
@@ -473,45 +473,45 @@ namespace RALVAVEX.GRSalas.BC
             // set.
             if (this.ID_EDIFICIO <= 0)
             {
-                if (mensaje == false)
+                if (hayErrores == false)
                 {
-                    mensaje = true;
+                    hayErrores = true;
                     msg.Append("<UL>");
                 }
                 msg.Append("<LI>" + Resources.Resource.Val_Edificio + "</LI>");
             }
             if (this.ID_SALA <= 0)
             {
-                if (mensaje == false)
+                if (hayErrores == false)
                 {
-                    mensaje = true;
+                    hayErrores = true;
                     msg.Append("<UL>");
                 }
                 msg.Append("<LI>" + Resources.Resource.Val_Sala + "</LI>");
             }
             if (this.ID_TIME_ZONE <= 0)
             {
-                if (mensaje == false)
+                if (hayErrores == false)
                 {
-                    mensaje = true;
+                    hayErrores = true;
                     msg.Append("<UL>");
                 }
                 msg.Append("<LI>" + Resources.Resource.Val_TimeZone + "</LI>");
             }
             if (this.ID_IDIOMA <= 0)
             {
-                if (mensaje == false)
+                if (hayErrores == false)
                 {
-                    mensaje = true;
+                    hayErrores = true;
                     msg.Append("<UL>");
                 }
                 msg.Append("<LI>" + Resources.Resource.Val_Idioma + "</LI>");
             }
 
-            if (mensaje)
+            if (hayErrores)
                 msg.Append("</UL>");
 
-            if (mensaje)
+            if (hayErrores)
                 throw new BusinessException(msg.ToString());
 
             return true;
@@ -535,20 +535,20 @@ namespace RALVAVEX.GRSalas.BC
                 {
                     DataLinqDataContext db = new DataLinqDataContext(ConfigurationManager.ConnectionStrings["conex"].ToString());
 
-                    IQueryable<PREFERENCIAS> querytable1 = from registo in db.PREFERENCIAS
-                                                                where registo.EMAIL_USUARIO == EMAIL_USUARIO
-                                              select registo;
+                    IQueryable<PREFERENCIAS> consulta = from registros in db.PREFERENCIAS
+                                                                where registros.EMAIL_USUARIO == EMAIL_USUARIO
+                                              select registros;
 
                     // An existing row is updated in place. First() re-runs the query each time,
                     // but the context's identity cache hands back the same tracked entity, so all
                     // four assignments reach one row.
-                    if (querytable1.Count() > 0)
+                    if (consulta.Count() > 0)
                     {
                         // Only the four ids are copied. The key is never rewritten on update.
-                        querytable1.First().ID_EDIFICIO = ID_EDIFICIO;
-                        querytable1.First().ID_SALA = ID_SALA;
-                        querytable1.First().ID_TIME_ZONE = ID_TIME_ZONE;
-                        querytable1.First().ID_IDIOMA = ID_IDIOMA;
+                        consulta.First().ID_EDIFICIO = ID_EDIFICIO;
+                        consulta.First().ID_SALA = ID_SALA;
+                        consulta.First().ID_TIME_ZONE = ID_TIME_ZONE;
+                        consulta.First().ID_IDIOMA = ID_IDIOMA;
 
                         System.IO.StringWriter objLog = new System.IO.StringWriter();
 

@@ -263,18 +263,17 @@ namespace RALVAVEX.GRSalas.BC
         private Boolean Validar()
         {
 
-            Boolean valido = false;
+            Boolean hayErrores = false;
             StringBuilder sb = new StringBuilder();
 
             // Only the exact empty string fails this check, so a null or whitespace-only value
             // passes validation here.
             if (this.DESC_TIME_ZONE == string.Empty)
             {
-                // valido actually means "errors found"; it opens the <UL> once, before the first
-                // item.
-                if (!valido)
+                // The <UL> is opened once, before the first item.
+                if (!hayErrores)
                 {
-                    valido = true;
+                    hayErrores = true;
                     sb.Append("<UL>");
                 }
                 sb.Append("<LI>" + Resource.Val_Descripcion + "</LI>");
@@ -282,16 +281,16 @@ namespace RALVAVEX.GRSalas.BC
 
             if (this.VTIMEZONE == string.Empty)
             {
-                if (!valido)
+                if (!hayErrores)
                 {
-                    valido = true;
+                    hayErrores = true;
                     sb.Append("<UL>");
                 }
                 sb.Append("<LI>" + Resource.Val_TimeZone + "</LI>");
             }
 
-            if (valido) sb.Append("</UL>");
-            if (valido) throw new BusinessException(sb.ToString());
+            if (hayErrores) sb.Append("</UL>");
+            if (hayErrores) throw new BusinessException(sb.ToString());
 
             return true;
 
@@ -336,12 +335,12 @@ namespace RALVAVEX.GRSalas.BC
 
                         // A fresh entity is inserted rather than this one, since this instance is
                         // not attached to this data context.
-                        TIME_ZONE time = new TIME_ZONE();
-                        time.ID_TIME_ZONE = this.ID_TIME_ZONE;
-                        time.DESC_TIME_ZONE = this.DESC_TIME_ZONE;
-                        time.VTIMEZONE = this.VTIMEZONE;
+                        TIME_ZONE zonaHoraria = new TIME_ZONE();
+                        zonaHoraria.ID_TIME_ZONE = this.ID_TIME_ZONE;
+                        zonaHoraria.DESC_TIME_ZONE = this.DESC_TIME_ZONE;
+                        zonaHoraria.VTIMEZONE = this.VTIMEZONE;
                         
-                        dataContext.TIME_ZONE.InsertOnSubmit(time);
+                        dataContext.TIME_ZONE.InsertOnSubmit(zonaHoraria);
 
                         dataContext.Log = st;
                         dataContext.SubmitChanges();

@@ -637,10 +637,10 @@ namespace RALVAVEX.GRSalas.BC
             {
                 DataLinqDataContext baseDatos = new DataLinqDataContext(ConfigurationManager.ConnectionStrings["conex"].ToString());
 
-                IQueryable<USUARIO> row = from registros in baseDatos.USUARIO
+                IQueryable<USUARIO> consulta = from registros in baseDatos.USUARIO
                                           where registros.EMAIL.Equals(email)
                                           select registros;
-                return row.Count() > 0;
+                return consulta.Count() > 0;
             }
             catch (Exception ex)
             {
